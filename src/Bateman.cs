@@ -154,8 +154,8 @@ namespace Invasion
                 Hero hero = null;
                 // For a prop, hero distance is measured from the heart mask rather than the body.
                 distFromHero = owner.DistFromClosestHero(heartMask.Pos, 
-                    out dirFromHero, out hero);
-                return hero;
+                    ref dirFromHero, ref hero);
+                return (BipedalCharacter)hero;
             }
             return base.ClosestHero();
         }

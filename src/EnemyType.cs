@@ -38,13 +38,6 @@ namespace Invasion
 
     }
 
-    public enum ButtonPress 
-    {
-        Normal,
-        Alternate,
-        Both
-    }
-
     /// <summary>
     /// The weapons are held as plain ints, so their meaning depends on whatever list those numbers
     /// index.

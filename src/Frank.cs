@@ -216,7 +216,7 @@ namespace Invasion
             byte colRGB = (byte)fade;
             if (hasFaded)
             {
-                tile.SetVertColour(-1, new Color(0, 0, 0, colRGB));
+                tile.SetVertColour(-1, new Color(0, 0, 0, (int)colRGB));
                 if(colRGB == 0)
                     CompletelyFaded();
                 return;

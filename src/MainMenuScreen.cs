@@ -69,7 +69,7 @@ namespace Invasion
             }
 
             Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
-            Point backBuffer = WimbledonSettings.Display.BackBufferDimensions;
+            Point backBuffer = WimbledonSettings.Display.BackBufferDimensions.ToPoint();
 
             titleMetrics = GameFonts.TitleSpriteFont.MeasureString(gameTitle);
             titleMetrics.X *= GameFonts.TitleFontScaleVec.X;

@@ -198,7 +198,7 @@ namespace Invasion
 				invinCounter = 0;
 			}
 
-			this.tile.SetVertColour(-1, new Color(255, g, g, this.tile.VertColors[0].A));
+			this.tile.SetVertColour(-1, new Color(255, (int)g, (int)g, (int)this.tile.VertColors[0].A));
 		}
 
 		public override bool TakeDamage(IGiver giver, float damage, bool stun)

@@ -109,7 +109,7 @@ namespace Invasion {
 
         protected override void SetWait() {
             if (isGunner) {
-                state = RunnerAIStates.Wait;
+                state = RunnerAIStates.Waiting;
                 counter = 0f;
             } else {
                 base.SetWait();

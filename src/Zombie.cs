@@ -152,7 +152,7 @@ namespace Invasion
 
             LoadTile();
 
-            this.ai = new ZombieAI(this);
+            this.ai = new ZombieAI();
 
             mask = new RectangleF(0, 0, 20, 32);
 

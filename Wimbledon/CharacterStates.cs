@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Wimbledon
+{
+    public class CharacterStates
+    {
+        protected CharacterStates()
+        {
+        }
+        public const int Crouching = 1;
+        public const int OnWall = 2;
+    }
+}

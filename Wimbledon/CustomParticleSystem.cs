@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Wimbledon
+{
+    public class CustomParticleSystem : ParticleSystem
+    {
+        protected CustomParticleSystem()
+        {
+        }
+        public CustomParticleSystem(SceneManager sceneManager, Vector3 pos, Camera camera, int depth, string name)
+        {
+        }
+        public float Rotation { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Wimbledon
+{
+    public class EventPropInterpreter
+    {
+        protected EventPropInterpreter()
+        {
+        }
+        protected virtual void InterpretProp(ObjectLayer objectLayer, EventProp prop, Map sourceMap)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Wimbledon
+{
+    public static class TimeHelper
+    {
+        public static float GetRandTicks { get; set; }
+        public static float GetTotalTicks { get; set; }
+    }
+}

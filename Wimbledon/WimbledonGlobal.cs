@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Wimbledon
+{
+    public static class WimbledonGlobal
+    {
+        public static XElement FirstElement(IEnumerable<XElement> elements)
+        {
+            return default;
+        }
+        public static XElement GetRootNode(string path)
+        {
+            return default;
+        }
+    }
+}

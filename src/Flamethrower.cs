@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Wimbledon;
+
+namespace Invasion
+{
+    public class Flamethrower : Weapon
+    {
+        protected Flamethrower()
+        {
+        }
+        public Flamethrower(BasicHero owner)
+        {
+        }
+    }
+}

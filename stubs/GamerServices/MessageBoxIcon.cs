@@ -1,0 +1,8 @@
+// Stand-in for XNA 4's GamerServices.MessageBoxIcon.
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public enum MessageBoxIcon
+    {
+        None,
+    }
+}
