@@ -1,21 +1,28 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// The back buffer the game draws to, and whether it waits for the vertical sync.
+    /// </summary>
     public class DisplaySettings
     {
-        protected DisplaySettings()
+        public DisplaySettings()
         {
+            BackBufferDimensions = new Vector2(1280, 720);
+            VSync = true;
         }
+
         public Vector2 BackBufferDimensions { get; set; }
+
         public bool VSync { get; set; }
-        public bool WideScreen { get; set; }
+
+        /// <summary>
+        /// True when the back buffer is wider than 4:3.
+        /// </summary>
+        public bool WideScreen
+        {
+            get { return BackBufferDimensions.X / BackBufferDimensions.Y > 4f / 3f; }
+        }
     }
 }

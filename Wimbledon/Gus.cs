@@ -1,19 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// The engine's random numbers.
+    /// </summary>
     public static class Gus
     {
+        static readonly Random random = new Random();
+
+        /// <summary>
+        /// A random whole number from min up to, not including, max.
+        /// </summary>
         public static int NextInt(int min, int max)
         {
-            return default;
+            return max <= min ? min : random.Next(min, max);
         }
     }
 }

@@ -1,19 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// Input options the player can change.
+    /// </summary>
     public class InputSettings
     {
-        protected InputSettings()
+        public InputSettings()
         {
+            Rumble = true;
         }
+
         public bool Rumble { get; set; }
     }
 }

@@ -1,18 +1,29 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// The engine's settings: display, input and where the configuration file lives.
+    /// </summary>
     public static class WimbledonSettings
     {
-        public static DisplaySettings Display { get; set; }
-        public static InputSettings Input { get; set; }
-        public static string PathPrefix { get; set; }
+        static readonly DisplaySettings display = new DisplaySettings();
+        static readonly InputSettings input = new InputSettings();
+
+        public static DisplaySettings Display
+        {
+            get { return display; }
+        }
+
+        public static InputSettings Input
+        {
+            get { return input; }
+        }
+
+        /// <summary>
+        /// The folder that holds InvasionConfig.xml: the content root.
+        /// </summary>
+        public static string PathPrefix
+        {
+            get { return StringHelper.Home; }
+        }
     }
 }
