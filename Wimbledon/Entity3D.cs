@@ -1,19 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// Something with a position in 3D space, z being its depth.
+    /// </summary>
     public class Entity3D
     {
-        protected Entity3D()
-        {
-        }
         public Vector3 Pos { get; set; }
     }
 }

@@ -1,19 +1,23 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// The passes the scene picture goes through: the bloom's two and the saturation pass
+    /// (Passes[2]), then any the game adds. The passes are stand-ins (see Shader).
+    /// </summary>
     public class RenderingChain
     {
-        protected RenderingChain()
+        public RenderingChain()
         {
+            Passes = new List<Shader>
+            {
+                new Shader("bloom", "Extract"),
+                new Shader("bloom", "Combine"),
+                new Shader("saturate", "Saturate"),
+            };
         }
-        public List<Shader> Passes { get; set; }
+
+        public List<Shader> Passes { get; private set; }
     }
 }

@@ -1,20 +1,23 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// A key frame of a tween animation: the limbs' poses at FrameTime from the start.
+    /// </summary>
     public class TweenFrame
     {
-        protected TweenFrame()
+        public TweenFrame(int frameTime)
         {
+            FrameTime = frameTime;
+            TweenTiles = new List<TweenTile>();
         }
-        public int FrameTime { get; set; }
-        public List<TweenTile> TweenTiles { get; set; }
+
+        public int FrameTime { get; private set; }
+
+        /// <summary>
+        /// Poses in the same order in every key frame of an animation.
+        /// </summary>
+        public List<TweenTile> TweenTiles { get; private set; }
     }
 }
