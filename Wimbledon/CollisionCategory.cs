@@ -1,19 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class CollisionCategory
+    /// <summary>
+    /// What a terrain object stands for in hit tests. Terrain (walls, floors, props) is 0.
+    /// </summary>
+    public static class CollisionCategory
     {
-        protected CollisionCategory()
-        {
-        }
+        public const int Terrain = 0;
         public const int Enemy = 1;
+        public const int Hero = 2;
     }
 }

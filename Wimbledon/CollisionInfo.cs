@@ -1,25 +1,28 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// What a moving terrain object touched in the last terrain update: Bottom is standing on
+    /// something, Top is a ceiling, Left and Right are walls (with the wall touched), Hill is a
+    /// step up or down taken while walking.
+    /// </summary>
     public class CollisionInfo
     {
-        protected CollisionInfo()
+        internal CollisionInfo()
         {
         }
-        public bool Bottom { get; set; }
-        public bool Hill { get; set; }
-        public bool Left { get; set; }
-        public TerrainObject LeftObject { get; set; }
-        public bool Right { get; set; }
-        public TerrainObject RightObject { get; set; }
-        public bool Top { get; set; }
+
+        public bool Bottom { get; internal set; }
+        public bool Hill { get; internal set; }
+        public bool Left { get; internal set; }
+        public TerrainObject LeftObject { get; internal set; }
+        public bool Right { get; internal set; }
+        public TerrainObject RightObject { get; internal set; }
+        public bool Top { get; internal set; }
+
+        internal void Reset()
+        {
+            Bottom = Hill = Left = Right = Top = false;
+            LeftObject = RightObject = null;
+        }
     }
 }

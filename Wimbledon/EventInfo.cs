@@ -1,20 +1,19 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// What a level prop makes: its event type and its parameters in file order.
+    /// </summary>
     public class EventInfo
     {
-        protected EventInfo()
+        public EventInfo(EventType eventType, List<EventParameter> parameters)
         {
+            EventType = eventType;
+            Parameters = parameters;
         }
-        public EventType EventType { get; set; }
-        public List<EventParameter> Parameters { get; set; }
+
+        public EventType EventType { get; private set; }
+        public List<EventParameter> Parameters { get; private set; }
     }
 }

@@ -1,19 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// One parameter of a level prop, as written in the level file.
+    /// </summary>
     public class EventParameter
     {
-        protected EventParameter()
+        public EventParameter(string value)
         {
+            Value = value;
         }
-        public string Value { get; set; }
+
+        public string Value { get; private set; }
     }
 }

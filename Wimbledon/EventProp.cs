@@ -1,21 +1,22 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// A placed level prop (an enemy spawner, a pickup, a hazard...), handed to the object layer's
+    /// event interpreter when its map loads.
+    /// </summary>
     public class EventProp
     {
-        protected EventProp()
+        public EventProp(string name, Vector2 pos, EventInfo eventInfo)
         {
+            Name = name;
+            Pos = pos;
+            EventInfo = eventInfo;
         }
-        public EventInfo EventInfo { get; set; }
-        public string Name { get; set; }
-        public Vector2 Pos { get; set; }
+
+        public EventInfo EventInfo { get; private set; }
+        public string Name { get; private set; }
+        public Vector2 Pos { get; private set; }
     }
 }

@@ -1,19 +1,22 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// Turns level props into events. The engine has no prop types of its own: the game derives
+    /// from this, builds its events in InterpretProp and adds them to the map.
+    /// </summary>
     public class EventPropInterpreter
     {
-        protected EventPropInterpreter()
+        /// <summary>
+        /// Interprets one prop of the map being loaded.
+        /// </summary>
+        public void Interpret(ObjectLayer objectLayer, EventProp prop, Map sourceMap)
         {
+            InterpretProp(objectLayer, prop, sourceMap);
         }
+
+        /// <summary>
+        /// Makes the prop's events; the base knows no prop, so it makes none.
+        /// </summary>
         protected virtual void InterpretProp(ObjectLayer objectLayer, EventProp prop, Map sourceMap)
         {
         }

@@ -1,23 +1,20 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// One shape of a character's body mask (standing, crawling, wall sliding...): its offset from
+    /// the character and its size.
+    /// </summary>
     public class RectMaskInfo
     {
-        protected RectMaskInfo()
-        {
-        }
-        public RectMaskInfo(Vector2 dimensions, Vector2 dev)
-        {
-        }
         public Vector2 dev;
         public Vector2 dimensions;
+
+        public RectMaskInfo(Vector2 dev, Vector2 dimensions)
+        {
+            this.dev = dev;
+            this.dimensions = dimensions;
+        }
     }
 }
