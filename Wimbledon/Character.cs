@@ -1,37 +1,46 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
-    public class Character : Entity2D
+    /// <summary>
+    /// Anything on an object layer that has a body, a facing and health.
+    /// </summary>
+    public abstract class Character : Entity2D
     {
-        protected Character()
-        {
-        }
-        public RectangularMask BodyMask { get; set; }
-        public Vector2 CentrePos { get; set; }
-        public virtual bool FaceRight { get; set; }
-        public virtual bool isAirborne { get; set; }
-        public bool IsDead { get; set; }
-        public ObjectLayer ObjectLayer { get; set; }
-        public TerrainObject Rect { get; set; }
-        public virtual void ForceTakeDamage(IGiver giver, float damage, bool stun)
-        {
-        }
-        public virtual bool TakeDamage(IGiver giver, float damage, bool stun)
-        {
-            return default;
-        }
+        /// <summary>
+        /// Ids of the state set as the weapons name them.
+        /// </summary>
         public enum StateEnum
         {
-            Crouching,
-            Jumping,
+            Jumping = 2,
+            Crouching = 4,
         }
+
+        public abstract RectangularMask BodyMask { get; }
+
+        public Vector2 CentrePos { get { return BodyMask.MainRect.Centre; } }
+
+        public abstract bool FaceRight { get; }
+
+        public abstract bool isAirborne { get; }
+
+        public abstract bool IsDead { get; }
+
+        public ObjectLayer ObjectLayer { get; protected set; }
+
+        /// <summary>
+        /// The body's terrain object.
+        /// </summary>
+        public TerrainObject Rect { get { return BodyMask.TerrainObject; } }
+
+        /// <summary>
+        /// Damage that ignores any invulnerability window.
+        /// </summary>
+        public abstract void ForceTakeDamage(IGiver giver, float damage, bool stun);
+
+        /// <summary>
+        /// Damage as a normal hit; true if it landed.
+        /// </summary>
+        public abstract bool TakeDamage(IGiver giver, float damage, bool stun);
     }
 }

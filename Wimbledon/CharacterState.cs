@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class CharacterState
+    /// <summary>
+    /// State ids of the older hero moves, numbered on the same scale as State.
+    /// </summary>
+    public static class CharacterState
     {
-        protected CharacterState()
-        {
-        }
-        public const int Charging = 1;
-        public const int Clinging = 2;
-        public const int Dashing = 3;
-        public const int Sliding = 4;
+        public const int Sliding = 1;
+        public const int Clinging = 3;
+        public const int Dashing = 5;
+        public const int Charging = 7;
     }
 }

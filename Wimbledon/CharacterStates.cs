@@ -1,20 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class CharacterStates
+    /// <summary>
+    /// State ids a weapon reads from its holder's state set.
+    /// </summary>
+    public static class CharacterStates
     {
-        protected CharacterStates()
-        {
-        }
-        public const int Crouching = 1;
-        public const int OnWall = 2;
+        public const int Crouching = 4;
+        public const int OnWall = 5;
     }
 }

@@ -1,24 +1,32 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class FrameCharacter : Character
+    /// <summary>
+    /// A character drawn by one frame-animated tile. Animations come in pairs: the even id faces
+    /// left and id + 1 is the same clip facing right.
+    /// </summary>
+    public abstract class FrameCharacter : Character
     {
-        protected FrameCharacter()
-        {
-        }
         protected Tile tile;
-        public Tile Tile { get; set; }
+
+        public Tile Tile { get { return tile; } }
+
+        /// <summary>
+        /// True if the tile plays the clip anim in either facing.
+        /// </summary>
         public virtual bool IsAnim(int anim)
         {
-            return default;
+            return tile != null && tile.CurAnim / 2 == anim / 2;
+        }
+
+        /// <summary>
+        /// Plays the clip anim in the current facing.
+        /// </summary>
+        public override void SetAnimation(int anim)
+        {
+            if (tile != null)
+            {
+                tile.SetAnimation(anim - anim % 2 + (FaceRight ? 1 : 0));
+            }
         }
     }
 }

@@ -1,22 +1,17 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class State
+    /// <summary>
+    /// Ids of the states a character can hold in its state set. Game classes derive from this to
+    /// add their own numbers above these.
+    /// </summary>
+    public abstract class State
     {
-        protected State()
-        {
-        }
-        public const int Attack = 1;
-        public const int Fall = 2;
-        public const int Jump = 3;
-        public const int Slide = 4;
+        public const int Jump = 1;
+        public const int Fall = 3;
+        /// <summary>
+        /// An attack leap is tracked by the fall that ends it, so it shares the fall id.
+        /// </summary>
+        public const int Attack = Fall;
+        public const int Slide = 9;
     }
 }

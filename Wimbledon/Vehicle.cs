@@ -1,18 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
-    public class Vehicle
+    /// <summary>
+    /// Something a character can ride: once attached, the rider keeps its offset from the
+    /// vehicle's position.
+    /// </summary>
+    public abstract class Vehicle : Entity2D
     {
-        protected Vehicle()
-        {
-        }
     }
 }
