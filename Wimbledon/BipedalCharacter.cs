@@ -122,8 +122,6 @@ namespace Wimbledon
         public float timeDelta;
         protected bool useFire;
 
-        Vector2 syncedPos;
-        bool bodyPlaced;
         bool jumpHoldsMask;
         bool dying;
         float throwSpeed;
@@ -154,6 +152,23 @@ namespace Wimbledon
         protected RectangularMask rectMask { get { return bodyMask; } }
 
         public override RectangularMask BodyMask { get { return bodyMask; } }
+
+        /// <summary>
+        /// Moving the character moves its body with it.
+        /// </summary>
+        public override Vector2 Pos
+        {
+            get { return base.Pos; }
+            set
+            {
+                base.Pos = value;
+                if (bodyMask != null)
+                {
+                    bodyMask.Pos = value + bodyMask.Deviation;
+                }
+            }
+        }
+
         public bool AttachedToVehicle { get { return vehicle != null; } }
         public CollisionInfo Collision { get { return bodyMask.Collisions; } }
         public override bool FaceRight { get { return tile != null ? tile.CurAnim % 2 == 1 : faceRight; } }
@@ -275,11 +290,8 @@ namespace Wimbledon
             {
                 dying = false;
             }
-            // Where the terrain moved the body, plus whatever moved the character since.
-            if (bodyPlaced)
-            {
-                Pos = bodyMask.Pos - bodyMask.Deviation + (Pos - syncedPos);
-            }
+            // The terrain may have moved the body since the last update.
+            base.Pos = bodyMask.Pos - bodyMask.Deviation;
             faceRight = FaceRight;
             if (jumpHoldsMask && !states.Contains(State.Jump))
             {
@@ -323,8 +335,6 @@ namespace Wimbledon
         protected virtual void UpdateMaskPos()
         {
             bodyMask.Pos = Pos + bodyMask.Deviation;
-            syncedPos = Pos;
-            bodyPlaced = true;
             if (tile != null)
             {
                 tile.Pos = -bodyMask.Deviation;
