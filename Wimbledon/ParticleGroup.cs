@@ -21,17 +21,6 @@ namespace Wimbledon
             particles = new List<CustomParticleSystem>();
         }
 
-        /// <summary>
-        /// Reads a group from an effect file (path relative to the content root); its systems are
-        /// in the scene.
-        /// </summary>
-        public static ParticleGroup Load(string xmlFile, ObjectLayer objectLayer)
-        {
-            ParticleGroup group = new ParticleGroup(objectLayer);
-            group.Import(WimbledonGlobal.GetRootNode(StringHelper.Home + xmlFile));
-            return group;
-        }
-
         public List<CustomParticleSystem> Particles { get { return particles; } }
 
         /// <summary>

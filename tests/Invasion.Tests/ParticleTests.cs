@@ -12,8 +12,6 @@ namespace Invasion.Tests
     {
         const float Frame = 100f; // milliseconds per update in these tests
 
-        static readonly string Content = Path.Combine(AppContext.BaseDirectory, "Content");
-
         /// <summary>
         /// A system whose live particles the tests can see.
         /// </summary>
@@ -145,23 +143,35 @@ namespace Invasion.Tests
             Assert.Equal(100, system.PositionOf(0).Y, 2);
         }
 
-        [Fact]
-        public void EveryShippedEffectFileImports_AndItsTexturesAreShipped()
+        /// <summary>
+        /// Every effect file src names, as it spells the path.
+        /// </summary>
+        public static TheoryData<string> EffectFiles = new TheoryData<string>
         {
-            string[] files = Directory.GetFiles(Path.Combine(Content, "Effects"), "*.xml");
-            Assert.Equal(32, files.Length);
-            foreach (string file in files)
+            @"Effects\wallslide.xml", @"Effects\poweredup.xml", @"Effects\\flame1.xml", @"Effects\swordCombo1.xml",
+            @"Effects\swordCombo2.xml", @"Effects\explosionfire.xml", @"Effects\swordCombo3shot.xml", @"Effects\\jetpack.xml",
+            @"Effects\\alienshipflames.xml", @"Effects\\PreBeam.xml", @"Effects\\ShipBeam.xml", @"Effects\\PreBeamHorz.xml",
+            @"Effects\\ShipBeamHorz.xml", @"\Effects\barrierball.xml", @"Effects\\BatemanBreath.xml", @"Effects\\batemancharge.xml",
+            @"Effects\\bikeexhaust.xml", @"Effects\bikebomb.xml", @"Effects\\enemybullet.xml", @"Effects\\enemybulletsmall.xml",
+            @"Effects\collapsinglightning.xml", @"Effects\\doppelgangerlitflame.xml", @"Effects\\endlevelparticle.xml",
+            @"Effects\\flakblast.xml", @"Effects\\FrankBeam.xml", @"Effects\grenadeflare.xml", @"Effects\\doppelgangercharge.xml",
+            @"Effects\\leviathandust.xml", @"Effects\\bluecell.xml", @"Effects\\praxuselectric.xml", @"Effects\\praxusfire.xml",
+            @"Effects\\sonicboom.xml",
+        };
+
+        [Theory]
+        [MemberData(nameof(EffectFiles))]
+        public void EveryEffectFileImports_WithAShippedTexture(string path)
+        {
+            XElement root = WimbledonGlobal.GetRootNode(StringHelper.Home + path);
+            XElement[] systems = root.Name == "ParticleSystem" ? new[] { root } : root.Elements("ParticleSystem").ToArray();
+            Assert.NotEmpty(systems);
+            foreach (XElement node in systems)
             {
-                XElement root = XDocument.Load(file).Root;
-                XElement[] systems = root.Name == "ParticleSystem" ? new[] { root } : root.Elements("ParticleSystem").ToArray();
-                Assert.NotEmpty(systems);
-                foreach (XElement node in systems)
-                {
-                    ProbeSystem system = new ProbeSystem();
-                    system.Import(node);
-                    Assert.True(system.Settings.Duration > TimeSpan.Zero, file);
-                    Assert.True(File.Exists(Path.Combine(Content, "Textures", system.Settings.TextureName)), file);
-                }
+                ProbeSystem system = new ProbeSystem();
+                system.Import(node);
+                Assert.True(system.Settings.Duration > TimeSpan.Zero);
+                Assert.True(File.Exists(StringHelper.Textures2D + system.Settings.TextureName));
             }
         }
 
@@ -178,7 +188,7 @@ namespace Invasion.Tests
             };
             foreach (ParticleSystem system in systems)
             {
-                Assert.True(File.Exists(Path.Combine(Content, "Textures", system.Settings.TextureName)));
+                Assert.True(File.Exists(StringHelper.Textures2D + system.Settings.TextureName));
             }
             Assert.Equal("firepurple.png",
                 new FireballParticleSystem(null, Vector3.Zero, null, 2, "Fireball_Coat", "firepurple.png").Settings.TextureName);
