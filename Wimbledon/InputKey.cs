@@ -1,24 +1,39 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Wimbledon
 {
+    /// <summary>
+    /// One named control: its keyboard key, its pad button, and whether a script is feeding it
+    /// (a fed control reads as held whatever the devices say).
+    /// </summary>
     public class InputKey
     {
-        protected InputKey()
+        public InputKey(Keys key, GamePadKeys button)
         {
+            Key = key;
+            Button = (Buttons)button;
         }
+
+        public Keys Key { get; private set; }
+
+        public Buttons Button { get; private set; }
+
+        public bool Fed { get; private set; }
+
+        /// <summary>
+        /// Holds the control down, for scripted walks.
+        /// </summary>
         public virtual void FeedInput()
         {
+            Fed = true;
         }
+
+        /// <summary>
+        /// Lets the control go again.
+        /// </summary>
         public virtual void UnfeedInput()
         {
+            Fed = false;
         }
     }
 }
