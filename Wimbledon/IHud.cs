@@ -1,16 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-
 namespace Wimbledon
 {
+    /// <summary>
+    /// A character's heads-up display.
+    /// </summary>
     public interface IHud
     {
+        /// <summary>
+        /// Shows or hides the display.
+        /// </summary>
         void SetVisible(bool visible);
     }
 }
