@@ -1,28 +1,22 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
+    /// <summary>
+    /// Trooper animation ids as the grenade rifle names them; the numbers are the trooper's own
+    /// animation ids (hero.xml), the ones PlasmaRifle tests as plain numbers.
+    /// </summary>
     public enum AnimState
     {
-        Idle,
-        Run,
-        Jump,
-        JumpShot,
-        UpShot,
-        DiagUpShot,
-        DiagDownShot,
-        Downshot,
-        CrouchFire,
-        CrouchMove,
-        CrouchProne,
-        CrouchShot,
+        Idle = 0,
+        Jump = 4,
+        JumpShot = 6,
+        Run = 8,
+        CrouchFire = 10,
+        Downshot = 24,
+        DiagUpShot = 26,
+        UpShot = 28,
+        CrouchProne = 30,
+        CrouchMove = 32,
+        CrouchShot = 50,
+        DiagDownShot = 52,
     }
 }

@@ -1,18 +1,18 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 
 namespace Invasion
 {
+    /// <summary>
+    /// The combo multiplier the HUD can show.
+    /// HeroHud keeps a field of this type but never makes one, so it adds nothing to
+    /// AnimatedText.
+    /// </summary>
     public class ComboMultiplierText : AnimatedText
     {
-        protected ComboMultiplierText()
+        public ComboMultiplierText(SpriteFont font, string text, Vector2 pos)
+            : base(font, text, pos)
         {
         }
     }

@@ -1,18 +1,14 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 
 namespace Invasion
 {
+    /// <summary>
+    /// Trooper state ids as the grenade rifle names them: the same states as the engine's
+    /// CharacterStates, which PlasmaRifle tests at the same places.
+    /// </summary>
     public enum InvasionState
     {
-        Crouching,
-        Unstable,
+        Crouching = CharacterStates.Crouching,
+        Unstable = CharacterStates.OnWall,
     }
 }

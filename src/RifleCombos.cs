@@ -1,20 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
-    public class RifleCombos
+    /// <summary>
+    /// How many combos the player has unlocked (Parasitus.CurrentUnlockedCombo); the unlocked
+    /// moves screen shows one 32 pixel row of its sheet per combo.
+    /// </summary>
+    public static class RifleCombos
     {
-        protected RifleCombos()
-        {
-        }
-        public const int NoCombo = 1;
+        public const int NoCombo = 0;
     }
 }
