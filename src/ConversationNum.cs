@@ -1,18 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
+    /// <summary>
+    /// Conversations named rather than numbered; the bike boss's two come just before its
+    /// defeat conversation, 28.
+    /// </summary>
     public enum ConversationNum
     {
-        BikeBoss1,
-        BikeBoss2,
+        BikeBoss1 = 26,
+        BikeBoss2 = 27,
     }
 }

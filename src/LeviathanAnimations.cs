@@ -1,22 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
-    public class LeviathanAnimations
+    /// <summary>
+    /// Actor animations the Leviathan's AI plays by purpose; they are the same indices as the
+    /// wait, strike and thunder-call animations in Leviathan.
+    /// </summary>
+    public static class LeviathanAnimations
     {
-        protected LeviathanAnimations()
-        {
-        }
-        public const int Regular = 1;
-        public const int Swing = 2;
-        public const int Thunder = 3;
+        public const int Regular = Leviathan.anim_Wait;
+        public const int Swing = Leviathan.anim_Strike;
+        public const int Thunder = Leviathan.anim_ThunderCall;
     }
 }

@@ -1,20 +1,26 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 
 namespace Invasion
 {
-    public class TankDriver : BipedalCharacter
+    /// <summary>
+    /// A character that rides in a tank; the tank's own hitboxes do not stop the driver's shots.
+    /// </summary>
+    public abstract class TankDriver : BipedalCharacter
     {
-        protected TankDriver()
+        protected BipedalCharacter ownerTank;
+
+        public BipedalCharacter OwnerTank
         {
+            get
+            {
+                return ownerTank;
+            }
         }
-        public BipedalCharacter OwnerTank { get; set; }
+
+        public TankDriver(ObjectLayer objectLayer, int maximumHealth, BipedalCharacter tank)
+            : base(objectLayer, maximumHealth)
+        {
+            ownerTank = tank;
+        }
     }
 }
