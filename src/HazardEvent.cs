@@ -1,22 +1,46 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 
 namespace Invasion
 {
+    /// <summary>
+    /// Level prop for a harmful area, such as spikes or acid: every half second (30 time units)
+    /// that a hero stands in it, each hero inside takes its strength as damage. The first touch
+    /// hurts at once.
+    /// </summary>
     public class HazardEvent : Event
     {
-        protected HazardEvent()
-        {
-        }
+        protected const float hazardInterval = 30;
+
+        protected RectangleF rect;
+        protected float strength;
+        protected float counter;
+
         public HazardEvent(Vector2 pos, Vector2 dimensions, int hazardStrength, ObjectLayer objectLayer, string name)
+            : base(objectLayer, name)
         {
+            rect = new RectangleF(pos.X, pos.Y, dimensions.X, dimensions.Y);
+            strength = hazardStrength;
+            counter = hazardInterval;
+            isActive = true;
+        }
+
+        public override void Update()
+        {
+            if (counter < hazardInterval)
+            {
+                counter += timeDelta;
+                return;
+            }
+
+            foreach (Hero hero in owner.Heroes)
+            {
+                if (!hero.IsDead && hero.Character.IsColliding(rect))
+                {
+                    hero.TakeDamage(null, strength, true);
+                    counter = 0;
+                }
+            }
         }
     }
 }
