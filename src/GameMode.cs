@@ -1,17 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
+    /// <summary>
+    /// What the game screen is playing: None while only the menus are up.
+    /// </summary>
     public enum GameMode
     {
         None,
+        OnePlayer,
+        TwoPlayer,
     }
 }

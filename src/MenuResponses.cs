@@ -1,15 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
+    /// <summary>
+    /// Response ids of the main menu's entries.
+    /// </summary>
     public enum MenuResponses
     {
         OnePlayerGame,

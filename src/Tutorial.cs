@@ -1,19 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Wimbledon;
-
 namespace Invasion
 {
+    /// <summary>
+    /// The type of TutorialScreen's tutorial field; the screen keeps its pages and goals itself.
+    /// </summary>
     public class Tutorial
     {
-        protected Tutorial()
-        {
-        }
     }
 }
