@@ -56,11 +56,6 @@ namespace Invasion
 
         #region Initialization
 
-        protected MenuScreen()
-            : base(null)
-        {
-        }
-
         public MenuScreen(Parasitus game)
             : this(game, null)
         {
