@@ -413,7 +413,7 @@ namespace Invasion
             {
                 BasicHero hero = (BasicHero)player.Character;
                 hero.NewSceneCleanup();
-                ObjectLayer.RemoveCharacter(hero);
+                ObjectLayer.Characters.Remove(hero);
                 hero.Dispose();
             }
             ObjectLayer.Heroes.Clear();
