@@ -72,8 +72,9 @@ namespace Invasion.Tests
         /// </summary>
         static MainMenuScreen AtMainMenu()
         {
+            GameScreen screen = Screen;
             GameScreen.ChangeStage("gotomainmenu", false);
-            Screen.Update(frame);
+            screen.Update(frame);
             return Assert.IsType<MainMenuScreen>(Screen.Menu);
         }
 
