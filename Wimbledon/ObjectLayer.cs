@@ -11,13 +11,13 @@ namespace Wimbledon
     /// the pickups and the current map. Each update runs the characters, then the terrain, the
     /// pickups and the map's events, and keeps the camera on the heroes while its LockedControls
     /// is set. The game hands in its event interpreter and the assembly of its event classes.
-    /// Time values (bullet time, screen shake) are in the units of TimeDelta, milliseconds.
+    /// Times (bullet time, screen shake) are in frames of 1/60 s, the unit of TimeDelta.
     /// </summary>
     public class ObjectLayer : Layer
     {
-        protected const float bulletTimeLength = 10000;
-        protected const float shakeLength = 300;
-        protected const float bigShakeLength = 600;
+        protected const float bulletTimeLength = 600;
+        protected const float shakeLength = 20;
+        protected const float bigShakeLength = 40;
 
         public int comboUnlocked;
 

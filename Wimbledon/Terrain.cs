@@ -7,7 +7,8 @@ namespace Wimbledon
     /// <summary>
     /// The physics world of a level: every terrain object, the gravity that pulls the moving ones
     /// and the hit tests that characters, weapons and events ask of it. Inactive objects take no
-    /// part in anything. World units are pixels, y grows downward.
+    /// part in anything. World units are pixels, y grows downward; time is counted in the object
+    /// layer's TimeDelta, frames of 1/60 s.
     /// </summary>
     public class Terrain
     {
@@ -20,8 +21,8 @@ namespace Wimbledon
         public Terrain()
         {
             CollisionObjects = new List<TerrainObject>();
-            Gravity = 0.0012f;
-            MaxGravity = 0.6f;
+            Gravity = 0.3f;
+            MaxGravity = 8;
         }
 
         public List<TerrainObject> CollisionObjects { get; private set; }

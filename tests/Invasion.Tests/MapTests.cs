@@ -11,7 +11,7 @@ namespace Invasion.Tests
     /// </summary>
     public class MapTests
     {
-        const float Step = 1000f / 60;
+        const float Step = 1;
 
         #region Terrain
 
@@ -130,13 +130,13 @@ namespace Invasion.Tests
         {
             Terrain terrain = new Terrain();
             RectangleTerrain belt = Wall(terrain, 0, 200, 960, 40);
-            belt.SurfaceDirection = new Vector2(0.06f, 0);
+            belt.SurfaceDirection = new Vector2(1, 0);
             RectangleTerrain body = Body(terrain, 100, 162);
             Run(terrain, 2);
 
             float before = body.Pos.X;
             Run(terrain, 10);
-            Assert.Equal(0.06f * Step * 10, body.Pos.X - before, 2);
+            Assert.Equal(10f, body.Pos.X - before, 3);
         }
 
         [Theory]
