@@ -800,17 +800,13 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// The fade is over. A hero's body goes back into the terrain for its revival; any other
-        /// character is disposed of.
+        /// The fade is over: the layer lets go of anything but a hero, whose body goes back into
+        /// the terrain for its revival.
         /// </summary>
         protected virtual void CompletelyFaded()
         {
             completelyFaded = true;
-            if (!isHero)
-            {
-                Dispose();
-            }
-            else if (!terrain.CollisionObjects.Contains(bodyMask.TerrainObject))
+            if (isHero && !terrain.CollisionObjects.Contains(bodyMask.TerrainObject))
             {
                 terrain.AddCollisionObject(bodyMask.TerrainObject);
             }
