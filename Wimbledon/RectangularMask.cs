@@ -78,7 +78,7 @@ namespace Wimbledon
             {
                 Vector2 shift = new Vector2(0, bottom - MainRect.Y2);
                 owner.Pos += shift;
-                Rect.Pos += shift;
+                Update();
             }
         }
 
