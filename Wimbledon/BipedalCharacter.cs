@@ -154,11 +154,12 @@ namespace Wimbledon
         public override RectangularMask BodyMask { get { return bodyMask; } }
 
         /// <summary>
-        /// Moving the character moves its body with it.
+        /// Where the body is, less its deviation: moving the character moves its body, and the
+        /// terrain moving the body moves the character.
         /// </summary>
         public override Vector2 Pos
         {
-            get { return base.Pos; }
+            get { return bodyMask != null ? bodyMask.Pos - bodyMask.Deviation : base.Pos; }
             set
             {
                 base.Pos = value;
@@ -290,8 +291,6 @@ namespace Wimbledon
             {
                 dying = false;
             }
-            // The terrain may have moved the body since the last update.
-            base.Pos = bodyMask.Pos - bodyMask.Deviation;
             faceRight = FaceRight;
             if (jumpHoldsMask && !states.Contains(State.Jump))
             {
@@ -330,14 +329,14 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Puts the body mask at Pos and draws the tile over it.
+        /// Draws the tile over the body: the picture's top-left corner at Pos, whatever its origin
+        /// (the point it rolls about).
         /// </summary>
         protected virtual void UpdateMaskPos()
         {
-            bodyMask.Pos = Pos + bodyMask.Deviation;
             if (tile != null)
             {
-                tile.Pos = -bodyMask.Deviation;
+                tile.Pos = new Vector2(tile.Origin.X, tile.Origin.Y) - bodyMask.Deviation;
                 tile.Transform = Matrix.CreateTranslation(bodyMask.Pos.X, bodyMask.Pos.Y, 0);
             }
         }
