@@ -8,17 +8,17 @@ namespace Wimbledon
     /// </summary>
     public class InputKey
     {
-        public InputKey(Keys key, GamePadKeys button)
+        internal InputKey(Keys key, GamePadKeys button)
         {
             Key = key;
             Button = (Buttons)button;
         }
 
-        public Keys Key { get; private set; }
+        internal Keys Key { get; private set; }
 
-        public Buttons Button { get; private set; }
+        internal Buttons Button { get; private set; }
 
-        public bool Fed { get; private set; }
+        internal bool Fed { get; private set; }
 
         /// <summary>
         /// Holds the control down, for scripted walks.
