@@ -3,8 +3,9 @@ using Microsoft.Xna.Framework;
 namespace Wimbledon
 {
     /// <summary>
-    /// A plain coloured bar on a HUD tile layer whose length shows a value: UpdateBar(10) is a
-    /// full bar, BarUnit camera units long per unit of width (times the bar's scale).
+    /// A plain coloured bar on a HUD tile layer whose length shows a value: a one-pixel white
+    /// tile stretched BarUnit camera units per unit of width (times the bar's scale), so
+    /// UpdateBar(10), a full bar, is 35 units long at scale 1.
     /// </summary>
     public class HudBar
     {
@@ -15,6 +16,7 @@ namespace Wimbledon
 
         readonly Tile bar;
         readonly float scale;
+        readonly int height;
 
         /// <summary>
         /// Adds the bar, empty, to the tile layer at pos, height camera units high. The object
@@ -23,9 +25,9 @@ namespace Wimbledon
         public HudBar(ObjectLayer oLayer, TileLayer tLayer, Color colour, Vector2 pos, float scale, int height, bool visible)
         {
             this.scale = scale;
+            this.height = height;
             bar = new Tile(tLayer, MediaManager.WhiteTexture, new Rectangle(0, 0, 1, 1), pos);
-            bar.Dimensions = new Vector2(BarUnit, height);
-            bar.Scale = new Vector2(0f, 1f);
+            bar.Scale = new Vector2(0f, height);
             bar.SetVertColour(-1, colour);
             bar.Visible = visible;
             tLayer.AddTile(bar);
@@ -49,7 +51,7 @@ namespace Wimbledon
         /// </summary>
         public virtual void UpdateBar(float width)
         {
-            bar.Scale = new Vector2(width * scale, 1f);
+            bar.Scale = new Vector2(width * scale * BarUnit, height);
         }
     }
 }

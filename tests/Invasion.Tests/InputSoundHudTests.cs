@@ -238,6 +238,55 @@ namespace Invasion.Tests
 
         #endregion
 
+        #region HUD
+
+        /// <summary>
+        /// A hero whose class name marks it a trooper, with health set by the test.
+        /// </summary>
+        class HudTrooper : BipedalCharacter, Hero
+        {
+            public HudTrooper(ObjectLayer layer) : base(layer, 10) { }
+            public float HealthNow { set { health = value; } }
+            public BipedalCharacter Character { get { return this; } }
+            public GameControls Controls { get { return null; } }
+            public int EnemiesKilled { get { return 0; } }
+            public int FullCharges { get { return 0; } }
+            public int Lives { get { return 1; } }
+            public PlayerDevice PlayerDevice { get { return PlayerDevice.Player1; } }
+            protected override float iceResistance { get { return 0; } }
+        }
+
+        [Fact]
+        public void HudShowsTheOwnersHealthOnItsOwnLayersUntilDisposed()
+        {
+            SceneManager scene = new SceneManager(TestDevice.Graphics);
+            ObjectLayer layer = new ObjectLayer(scene, Vector3.Zero, new Camera(Vector3.Zero, Vector3.Zero, 640, 360), 1, "Objects");
+            scene.AddLayer(layer);
+            HudTrooper hero = new HudTrooper(layer);
+
+            CharacterHud hud = new CharacterHud(hero);
+            Assert.True(hud.IsTropper);
+            TileLayer tiles = (TileLayer)scene.FindLayer("HudLayer", true);
+            Assert.True(tiles.Depth > layer.Depth);
+            Assert.NotNull(scene.FindLayer("HudTextLayer", true));
+
+            Tile bar = tiles.Tiles[0];
+            hero.HealthNow = 5;
+            hud.Update();
+            Assert.Equal(5 * HudBar.BarUnit, bar.Scale.X);
+            hero.HealthNow = -3;
+            hud.Update();
+            Assert.Equal(0f, bar.Scale.X);
+
+            hud.SetVisible(false);
+            Assert.False(bar.Visible);
+            hud.Dispose();
+            Assert.Null(scene.FindLayer("HudLayer", true));
+            Assert.Null(scene.FindLayer("HudTextLayer", true));
+        }
+
+        #endregion
+
         #region HUD placement
 
         [Fact]
