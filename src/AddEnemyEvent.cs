@@ -1,22 +1,143 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Xml.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 
 namespace Invasion
 {
+    /// <summary>
+    /// Level prop that spawns enemies of one type at its position, one at a time: the next comes
+    /// once the last is dead, until the quota has been spawned. The first waits until the camera
+    /// is within a screen's width. An ends-level prop moves on to the next stage once its whole
+    /// quota is dead.
+    /// </summary>
     public class AddEnemyEvent : Event
     {
-        protected AddEnemyEvent()
-        {
-        }
+        /// <summary>
+        /// Health passed to enemies whose class sets its own by difficulty.
+        /// </summary>
+        protected const int defaultHealth = 3;
+
+        private EnemyType type;
+        protected Vector2 pos;
+        protected int enemyLevel;
+        protected int quota;
+        protected bool endsLevel;
+        protected string pickupName;
+
+        protected BipedalEnemy enemy;
+        protected int spawned;
+
+        /// <summary>
+        /// The last parameter names the pickup each enemy drops ("" for none).
+        /// </summary>
         internal AddEnemyEvent(ObjectLayer objectLayer, EnemyType type, Vector2 pos, int enemyLevel, int quota, bool endsLevel, string name, string spawnX)
+            : base(objectLayer, name)
         {
+            this.type = type;
+            this.pos = pos;
+            this.enemyLevel = enemyLevel;
+            this.quota = quota;
+            this.endsLevel = endsLevel;
+            pickupName = spawnX;
+            isActive = true;
+            AddPickupEvent.UsePickupFactory(objectLayer);
+        }
+
+        /// <summary>
+        /// Builds the enemy an EnemyType names, with that type's constructor flags. Types with no
+        /// enemy class give null.
+        /// </summary>
+        internal static BipedalEnemy CreateEnemy(EnemyType type, ObjectLayer objectLayer, int enemyLevel)
+        {
+            switch (type)
+            {
+                case EnemyType.Sentry: return new Sentry(objectLayer, defaultHealth, enemyLevel, false);
+                case EnemyType.GrenadeSentry: return new Sentry(objectLayer, defaultHealth, enemyLevel, true);
+                case EnemyType.MachineGunner: return new MachineGunner(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Cypher: return new Cypher(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.BazookaSentry: return new BazookaSentry(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Rodan: return new Rodan(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Runner: return new Runner(objectLayer, defaultHealth, enemyLevel, false, false);
+                case EnemyType.RunnerTurret: return new Runner(objectLayer, defaultHealth, enemyLevel, false, true);
+                case EnemyType.Frank: return new Frank(objectLayer, defaultHealth, enemyLevel, false);
+                case EnemyType.Zombie: return new Zombie(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.CorpseZombie:
+                    Zombie corpse = new Zombie(objectLayer, defaultHealth, enemyLevel);
+                    corpse.SetCorpse();
+                    return corpse;
+                case EnemyType.Shepherd: return new Shepherd(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.ShieldKnight: return new ShieldKnight(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Leviathan: return new Leviathan(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Praxus: return new Praxus(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Ghoul: return new Ghoul(objectLayer, defaultHealth, enemyLevel, false);
+                case EnemyType.RushingGhoul: return new Ghoul(objectLayer, defaultHealth, enemyLevel, true);
+                case EnemyType.Bird: return new Bird(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Bateman: return new Bateman(objectLayer, defaultHealth, enemyLevel);
+                case EnemyType.Turret: return new Turret(objectLayer, 10, enemyLevel);
+                case EnemyType.TargetDummy: return new TargetDummy(objectLayer, defaultHealth, enemyLevel);
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// The stage whose levels include the current map moves on to its next stage.
+        /// </summary>
+        protected void EndLevel()
+        {
+            foreach (GameStage stage in GameConfig.aStages)
+            {
+                if (Array.Exists(stage.MapNameList, n => n.Equals(owner.CurrentMap.Name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    GameScreen.ChangeStage(stage.NextStage);
+                    return;
+                }
+            }
+        }
+
+        public override void Update()
+        {
+            if (GameConfig.bDisableEnemies)
+            {
+                return;
+            }
+
+            if (enemy != null)
+            {
+                if (!enemy.IsDead)
+                {
+                    return;
+                }
+                enemy = null;
+            }
+
+            if (spawned >= quota)
+            {
+                isActive = false;
+                if (endsLevel)
+                {
+                    EndLevel();
+                }
+                return;
+            }
+
+            if (Math.Abs(pos.X - camera.Rect.Centre.X) > camera.Rect.Width)
+            {
+                return;
+            }
+
+            enemy = CreateEnemy(type, owner, enemyLevel);
+            if (enemy == null)
+            {
+                isActive = false;
+                return;
+            }
+
+            spawned++;
+            enemy.Pos = pos;
+            enemy.PickupName = pickupName;
+            // A corpse lies inactive until it is hit.
+            if (type != EnemyType.CorpseZombie)
+                enemy.SetActive();
         }
     }
 }
