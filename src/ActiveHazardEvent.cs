@@ -38,7 +38,6 @@ namespace Invasion
             this.stun = stun;
             this.destroys = destroys;
             nextBlast = startTime;
-            isActive = true;
 
             if (burns)
             {

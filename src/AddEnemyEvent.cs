@@ -39,7 +39,6 @@ namespace Invasion
             this.quota = quota;
             this.endsLevel = endsLevel;
             pickupName = spawnX;
-            isActive = true;
             AddPickupEvent.UsePickupFactory(objectLayer);
         }
 
@@ -133,6 +132,7 @@ namespace Invasion
             }
 
             spawned++;
+            owner.AddCharacter(enemy);
             enemy.Pos = pos;
             enemy.PickupName = pickupName;
             // A corpse lies inactive until it is hit.

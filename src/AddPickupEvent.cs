@@ -19,7 +19,6 @@ namespace Invasion
         {
             this.pos = pos;
             this.pickupType = pickupType;
-            isActive = true;
             UsePickupFactory(objectLayer);
         }
 

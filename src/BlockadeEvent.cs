@@ -37,7 +37,6 @@ namespace Invasion
             this.closedPos = closedPos;
             speed = vel.Length();
             this.quota = quota;
-            isActive = true;
 
             wall = new RectangleTerrain(1, wallDimensions);
             wall.IsStatic = true;
@@ -104,7 +103,6 @@ namespace Invasion
         public override void Undo()
         {
             owner.Terrain.RemoveCollisionObject(wall);
-            isActive = false;
             base.Undo();
         }
     }

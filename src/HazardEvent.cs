@@ -22,7 +22,6 @@ namespace Invasion
             rect = new RectangleF(pos.X, pos.Y, dimensions.X, dimensions.Y);
             strength = hazardStrength;
             counter = hazardInterval;
-            isActive = true;
         }
 
         public override void Update()

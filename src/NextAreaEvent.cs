@@ -24,7 +24,6 @@ namespace Invasion
             this.speedSetting = speedSetting;
             this.endSpeed = endSpeed;
             this.file = file;
-            isActive = true;
         }
 
         protected void SetScrollSpeed(float speed)
