@@ -27,13 +27,15 @@ namespace Wimbledon
 
         /// <summary>
         /// Reads the settings from a &lt;ParticleSystem&gt; element and clears the particles.
-        /// Every attribute is optional (a missing one keeps its default): Texture, MaxParticles,
+        /// Besides the layer's Depth and Parallax, every attribute is optional (a missing one keeps
+        /// its value): Texture, MaxParticles,
         /// Duration (seconds), ParticlesPerFrame, MinVelocity/MaxVelocity and Gravity ("x,y"),
         /// MinColor/MaxColor ("r,g,b" or "r,g,b,a", 0-255), MinStartSize, MaxStartSize,
         /// MinEndSize, MaxEndSize and Additive (true/false).
         /// </summary>
         public override void Import(XElement node)
         {
+            base.Import(node);
             settings.TextureName = (string)node.Attribute("Texture") ?? settings.TextureName;
             settings.MaxParticles = (int)ReadFloat(node, "MaxParticles", settings.MaxParticles);
             settings.Duration = TimeSpan.FromSeconds(ReadFloat(node, "Duration", (float)settings.Duration.TotalSeconds));

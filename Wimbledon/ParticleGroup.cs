@@ -8,7 +8,7 @@ namespace Wimbledon
     /// <summary>
     /// Several particle systems that move, emit and show together, read from one effect file:
     /// a root element holding &lt;ParticleSystem&gt; children (each read by
-    /// CustomParticleSystem.Import, plus an optional Name and Depth).
+    /// CustomParticleSystem.Import, plus an optional Name).
     /// </summary>
     public class ParticleGroup
     {
@@ -101,8 +101,7 @@ namespace Wimbledon
             foreach (XElement child in node.Elements("ParticleSystem"))
             {
                 CustomParticleSystem system = new CustomParticleSystem(objectLayer.SceneManager, Vector3.Zero,
-                    objectLayer.LayerCamera, (int?)child.Attribute("Depth") ?? 0,
-                    (string)child.Attribute("Name") ?? "Particle" + particles.Count);
+                    objectLayer.LayerCamera, 0, (string)child.Attribute("Name") ?? "Particle" + particles.Count);
                 system.Import(child);
                 particles.Add(system);
             }

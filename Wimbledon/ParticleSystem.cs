@@ -33,7 +33,6 @@ namespace Wimbledon
         /// Degrees that the velocity of each new particle is turned by.
         /// </summary>
         protected float rotation;
-        protected SpriteBatch spriteBatch;
 
         /// <summary>
         /// Emits ParticlesPerFrame particles at Pos on every update while true.
@@ -83,13 +82,13 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Ages and moves the particles by TimeDelta (milliseconds), drops the expired ones, then
-        /// emits at Pos while AutoAdding.
+        /// Ages and moves the particles by TimeDelta (frames of 1/60 s), drops the expired ones,
+        /// then emits at Pos while AutoAdding.
         /// </summary>
         public override void Update()
         {
             base.Update();
-            float seconds = TimeDelta / 1000f;
+            float seconds = TimeDelta / 60f;
             float life = (float)settings.Duration.TotalSeconds;
             Vector2 gravity = new Vector2(settings.Gravity.X, settings.Gravity.Y);
             for (int i = particles.Count - 1; i >= 0; i--)
@@ -118,8 +117,8 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Draws the live particles through the layer camera, each centred on its position,
-        /// sized between its start and end size and faded by its age.
+        /// Draws the live particles through the layer's view, each centred on its position, sized
+        /// between its start and end size and faded by its age.
         /// </summary>
         public override void Draw()
         {
@@ -127,17 +126,10 @@ namespace Wimbledon
             {
                 return;
             }
-            GraphicsDevice graphics = SceneManager.Graphics;
-            if (spriteBatch == null)
-            {
-                spriteBatch = new SpriteBatch(graphics);
-            }
-            Texture2D texture = SceneManager.Media.CreateTexture2DFromFile(settings.TextureName);
-            Camera camera = LayerCamera;
-            Matrix view = Matrix.CreateTranslation(-camera.TopLeftPos.X, -camera.TopLeftPos.Y, 0) *
-                Matrix.CreateScale(graphics.Viewport.Width / camera.PersWidth, graphics.Viewport.Height / camera.PersHeight, 1);
+            SpriteBatch spriteBatch = sceneManager.SpriteBatch;
+            Texture2D texture = sceneManager.Media.CreateTexture2DFromFile(settings.TextureName);
             spriteBatch.Begin(SpriteSortMode.Deferred, settings.Additive ? BlendState.Additive : BlendState.NonPremultiplied,
-                null, null, null, null, view);
+                null, null, null, null, View);
             Vector2 origin = new Vector2(texture.Width, texture.Height) / 2;
             float life = (float)settings.Duration.TotalSeconds;
             foreach (Particle particle in particles)
@@ -153,11 +145,6 @@ namespace Wimbledon
         public override void Dispose()
         {
             particles.Clear();
-            if (spriteBatch != null)
-            {
-                spriteBatch.Dispose();
-                spriteBatch = null;
-            }
             base.Dispose();
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Wimbledon;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace Invasion.Tests
 {
     public class ParticleTests
     {
-        const float Frame = 100f; // milliseconds per update in these tests
+        const float Frame = 6f; // frames of 1/60 s per update in these tests: 0.1 s
 
         /// <summary>
         /// A system whose live particles the tests can see.
@@ -192,6 +193,69 @@ namespace Invasion.Tests
             }
             Assert.Equal("firepurple.png",
                 new FireballParticleSystem(null, Vector3.Zero, null, 2, "Fireball_Coat", "firepurple.png").Settings.TextureName);
+        }
+
+        static Camera ScreenCamera()
+        {
+            return new Camera(new Vector3(640, 360, 1), new Vector3(640, 360, 0), 1280, 720);
+        }
+
+        [Fact]
+        public void ParticleGroup_ImportsItsSystemsIntoTheSceneAndDrivesThemTogether()
+        {
+            SceneManager scene = new SceneManager(TestDevice.Graphics);
+            ObjectLayer objectLayer = new ObjectLayer(scene, Vector3.Zero, ScreenCamera(), 1, "Objects");
+            ParticleGroup group = scene.Media.CreateParticleGroupInstance(@"Effects\\FrankBeam.xml", objectLayer);
+
+            Assert.Equal(new[] { "Beam", "Sparks" }, group.Particles.Select(p => p.Name));
+            Assert.All(group.Particles, p => Assert.Contains(p, scene.Layers));
+            int layers = scene.Layers.Count;
+            group.AddToScene();
+            Assert.Equal(layers, scene.Layers.Count);
+
+            group.LowestDepth = 2;
+            Assert.Equal(new[] { 2, 3 }, group.Particles.Select(p => p.Depth));
+            group.AllPos = new Vector2(50, 60);
+            Assert.All(group.Particles, p => Assert.Equal(new Vector2(50, 60), p.Pos));
+            group.GravityXMultiplyAbsolute(-1);
+            Assert.All(group.Particles, p => Assert.True(p.Settings.Gravity.X < 0));
+            group.SetGravity(new Vector3(0, 10, 0));
+            Assert.All(group.Particles, p => Assert.Equal(new Vector3(0, 10, 0), p.Settings.Gravity));
+            group.AllVisible = false;
+            Assert.False(group.AllVisible);
+
+            group.AllAutoAdding = false;
+            Assert.False(group.AllAutoAdding);
+            group.Particles[1].AutoAdding = true;
+            Assert.True(group.AllAutoAdding);
+
+            group.RemoveFromScene();
+            Assert.All(group.Particles, p => Assert.DoesNotContain(p, scene.Layers));
+            group.AddToScene();
+            group.Dispose();
+            Assert.Equal(layers - 2, scene.Layers.Count);
+        }
+
+        [Fact]
+        public void Draw_PaintsEachParticleAtItsPositionThroughTheCamera()
+        {
+            GraphicsDevice device = TestDevice.Graphics;
+            SceneManager scene = new SceneManager(device);
+            CustomParticleSystem system = new CustomParticleSystem(scene, Vector3.Zero, ScreenCamera(), 0, "Sparks");
+            system.Import(XElement.Parse("<ParticleSystem Texture='whitetexture.png' MinColor='255,0,0' MaxColor='255,0,0' " +
+                "MinStartSize='16' MaxStartSize='16' />"));
+            system.AddParticle(new Vector3(100, 100, 0), Vector3.Zero);
+
+            RenderTarget2D target = new RenderTarget2D(device, 1280, 720);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            system.Draw();
+            device.SetRenderTarget(null);
+            Color[] pixels = new Color[1280 * 720];
+            target.GetData(pixels);
+
+            Assert.Equal(new Color(255, 0, 0), pixels[100 * 1280 + 100]);
+            Assert.Equal(Color.Black, pixels[80 * 1280 + 80]);
         }
     }
 }
