@@ -38,8 +38,10 @@ namespace Wimbledon
             TileLayer = new TileLayer(sceneManager, pos, camera, depth, name + "Tiles");
             AdditiveLayer = new TileLayer(sceneManager, pos, camera, depth + 1, name + "Additive");
             AdditiveLayer.BlendMode = Blend.One;
+            PrimitiveLayer = new PrimitiveLayer(sceneManager, pos, camera, depth + 1, name + "Primitives");
             sceneManager.AddLayer(TileLayer);
             sceneManager.AddLayer(AdditiveLayer);
+            sceneManager.AddLayer(PrimitiveLayer);
         }
 
         #region Properties

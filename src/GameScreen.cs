@@ -464,7 +464,8 @@ namespace Invasion
             {
                 titleScreen.Update();
             }
-            if (!paused)
+            Conversation.Update(timeDelta);
+            if (!paused && !Conversation.PausesGame)
             {
                 SceneManger.Update(timeDelta);
                 camera.Update(timeDelta);
@@ -498,11 +499,14 @@ namespace Invasion
         }
 
         /// <summary>
-        /// Draws the scene, then the menu over it.
+        /// Draws the scene and the conversation's line, then the menu over them.
         /// </summary>
         public void Draw(GameTime gameTime)
         {
             SceneManger.Draw();
+            game.SpriteBatch.Begin();
+            Conversation.Draw(game.SpriteBatch, GameFonts.MenuSpriteFont);
+            game.SpriteBatch.End();
             if (menu != null)
             {
                 menu.Render(gameTime);

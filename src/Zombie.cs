@@ -18,6 +18,12 @@ namespace Invasion
         {
             protected Zombie zombie { get { return (Zombie)character; } }
 
+            public ZombieAI(Zombie ownerCharacter)
+                : base(ownerCharacter, anim_Walk, anim_Swipe, anim_FallDown, anim_StandUp, anim_StepBack,
+                    StringHelper.Home + "Variables\\Zombie\\PatrolAndAttackAI.txt")
+            {
+            }
+
             protected override float FindChargeSpeed()
             {
                 Character closestHero = ClosestHero();
@@ -152,7 +158,7 @@ namespace Invasion
 
             LoadTile();
 
-            this.ai = new ZombieAI();
+            this.ai = new ZombieAI(this);
 
             mask = new RectangleF(0, 0, 20, 32);
 
