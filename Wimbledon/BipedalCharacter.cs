@@ -267,6 +267,7 @@ namespace Wimbledon
             charLayer = thisCharLayer = objectLayer.TileLayer;
             terrain = objectLayer.Terrain;
             health = maxHealth = maximumHealth;
+            name = GetType().Name;
             states = new List<int>();
             jumping = new CounterVariable();
             IsActive = this is Hero;
