@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Microsoft.Xna.Framework;
+using Wimbledon;
+using Xunit;
+
+namespace Invasion.Tests
+{
+    /// <summary>
+    /// Every stage's level files, loaded through the real game's object layer with its event
+    /// interpreter and event classes, and the scripted events driven through their own levels.
+    /// </summary>
+    [Collection("GameConfig")]
+    public class LevelTests
+    {
+        static readonly object sync = new object();
+        static Parasitus game;
+        static readonly GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(1000 / 60.0));
+
+        static GameScreen Screen
+        {
+            get
+            {
+                lock (sync)
+                {
+                    if (game == null)
+                    {
+                        Parasitus.SaveFolder = Path.Combine(Path.GetTempPath(), "InvasionLevelTests" + Guid.NewGuid());
+                        game = new Parasitus();
+                        game.RunOneFrame();
+                    }
+                    return game.GameScreen;
+                }
+            }
+        }
+
+        static ObjectLayer Layer
+        {
+            get { return Screen.ObjectLayer; }
+        }
+
+        static BipedalCharacter Hero
+        {
+            get { return Layer.Heroes[0].Character; }
+        }
+
+        /// <summary>
+        /// Every (stage, level) pair of the shipped configuration.
+        /// </summary>
+        public static IEnumerable<object[]> Levels()
+        {
+            XElement config = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Content", "InvasionConfig.xml")).Root;
+            return config.Elements("Stage").SelectMany(stage => stage.Elements("Level").Select(level =>
+                new object[] { (string)stage.Attribute("Name"), (string)level.Attribute("Name") }));
+        }
+
+        /// <summary>
+        /// Plays the stage from its default level (the heroes it wants are made), then moves to
+        /// the level asked for, at its spawn.
+        /// </summary>
+        static Map Play(string stageName, string level)
+        {
+            GameScreen screen = Screen;
+            GameStage stage = GameConfig.GetStageByName(stageName);
+            GameScreen.ChangeStage(stageName, false);
+            screen.Update(frame);
+            if (!level.Equals(stage.DefaultLevel, StringComparison.OrdinalIgnoreCase))
+            {
+                Load(stage, level);
+            }
+            EndConversation();
+            return Layer.CurrentMap;
+        }
+
+        static void Load(GameStage stage, string level)
+        {
+            int index = Array.IndexOf(stage.MapNameList, level);
+            Layer.SetCurrentMap(stage.GetLevelSpawn(level), stage.MapList[index], true);
+        }
+
+        static void Run(int frames, Func<bool> until = null)
+        {
+            for (int i = 0; i < frames && (until == null || !until()); i++)
+            {
+                Screen.Update(frame);
+            }
+        }
+
+        /// <summary>
+        /// Conversation ids with no lines expire at once: this ends the one showing.
+        /// </summary>
+        static void EndConversation()
+        {
+            Conversation.StartConversation(-1, false);
+        }
+
+        static void AssertConversation(int id)
+        {
+            Assert.Equal("Conversation " + id + ", line 1.", Conversation.Message);
+        }
+
+        static int EventCount(Map map)
+        {
+            FieldInfo events = typeof(Map).GetField("events", BindingFlags.NonPublic | BindingFlags.Instance);
+            return ((List<Event>)events.GetValue(map)).Count;
+        }
+
+        [Theory]
+        [MemberData(nameof(Levels))]
+        public void EveryLevelLoadsWithItsEventsAndProps(string stageName, string level)
+        {
+            Play("CityEntrance", "CityEntrance");
+            GameStage stage = GameConfig.GetStageByName(stageName);
+            Load(stage, level);
+            Map map = Layer.CurrentMap;
+
+            Assert.Equal(level, map.Name);
+            XElement file = WimbledonGlobal.GetRootNode(map.File);
+            Assert.Equal(file.Elements("Event").Count() + file.Elements("Prop").Count(), EventCount(map));
+            Assert.True(map.MinPoint.X <= map.MaxPoint.X);
+            Assert.Contains(map.LayerList, l => l is TileLayer && ((TileLayer)l).Tiles.Count > 0);
+        }
+
+        [Fact]
+        public void LongBridgeLeadsToTheTownRuinsPastXMinus152()
+        {
+            Play("CityEscape", "LongBridge");
+            Run(5);
+            Assert.Equal("CityEscape", Screen.CurrentStage.Name);
+
+            Hero.PosX = -200;
+            Run(2);
+            Assert.Equal("TownRuins", Screen.CurrentStage.Name);
+            Assert.Equal("HangarRuins", Layer.CurrentMap.Name);
+        }
+
+        [Fact]
+        public void Subterranean2StartsConversation29ByTheEntrance()
+        {
+            Play("Factory", "Subterranean2");
+            Run(2);
+            AssertConversation(29);
+        }
+
+        [Fact]
+        public void SubterraneanHomesick4PutsTheHeroOnTheBikeAndLoadsBikeEscape1()
+        {
+            Play("Factory", "SubterraneanHomesick4");
+            Hero.PosX = 440;
+            Run(300, () => Conversation.MessageShown);
+            AssertConversation(2);
+            Assert.True(((InvasionTrooper)Hero).BikeActivated);
+            Assert.False(((Tile)Layer.CurrentMap.FindObject("CycleHero")).Visible);
+
+            EndConversation();
+            Run(120, () => Layer.CurrentMap.Name == "BikeEscape1");
+            Assert.Equal("BikeEscape1", Layer.CurrentMap.Name);
+            Assert.Equal(new Vector2(-500, 256), Layer.SpawnPoint);
+        }
+
+        [Fact]
+        public void BikeEscapeAreasFollowEachOtherThroughTheirNextAreaProps()
+        {
+            Play("Factory", "SubterraneanHomesick4");
+            ((InvasionTrooper)Hero).ActivateBike(true);
+            Load(GameConfig.GetStageByName("Factory"), "BikeEscape1");
+            Run(2);
+            Hero.PosX = 5310;
+            Run(2);
+            Assert.Equal("BikeEscape2", Layer.CurrentMap.Name);
+        }
+
+        [Fact]
+        public void SewerBattleShutsTheBarriersThenCallsUpFrank()
+        {
+            Map map = Play("Sewer", "SewerBattle");
+            Run(2);
+            Assert.False(((TerrainObject)map.FindObject("Barrier1")).IsActive);
+
+            Hero.PosX = 1420;
+            Run(30, () => Conversation.MessageShown);
+            AssertConversation(22);
+            Assert.True(((TerrainObject)map.FindObject("Barrier2")).IsActive);
+            Assert.Equal(424, ((Tile)map.FindObject("Barrier1Tile")).PosY);
+
+            EndConversation();
+            Run(2);
+            Assert.Contains(Layer.Characters, c => c is Frank);
+        }
+
+        [Fact]
+        public void Temple1PansToTheLevelsLeftEndWithCaptionsThenConversation14()
+        {
+            Map map = Play("Temple", "Temple1");
+            Assert.IsType<Ninja>(Hero);
+            Run(120, () => Conversation.MessageShown);
+            AssertConversation(14);
+            Assert.True(Layer.LayerCamera.PosX < map.MinPoint.X);
+            Assert.False(Layer.CinematicsOn);
+        }
+
+        [Fact]
+        public void TipTreeOverTipsTheTreeAfterFiveHits()
+        {
+            Map map = Play("ForestCycle", "TipTreeOver");
+            Hero.PosX = 460;
+            Run(3);
+            AssertConversation(25);
+            EndConversation();
+
+            RectangleTerrain tree = Layer.Terrain.CollisionObjects.OfType<RectangleTerrain>().First(o => o.IsHitLikeEnemy);
+            for (int i = 0; i < 5; i++)
+            {
+                tree.OnHitEvent(tree, null);
+            }
+            Run(120, () => ((Tile)map.FindObject("Tree")).Roll >= 90);
+            Assert.Equal(90, ((Tile)map.FindObject("Tree")).Roll);
+            Assert.False(Layer.HeroControlLocked);
+        }
+
+        [Fact]
+        public void ForestCycleCrashDropsTheBikeOnTheRunners()
+        {
+            Map map = Play("ForestCycle", "ForestCycleCrash");
+            Assert.Equal(2, Layer.Characters.Count(c => c is Runner));
+            Hero.PosX = 1200;
+            Run(3);
+            AssertConversation(8);
+
+            EndConversation();
+            Run(200, () => Conversation.MessageShown);
+            AssertConversation(20);
+            Assert.True(map.FindLayer("CrashedCycle").Visible);
+            Assert.DoesNotContain(Layer.Characters, c => c is Runner && !((Runner)c).IsDead);
+        }
+
+        [Fact]
+        public void HangarBattleWalksTheHeroInAndShutsTheDoor()
+        {
+            Map map = Play("Hangar", "HangarBattle");
+            Run(400, () => Conversation.MessageShown);
+            AssertConversation(23);
+            Assert.True(Hero.PosX > 640);
+            Assert.True(((TerrainObject)map.FindObject("Barrier")).IsActive);
+            Assert.Contains(Layer.Characters, c => c is BatemanSnake);
+        }
+
+        [Fact]
+        public void HangarChaseSendsATrialCopyToTheBuyScreen()
+        {
+            Play("Hangar", "HangarChase");
+            Hero.PosX = 560;
+            Run(600, () => Screen.Menu is BuyGameScreen);
+            Assert.IsType<BuyGameScreen>(Screen.Menu);
+        }
+
+        [Fact]
+        public void MountainCityShipKnocksTheBoxesLoose()
+        {
+            Map map = Play("Mountain", "MountainCity");
+            Hero.PosX = 200;
+            Run(3);
+            AssertConversation(21);
+            EndConversation();
+
+            Hero.PosX = 880;
+            Run(60, () => ((TileLayer)map.FindLayer("BoxLayer")).Tiles[0].Roll != 0);
+            Assert.True(map.FindLayer("ShipLayer").Visible);
+            Assert.NotEqual(0, ((TileLayer)map.FindLayer("BoxLayer")).Tiles[0].Roll);
+        }
+
+        [Fact]
+        public void SpaceTripEndsAtTheMainMenu()
+        {
+            Play("CutsceneEnding", "spacetrip");
+            Run(200, () => Conversation.MessageShown);
+            AssertConversation(32);
+
+            EndConversation();
+            Run(3);
+            Assert.IsType<MainMenuScreen>(Screen.Menu);
+        }
+    }
+}
