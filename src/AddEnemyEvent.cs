@@ -6,9 +6,10 @@ namespace Invasion
 {
     /// <summary>
     /// Level prop that spawns enemies of one type at its position, one at a time: the next comes
-    /// once the last is dead, until the quota has been spawned. The first waits until the camera
-    /// is within a screen's width. An ends-level prop moves on to the next stage once its whole
-    /// quota is dead.
+    /// once the last is dead, until the quota has been spawned. Each is placed asleep and wakes
+    /// once the camera is within a screen's width; the first is placed with the level, so a
+    /// level's enemies are on the object layer from the start. An ends-level prop moves on to
+    /// the next stage once its whole quota is dead.
     /// </summary>
     public class AddEnemyEvent : Event
     {
@@ -25,6 +26,7 @@ namespace Invasion
         protected string pickupName;
 
         protected BipedalEnemy enemy;
+        protected bool awake;
         protected int spawned;
 
         /// <summary>
@@ -40,6 +42,7 @@ namespace Invasion
             this.endsLevel = endsLevel;
             pickupName = spawnX;
             AddPickupEvent.UsePickupFactory(objectLayer);
+            Spawn();
         }
 
         /// <summary>
@@ -93,51 +96,62 @@ namespace Invasion
             }
         }
 
+        /// <summary>
+        /// Places the next enemy of the quota, asleep; none when enemies are disabled or the type
+        /// has no class.
+        /// </summary>
+        protected void Spawn()
+        {
+            enemy = GameConfig.bDisableEnemies ? null : CreateEnemy(type, owner, enemyLevel);
+            if (enemy == null)
+            {
+                return;
+            }
+
+            spawned++;
+            awake = false;
+            owner.AddCharacter(enemy);
+            enemy.Pos = pos;
+            enemy.PickupName = pickupName;
+        }
+
         public override void Update()
         {
-            if (GameConfig.bDisableEnemies)
-            {
-                return;
-            }
-
-            if (enemy != null)
-            {
-                if (!enemy.IsDead)
-                {
-                    return;
-                }
-                enemy = null;
-            }
-
-            if (spawned >= quota)
-            {
-                isActive = false;
-                if (endsLevel)
-                {
-                    EndLevel();
-                }
-                return;
-            }
-
-            if (Math.Abs(pos.X - camera.Rect.Centre.X) > camera.Rect.Width)
-            {
-                return;
-            }
-
-            enemy = CreateEnemy(type, owner, enemyLevel);
             if (enemy == null)
             {
                 isActive = false;
                 return;
             }
 
-            spawned++;
-            owner.AddCharacter(enemy);
-            enemy.Pos = pos;
-            enemy.PickupName = pickupName;
-            // A corpse lies inactive until it is hit.
-            if (type != EnemyType.CorpseZombie)
-                enemy.SetActive();
+            if (!awake)
+            {
+                if (Math.Abs(pos.X - camera.Rect.Centre.X) > camera.Rect.Width)
+                {
+                    return;
+                }
+                awake = true;
+                // A corpse lies inactive until it is hit.
+                if (type != EnemyType.CorpseZombie)
+                    enemy.SetActive();
+                return;
+            }
+
+            if (!enemy.IsDead)
+            {
+                return;
+            }
+
+            if (spawned < quota)
+            {
+                Spawn();
+                return;
+            }
+
+            isActive = false;
+            if (endsLevel)
+            {
+                EndLevel();
+            }
         }
     }
 }

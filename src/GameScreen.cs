@@ -24,6 +24,7 @@ namespace Invasion
         /// first hero for a Ninja); every other stage is played by the InvasionTrooper.
         /// </summary>
         private static readonly string[] ninjaStages = { "Temple", "NinjaWoods" };
+        private const string introStage = "CutsceneIntro";
 
         /// <summary>
         /// ChangeStage is static (events and enemies call it), so it reaches the running screen
@@ -355,14 +356,16 @@ namespace Invasion
             CurrentStage = stage;
             bool trooper = Parasitus.UnlockedTrooper ? Parasitus.Player1IsTrooper
                                                      : Array.IndexOf(ninjaStages, stage.Name) < 0;
-            ObjectLayer.SetCurrentMap(spawn, levelFile, true);
 
+            // The heroes come first: the level's events look them up as the map loads.
             int players = Is2PlayerGame ? 2 : 1;
-            if (ObjectLayer.Heroes.Count != players || (ObjectLayer.Heroes[0].Character is InvasionTrooper) != trooper)
+            bool sameHeroes = ObjectLayer.Heroes.Count == players && (ObjectLayer.Heroes[0].Character is InvasionTrooper) == trooper;
+            if (!sameHeroes)
             {
                 CreateHeroes(trooper);
             }
-            else
+            ObjectLayer.SetCurrentMap(spawn, levelFile, true);
+            if (sameHeroes)
             {
                 foreach (Hero hero in ObjectLayer.Heroes)
                 {
@@ -370,6 +373,11 @@ namespace Invasion
                 }
             }
             ObjectLayer.SetHeroAtSpawn();
+            if (stage.Name == introStage && trooper)
+            {
+                // The intro is ridden on the bike until IntroScrollEvent's bomb knocks the trooper off.
+                ((InvasionTrooper)ObjectLayer.Heroes[0].Character).ActivateBike();
+            }
         }
 
         private void CreateHeroes(bool player1IsTrooper)

@@ -30,7 +30,7 @@ namespace Invasion
         {
             foreach (Hero hero in owner.Heroes)
             {
-                if (hero.Character is InvasionTrooper)
+                if (hero.Character is InvasionTrooper && ((InvasionTrooper)hero.Character).BikeActivated)
                 {
                     ((InvasionTrooper)hero.Character).SetScrollSpeed(speed);
                 }
