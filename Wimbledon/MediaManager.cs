@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -29,8 +31,9 @@ namespace Wimbledon
         public static Texture2D WhiteTexture { get; private set; }
 
         /// <summary>
-        /// A texture by file name: a bare name is looked up in the textures folder, and ".png"
-        /// is added to a name without an extension. Each file is loaded once.
+        /// A texture by file name: a bare name is looked up in the textures folder, ".png" is
+        /// added to a name without an extension, and the case of the name need not match. Each
+        /// file is loaded once.
         /// </summary>
         public virtual Texture2D CreateTexture2DFromFile(string textureName)
         {
@@ -42,6 +45,12 @@ namespace Wimbledon
             Texture2D texture;
             if (!textures.TryGetValue(path, out texture))
             {
+                if (!File.Exists(path))
+                {
+                    // Names are matched ignoring case, as on the platform the game was made for.
+                    path = Directory.GetFiles(Path.GetDirectoryName(path))
+                        .FirstOrDefault(f => string.Equals(Path.GetFileName(f), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase)) ?? path;
+                }
                 texture = Texture2D.FromFile(graphics, path);
                 textures[path] = texture;
             }

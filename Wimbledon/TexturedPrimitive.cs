@@ -16,6 +16,7 @@ namespace Wimbledon
         #region Declarations
 
         private Vector2 dimensions;
+        private Texture2D texture;
         private readonly VertexPositionColorTexture[] vertices = new VertexPositionColorTexture[4];
 
         #endregion
@@ -32,7 +33,14 @@ namespace Wimbledon
 
         #region Properties
 
-        public Texture2D Texture { get; set; }
+        /// <summary>
+        /// The tile's texture; a tile built only from frames has its current frame's.
+        /// </summary>
+        public Texture2D Texture
+        {
+            get { return texture ?? (CurrentFrame != null ? CurrentFrame.Texture : null); }
+            set { texture = value; }
+        }
 
         public List<FrameAnimation> Animations { get; private set; }
 

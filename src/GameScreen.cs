@@ -325,6 +325,8 @@ namespace Invasion
         private void EndGame()
         {
             RemoveHeroes();
+            // The level stays in the background, still.
+            ObjectLayer.IsActive = false;
             if (tutorialScreen != null)
             {
                 SceneManger.RemoveAndDisposeLayer(tutorialScreen);
@@ -354,6 +356,7 @@ namespace Invasion
             }
 
             CurrentStage = stage;
+            ObjectLayer.IsActive = true;
             bool trooper = Parasitus.UnlockedTrooper ? Parasitus.Player1IsTrooper
                                                      : Array.IndexOf(ninjaStages, stage.Name) < 0;
 
