@@ -17,14 +17,6 @@ namespace Wimbledon
         /// </summary>
         protected Vector2 origin;
 
-        /// <summary>
-        /// An empty text for subclasses that set their font and position themselves.
-        /// </summary>
-        protected AnimatedText()
-            : this(null, "", Vector2.Zero)
-        {
-        }
-
         public AnimatedText(SpriteFont font, string text, Vector2 pos)
         {
             this.font = font;

@@ -14,13 +14,6 @@ namespace Wimbledon
         protected bool postProcessable;
         protected float timeDelta;
 
-        /// <summary>
-        /// For layers that set their scene and camera themselves.
-        /// </summary>
-        protected Layer()
-        {
-        }
-
         public Layer(SceneManager sceneManager, Vector3 pos, Camera camera, int depth, string name)
         {
             this.sceneManager = sceneManager;

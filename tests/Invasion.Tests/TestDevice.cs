@@ -1,26 +1,20 @@
-using Microsoft.Xna.Framework;
+using System;
+using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Invasion.Tests
 {
     /// <summary>
-    /// One hidden MonoGame window for the whole test run, so that tests can make textures and
-    /// draw (.ci/run runs the tests under xvfb-run).
+    /// The one game of the test run (MonoGame keeps one GL context current, so tests share it):
+    /// a Parasitus run for one frame, with its saves in a temporary folder. .ci/run runs the tests
+    /// under xvfb-run.
     /// </summary>
     static class TestDevice
     {
         static readonly object sync = new object();
-        static Game game;
+        static Parasitus game;
 
-        class DeviceGame : Game
-        {
-            public DeviceGame()
-            {
-                new GraphicsDeviceManager(this);
-            }
-        }
-
-        public static GraphicsDevice Graphics
+        public static Parasitus Game
         {
             get
             {
@@ -28,12 +22,18 @@ namespace Invasion.Tests
                 {
                     if (game == null)
                     {
-                        game = new DeviceGame();
+                        Parasitus.SaveFolder = Path.Combine(Path.GetTempPath(), "InvasionTests" + Guid.NewGuid());
+                        game = new Parasitus();
                         game.RunOneFrame();
                     }
-                    return game.GraphicsDevice;
+                    return game;
                 }
             }
+        }
+
+        public static GraphicsDevice Graphics
+        {
+            get { return Game.GraphicsDevice; }
         }
     }
 }
