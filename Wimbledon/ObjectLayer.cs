@@ -8,9 +8,9 @@ namespace Wimbledon
 {
     /// <summary>
     /// The playing field: the characters (their tiles on TileLayer and AdditiveLayer), the terrain,
-    /// the pickups and the current map. Each update runs the characters, then the terrain, the
-    /// pickups and the map's events, and keeps the camera on the heroes while its LockedControls
-    /// is set. The game hands in its event interpreter and the assembly of its event classes.
+    /// the pickups and the current map. Each update runs the characters, then the terrain and the
+    /// pickups, keeps the camera on the heroes while its LockedControls is set, and runs the map's
+    /// events last, so a camera move an event makes holds for the frame it is made in. The game hands in its event interpreter and the assembly of its event classes.
     /// Times (bullet time, screen shake) are in frames of 1/60 s, the unit of TimeDelta.
     /// </summary>
     public class ObjectLayer : Layer
@@ -123,9 +123,9 @@ namespace Wimbledon
             }
             Terrain.Update(TimeDelta);
             PickupLayer.Update();
+            UpdateCamera();
             if (CurrentMap != null)
                 CurrentMap.Update(TimeDelta);
-            UpdateCamera();
 
             if (BulletTime)
             {

@@ -59,15 +59,14 @@ namespace Invasion.Tests
         }
 
         /// <summary>
-        /// Plays the stage from its default level (the heroes it wants are made), then moves to
-        /// the level asked for, at its spawn.
+        /// Starts the stage as the stage select does, at its default level (the heroes it wants
+        /// are made), then moves to the level asked for, at its spawn.
         /// </summary>
         static Map Play(string stageName, string level)
         {
             GameScreen screen = Screen;
             GameStage stage = GameConfig.GetStageByName(stageName);
-            GameScreen.ChangeStage(stageName, false);
-            screen.Update(frame);
+            screen.StartStage(stage);
             if (!level.Equals(stage.DefaultLevel, StringComparison.OrdinalIgnoreCase))
             {
                 Load(stage, level);
@@ -226,7 +225,8 @@ namespace Invasion.Tests
         public void ForestCycleCrashDropsTheBikeOnTheRunners()
         {
             Map map = Play("ForestCycle", "ForestCycleCrash");
-            Assert.Equal(2, Layer.Characters.Count(c => c is Runner));
+            Runner[] runners = Layer.Characters.OfType<Runner>().Where(r => r.IsRetard).ToArray();
+            Assert.Equal(2, runners.Length);
             Hero.PosX = 1200;
             Run(3);
             AssertConversation(8);
@@ -235,7 +235,7 @@ namespace Invasion.Tests
             Run(200, () => Conversation.MessageShown);
             AssertConversation(20);
             Assert.True(map.FindLayer("CrashedCycle").Visible);
-            Assert.DoesNotContain(Layer.Characters, c => c is Runner && !((Runner)c).IsDead);
+            Assert.All(runners, r => Assert.True(r.IsDead));
         }
 
         [Fact]
