@@ -256,8 +256,9 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// A character on objectLayer, drawn on its tile layer and standing in its terrain. Heroes
-        /// start active; others wait to be activated. The subclass makes the tile and body mask.
+        /// A character on objectLayer, drawn on its tile layer and standing in its terrain. It
+        /// starts active; whoever places it asleep turns it off. The subclass makes the tile and
+        /// body mask.
         /// </summary>
         public BipedalCharacter(ObjectLayer objectLayer, int maximumHealth)
         {
@@ -270,7 +271,7 @@ namespace Wimbledon
             name = GetType().Name;
             states = new List<int>();
             jumping = new CounterVariable();
-            IsActive = this is Hero;
+            IsActive = true;
             fade = 255;
             fadeSpeed = 2.5f;
             fallDownAnim = -1;

@@ -110,6 +110,7 @@ namespace Invasion
 
             spawned++;
             awake = false;
+            enemy.IsActive = false;
             owner.AddCharacter(enemy);
             enemy.Pos = pos;
             enemy.PickupName = pickupName;
