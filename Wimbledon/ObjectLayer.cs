@@ -142,7 +142,8 @@ namespace Wimbledon
         /// of the next update (so an event of the old map can ask for it), or at once with loadNow.
         /// A file name without a folder is looked for beside the current map (first map: under
         /// Stages), and ".xml" is added when it has no extension. The old map is undone and every
-        /// character that is not a hero disposed; the camera follows the heroes again.
+        /// character that is not a hero disposed; the camera follows the heroes again, and is on
+        /// them before the new map's events are made.
         /// </summary>
         public virtual void SetCurrentMap(Vector2 spawn, string mapFile, bool loadNow)
         {
@@ -183,6 +184,7 @@ namespace Wimbledon
             SetHeroAtSpawn();
             LayerCamera.LockedControls = true;
             CurrentMap = new Map(this, file);
+            UpdateCamera();
             CurrentMap.StartEvents();
         }
 
