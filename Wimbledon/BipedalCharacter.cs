@@ -154,8 +154,8 @@ namespace Wimbledon
         public override RectangularMask BodyMask { get { return bodyMask; } }
 
         /// <summary>
-        /// Where the body is, less its deviation: moving the character moves its body, and the
-        /// terrain moving the body moves the character.
+        /// Where the body is, less its deviation: moving the character moves its body and its
+        /// picture (also while it sleeps), and the terrain moving the body moves the character.
         /// </summary>
         public override Vector2 Pos
         {
@@ -166,6 +166,7 @@ namespace Wimbledon
                 if (bodyMask != null)
                 {
                     bodyMask.Pos = value + bodyMask.Deviation;
+                    UpdateMaskPos();
                 }
             }
         }
@@ -256,8 +257,9 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// A character on objectLayer, drawn on its tile layer and standing in its terrain. Heroes
-        /// start active; others wait to be activated. The subclass makes the tile and body mask.
+        /// A character on objectLayer, drawn on its tile layer and standing in its terrain. It
+        /// starts active; whoever places an enemy asleep says so. The subclass makes the tile and
+        /// body mask.
         /// </summary>
         public BipedalCharacter(ObjectLayer objectLayer, int maximumHealth)
         {
@@ -270,7 +272,7 @@ namespace Wimbledon
             name = GetType().Name;
             states = new List<int>();
             jumping = new CounterVariable();
-            IsActive = this is Hero;
+            IsActive = true;
             fade = 255;
             fadeSpeed = 2.5f;
             fallDownAnim = -1;

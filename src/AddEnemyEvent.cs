@@ -112,6 +112,9 @@ namespace Invasion
             awake = false;
             owner.AddCharacter(enemy);
             enemy.Pos = pos;
+            // A corpse lies where it is until hit, and Bateman wakes himself when a hero comes near.
+            if (type != EnemyType.CorpseZombie && type != EnemyType.Bateman)
+                enemy.SetInActive();
             enemy.PickupName = pickupName;
         }
 

@@ -60,6 +60,15 @@ namespace Invasion
         }
 
         /// <summary>
+        /// Asleep, the actor is hidden.
+        /// </summary>
+        public override void SetInActive()
+        {
+            IsActive = false;
+            actor.Visible = false;
+        }
+
+        /// <summary>
         /// The actor has no tile to fade in, so it simply appears and its AI starts.
         /// </summary>
         public override void SetActive()
@@ -82,8 +91,11 @@ namespace Invasion
         protected override void UpdateMaskPos()
         {
             base.UpdateMaskPos();
-            actor.Pos = -bodyMask.Deviation;
-            actor.Transform = bodyMask.TerrainObject.World;
+            if (actor != null)
+            {
+                actor.Pos = -bodyMask.Deviation;
+                actor.Transform = bodyMask.TerrainObject.World;
+            }
         }
 
         /// <summary>
