@@ -85,6 +85,8 @@ namespace Invasion.Tests
         {
             for (int i = 0; i < frames && (until == null || !until()); i++)
             {
+                // As the game's tick does: finished sounds give their voices back.
+                FrameworkDispatcher.Update();
                 Screen.Update(frame);
             }
         }
