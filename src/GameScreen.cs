@@ -314,7 +314,7 @@ namespace Invasion
             state = GameState.MainGame;
             if (titleScreen != null)
             {
-                SceneManger.RemoveAndDisposeLayer(SceneManger.FindLayer("Heart", false));
+                titleScreen.Remove();
                 titleScreen = null;
             }
         }
@@ -485,7 +485,7 @@ namespace Invasion
 
         /// <summary>
         /// Play without a menu: the HUDs follow their heroes; Start opens the pause menu (Back
-        /// leaves the tutorial instead); with every hero out of lives the game is over.
+        /// leaves the tutorial instead); once every hero has died with no life left the game is over.
         /// </summary>
         private void UpdateGame()
         {
@@ -503,8 +503,9 @@ namespace Invasion
                 StopCurrentMusic();
                 menu = new MainMenuScreen(game, true);
             }
-            else if (ObjectLayer.HerosDead)
+            else if (ObjectLayer.Heroes.TrueForAll(hero => hero.Character.totallyDestroyed))
             {
+                // Every hero has faded away with no life left to revive on.
                 menu = new GameOverScreen(game);
             }
         }

@@ -54,7 +54,9 @@ namespace Invasion
         {
             GameDifficulty = Difficulty.Normal;
             CurrentUnlockedCombo = RifleCombos.NoCombo;
-            SaveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Invasion");
+            // The folder is made if missing: a new user may have no local application data folder yet.
+            SaveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                Environment.SpecialFolderOption.Create), "Invasion");
         }
 
         public Parasitus()
@@ -80,6 +82,12 @@ namespace Invasion
             GameFonts.Load(Content);
             GameScreen = new GameScreen(this, GameConfig.GetStartupState());
             GameScreen.SceneManger.CaptionFont = GameFonts.MenuSpriteFont;
+
+            // The saves and settings are read once at start, so the saved settings hold from the
+            // first menu; v-sync is applied again with the saved value.
+            RequestStorageDeviceAsync(GameScreen.SaveGameSystem.AsyncReadSaveGames, false);
+            graphics.SynchronizeWithVerticalRetrace = WimbledonSettings.Display.VSync;
+            graphics.ApplyChanges();
         }
 
         #endregion

@@ -94,6 +94,15 @@ namespace Invasion
             objectLayer.LayerCamera.Update(0);
         }
 
+        /// <summary>
+        /// Takes the heart and the white tile away once play starts.
+        /// </summary>
+        public void Remove()
+        {
+            sceneManager.RemoveAndDisposeLayer(heart);
+            objectLayer.TileLayer.RemoveTile(white);
+        }
+
         #endregion
 
     }
