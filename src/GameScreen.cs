@@ -288,8 +288,12 @@ namespace Invasion
             }
             else if (stage == "gotobuygamescreen")
             {
-                CloseMenu();
-                menu = new BuyGameScreen(game);
+                // The event asking for it keeps asking while the game runs under the prompt.
+                if (!(menu is BuyGameScreen))
+                {
+                    CloseMenu();
+                    menu = new BuyGameScreen(game);
+                }
             }
             else if (save)
             {
@@ -299,6 +303,7 @@ namespace Invasion
             }
             else
             {
+                CloseMenu();
                 LoadStage(GameConfig.GetStageByName(stage));
             }
         }
@@ -356,6 +361,7 @@ namespace Invasion
             }
 
             CurrentStage = stage;
+            state = GameState.MainGame;
             ObjectLayer.IsActive = true;
             bool trooper = Parasitus.UnlockedTrooper ? Parasitus.Player1IsTrooper
                                                      : Array.IndexOf(ninjaStages, stage.Name) < 0;
