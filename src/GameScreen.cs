@@ -430,8 +430,11 @@ namespace Invasion
             {
                 BasicHero hero = (BasicHero)player.Character;
                 hero.NewSceneCleanup();
-                ObjectLayer.Characters.Remove(hero);
-                hero.Dispose();
+                // A hero that faded with no life left has already been let go by the layer.
+                if (ObjectLayer.Characters.Remove(hero))
+                {
+                    hero.Dispose();
+                }
             }
             ObjectLayer.Heroes.Clear();
         }

@@ -222,6 +222,7 @@ namespace Invasion
                 anim_WallJump,
                 anim_Flip,
                 anim_TakeDamage);
+            deathAnim = anim_Die;
 
             InitWeapons();
 

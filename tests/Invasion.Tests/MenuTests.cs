@@ -173,6 +173,111 @@ namespace Invasion.Tests
             Assert.True(File.Exists(Path.Combine(Parasitus.SaveFolder, "unlocks.sav")));
         }
 
+        [Fact]
+        public void ContinueResumesAtTheFirstStageNotCleared()
+        {
+            AtMainMenu();
+            Screen.StartNewGame();
+            GameScreen.ChangeStage(Screen.CurrentStage.NextStage);
+            Screen.Update(frame);
+            Screen.StageOverCheckScores();
+
+            AtMainMenu();
+            Select("Trial Game");
+            Select("Easy");
+            Assert.IsType<ContinueScreen>(TopMenu());
+            Select("Continue Game");
+
+            Assert.Equal(GameState.MainGame, Screen.State);
+            Assert.Equal(GameConfig.GetStageByName(GameConfig.sNewGameStage).NextStage, Screen.CurrentStage.Name);
+        }
+
+        [Fact]
+        public void SettingsAreSavedForTheNextRunAndClearSaveDataDeletesTheGames()
+        {
+            AtMainMenu();
+            Screen.StartNewGame();
+            AtMainMenu();
+            Select("Settings");
+            Select("Rumble Settings");
+            Select("Rumble Off");
+            Select("Clear Save Data");
+            Select("Yes - Clear ALL save games and unlocks!");
+            Assert.IsType<SettingsScreen>(TopMenu());
+            WimbledonSettings.Input.Rumble = true;
+
+            // What the next run reads from the save folder.
+            SaveGame settings = new SaveGame("settings.sav", 1, SaveGameVersion.SETTINGS_1_0);
+            settings.ReadSave(new StorageContainer(Parasitus.SaveFolder));
+            Assert.False(WimbledonSettings.Input.Rumble);
+            WimbledonSettings.Input.Rumble = true;
+            Assert.False(File.Exists(Path.Combine(Parasitus.SaveFolder, "savgam_1p.sav")));
+            Assert.False(Screen.SaveGameSystem.HasOnePlayerSave);
+        }
+
+        [Fact]
+        public void TutorialPlaysItsLevelUntilBackLeavesForTheFirstStage()
+        {
+            AtMainMenu();
+            Screen.SaveGameSystem.ClearSavedData();
+            Select("Trial Game");
+            Select("Normal");
+            Select("Play Tutorial");
+            Assert.Equal("Tutorial", Screen.CurrentStage.Name);
+            Assert.NotNull(Screen.SceneManger.FindLayer("Tutorial", false));
+
+            Press(Keys.Back);
+            Screen.Update(frame);
+            Assert.IsType<StageClearScreen>(Screen.Menu);
+            Screen.StageOverCheckScores();
+            Assert.Equal("CutsceneIntro", Screen.CurrentStage.Name);
+            Assert.Null(Screen.SceneManger.FindLayer("Tutorial", false));
+            Assert.False(Parasitus.EnableTutorialMode);
+        }
+
+        /// <summary>
+        /// Kills the hero with one life left and runs until it has revived or the game is over.
+        /// </summary>
+        static void LoseTheLastLife(BasicHero hero)
+        {
+            hero.Lives = 1;
+            hero.ForceTakeDamage(null, hero.MaxHealth * 10, false);
+            for (int i = 0; i < 2000 && hero.IsDead && Screen.Menu == null; i++)
+                Screen.Update(frame);
+        }
+
+        [Fact]
+        public void TheLastLifeRevivesInTrialElseGameOverRetriesWithFreshLives()
+        {
+            AtMainMenu();
+            Screen.StartNewGame();
+            GameScreen.ChangeStage("CityEntrance", false);
+            Screen.Update(frame);
+            Conversation.StartConversation(-1, false);
+            BasicHero hero = (BasicHero)Screen.ObjectLayer.Heroes[0].Character;
+            LoseTheLastLife(hero);
+            Assert.False(hero.IsDead);
+            Assert.Null(Screen.Menu);
+
+            Guide.SetTrialModeForTest(false);
+            try
+            {
+                LoseTheLastLife(hero);
+                GameOverScreen over = Assert.IsType<GameOverScreen>(Screen.Menu);
+                Assert.Equal(new[] { "Retry", "Quit" }, over.MenuEntries.ConvertAll(e => e.Text));
+
+                string stage = Screen.CurrentStage.Name;
+                Screen.ContinueGame(true);
+                Assert.Null(Screen.Menu);
+                Assert.Equal(stage, Screen.CurrentStage.Name);
+                Assert.Equal(3, ((BasicHero)Screen.ObjectLayer.Heroes[0].Character).Lives);
+            }
+            finally
+            {
+                Guide.SetTrialModeForTest(true);
+            }
+        }
+
         #endregion
 
         #region Rules
@@ -289,6 +394,30 @@ namespace Invasion.Tests
             Assert.Equal(1, read.playerData[0].primaryWeapon);
             Assert.Equal(2, read.gameDifficulty);
             Assert.Equal(new[] { "CityEntrance", "Hangar" }, read.stagesUnlocked);
+        }
+
+        [Theory]
+        [InlineData(SaveGameVersion.UNLOCKS_1_0)]
+        [InlineData(SaveGameVersion.SETTINGS_1_0)]
+        public void UnlocksAndSettingsRoundTrip(byte version)
+        {
+            StorageContainer container = TempContainer();
+            SaveGame save = new SaveGame("file.sav", 1, version);
+            save.stagesUnlocked.Add("Hangar");
+            save.rumbleOn = false;
+            save.vsyncOn = false;
+            save.WriteSave(container);
+
+            SaveGame read = new SaveGame("file.sav", 1, version);
+            read.ReadSave(container);
+
+            Assert.True(read.Exists);
+            bool settings = version == SaveGameVersion.SETTINGS_1_0;
+            Assert.Equal(settings ? new string[0] : new[] { "Hangar" }, read.stagesUnlocked);
+            Assert.Equal(!settings, read.rumbleOn);
+            Assert.Equal(!settings, WimbledonSettings.Input.Rumble);
+            WimbledonSettings.Input.Rumble = true;
+            WimbledonSettings.Display.VSync = true;
         }
 
         [Theory]
