@@ -288,8 +288,12 @@ namespace Invasion
             }
             else if (stage == "gotobuygamescreen")
             {
-                CloseMenu();
-                menu = new BuyGameScreen(game);
+                // The event asking for it keeps asking while the game runs under the prompt.
+                if (!(menu is BuyGameScreen))
+                {
+                    CloseMenu();
+                    menu = new BuyGameScreen(game);
+                }
             }
             else if (save)
             {
@@ -299,6 +303,7 @@ namespace Invasion
             }
             else
             {
+                CloseMenu();
                 LoadStage(GameConfig.GetStageByName(stage));
             }
         }
@@ -314,7 +319,7 @@ namespace Invasion
             state = GameState.MainGame;
             if (titleScreen != null)
             {
-                SceneManger.RemoveAndDisposeLayer(SceneManger.FindLayer("Heart", false));
+                titleScreen.Remove();
                 titleScreen = null;
             }
         }
@@ -356,6 +361,7 @@ namespace Invasion
             }
 
             CurrentStage = stage;
+            state = GameState.MainGame;
             ObjectLayer.IsActive = true;
             bool trooper = Parasitus.UnlockedTrooper ? Parasitus.Player1IsTrooper
                                                      : Array.IndexOf(ninjaStages, stage.Name) < 0;
@@ -424,8 +430,11 @@ namespace Invasion
             {
                 BasicHero hero = (BasicHero)player.Character;
                 hero.NewSceneCleanup();
-                ObjectLayer.Characters.Remove(hero);
-                hero.Dispose();
+                // A hero that faded with no life left has already been let go by the layer.
+                if (ObjectLayer.Characters.Remove(hero))
+                {
+                    hero.Dispose();
+                }
             }
             ObjectLayer.Heroes.Clear();
         }
@@ -485,7 +494,7 @@ namespace Invasion
 
         /// <summary>
         /// Play without a menu: the HUDs follow their heroes; Start opens the pause menu (Back
-        /// leaves the tutorial instead); with every hero out of lives the game is over.
+        /// leaves the tutorial instead); once every hero has died with no life left the game is over.
         /// </summary>
         private void UpdateGame()
         {
@@ -503,8 +512,9 @@ namespace Invasion
                 StopCurrentMusic();
                 menu = new MainMenuScreen(game, true);
             }
-            else if (ObjectLayer.HerosDead)
+            else if (ObjectLayer.Heroes.TrueForAll(hero => hero.Character.totallyDestroyed))
             {
+                // Every hero has faded away with no life left to revive on.
                 menu = new GameOverScreen(game);
             }
         }
