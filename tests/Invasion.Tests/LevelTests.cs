@@ -127,6 +127,16 @@ namespace Invasion.Tests
         }
 
         [Fact]
+        public void TheIntroIsRiddenInViewOfTheCamera()
+        {
+            Screen.ObjectLayer.LayerCamera.PosX = 5000;
+            Play("CutsceneIntro", "IntroScroll");
+            Run(2);
+            Assert.True(((InvasionTrooper)Hero).BikeActivated);
+            Assert.False(Layer.IsOutsideScreen(Hero.MainRect));
+        }
+
+        [Fact]
         public void LongBridgeLeadsToTheTownRuinsPastXMinus152()
         {
             Play("CityEscape", "LongBridge");
