@@ -10,8 +10,18 @@ namespace Invasion.Tests
     /// Named controls over the frame states, the XACT sound engine with the shipped banks,
     /// conversations from Conversations.xml, and the HUD's safe-region placement.
     /// </summary>
+    [Collection("GameConfig")]
     public class InputSoundHudTests
     {
+        /// <summary>
+        /// Lets MonoGame free the sound instances that have finished: the game tests run frames
+        /// without the host's FrameworkDispatcher.Update, so theirs pile up to the play limit.
+        /// </summary>
+        public InputSoundHudTests()
+        {
+            FrameworkDispatcher.Update();
+        }
+
         /// <summary>
         /// Steps InputHelper one frame with the given keys down.
         /// </summary>
