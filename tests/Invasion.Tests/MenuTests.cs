@@ -365,6 +365,20 @@ namespace Invasion.Tests
             Assert.Equal(stage == "gotomainmenu" ? GameMode.None : GameMode.OnePlayer, Screen.GameMode);
         }
 
+        [Fact]
+        public void TrialEndKeepsOneBuyPromptWhileItsEventKeepsAsking()
+        {
+            AtMainMenu();
+            Screen.StartNewGame();
+            GameScreen.ChangeStage("gotobuygamescreen");
+            Screen.Update(frame);
+            MenuScreen prompt = Assert.IsType<BuyGameScreen>(Screen.Menu);
+
+            GameScreen.ChangeStage("gotobuygamescreen");
+            Screen.Update(frame);
+            Assert.Same(prompt, Screen.Menu);
+        }
+
         #endregion
 
         #region Save files
