@@ -494,7 +494,8 @@ namespace Invasion
 
         /// <summary>
         /// Play without a menu: the HUDs follow their heroes; Start opens the pause menu (Back
-        /// leaves the tutorial instead); once every hero has died with no life left the game is over.
+        /// leaves the tutorial instead); once every hero has died with no life left the game is
+        /// over.
         /// </summary>
         private void UpdateGame()
         {

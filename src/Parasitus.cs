@@ -54,7 +54,7 @@ namespace Invasion
         {
             GameDifficulty = Difficulty.Normal;
             CurrentUnlockedCombo = RifleCombos.NoCombo;
-            // The folder is made if missing: a new user may have no local application data folder yet.
+            // Made if missing: a new user may have no local application data folder yet.
             SaveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
                 Environment.SpecialFolderOption.Create), "Invasion");
         }
