@@ -154,18 +154,19 @@ namespace Wimbledon
         public override RectangularMask BodyMask { get { return bodyMask; } }
 
         /// <summary>
-        /// Where the body is, less its deviation: moving the character moves its body and its
+        /// Where the body is (its top-left corner): moving the character moves its body and its
         /// picture (also while it sleeps), and the terrain moving the body moves the character.
+        /// The picture is drawn at Pos less the body's deviation.
         /// </summary>
         public override Vector2 Pos
         {
-            get { return bodyMask != null ? bodyMask.Pos - bodyMask.Deviation : base.Pos; }
+            get { return bodyMask != null ? bodyMask.Pos : base.Pos; }
             set
             {
                 base.Pos = value;
                 if (bodyMask != null)
                 {
-                    bodyMask.Pos = value + bodyMask.Deviation;
+                    bodyMask.Pos = value;
                     UpdateMaskPos();
                 }
             }
@@ -332,8 +333,8 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Draws the tile over the body: the picture's top-left corner at Pos, whatever its origin
-        /// (the point it rolls about).
+        /// Draws the tile over the body: the picture's top-left corner at Pos less the deviation,
+        /// whatever its origin (the point it rolls about).
         /// </summary>
         protected virtual void UpdateMaskPos()
         {

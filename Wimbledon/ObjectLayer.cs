@@ -195,7 +195,7 @@ namespace Wimbledon
             {
                 RectangularMask mask = hero.Character.BodyMask;
                 mask.Pos = SpawnPoint - new Vector2(0, mask.Dimensions.Y);
-                hero.Character.Pos = mask.Pos - mask.Deviation;
+                hero.Character.Pos = mask.Pos;
                 mask.TerrainObject.fallSpeed = 0;
                 mask.TerrainObject.lastRect = mask.MainRect;
             }

@@ -29,10 +29,14 @@ namespace Wimbledon
                 Pickups.Add(pickup);
         }
 
+        /// <summary>
+        /// Lets the heroes collect; a collected pickup leaves the list.
+        /// </summary>
         public void Update()
         {
             foreach (Pickup pickup in Pickups.ToArray())
                 pickup.Update();
+            Pickups.RemoveAll(pickup => pickup.IsCollected);
         }
     }
 }

@@ -3,9 +3,9 @@ using Microsoft.Xna.Framework;
 namespace Wimbledon
 {
     /// <summary>
-    /// A character's body: a moving rectangle on the owner's terrain, kept at the owner's position
-    /// plus the deviation. The terrain makes it fall and stops it at walls and floors; the owner
-    /// takes its position back from it (Pos - Deviation).
+    /// A character's body: a moving rectangle on the owner's terrain at the owner's position; the
+    /// deviation is how far the owner's picture reaches up and left of it. The terrain makes it
+    /// fall and stops it at walls and floors; the owner takes its position back from it.
     /// </summary>
     public class RectangularMask
     {
@@ -83,11 +83,11 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Puts the mask at its owner's position plus the deviation.
+        /// Puts the mask at its owner's position.
         /// </summary>
         public virtual void Update()
         {
-            Rect.Pos = owner.Pos + Deviation;
+            Rect.Pos = owner.Pos;
         }
     }
 }

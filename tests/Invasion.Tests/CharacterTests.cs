@@ -16,7 +16,8 @@ namespace Invasion.Tests
         const float WallX = 300f;
 
         /// <summary>
-        /// A 16x32 body 8 below and 4 right of Pos, a one-frame tile, and test hooks.
+        /// A 16x32 body at Pos (its picture drawn 4 left of and 8 above it), a one-frame tile, and
+        /// test hooks.
         /// </summary>
         class Walker : BipedalCharacter
         {
@@ -116,11 +117,11 @@ namespace Invasion.Tests
         }
 
         /// <summary>
-        /// Standing on the floor: the body's bottom (Pos.Y + 8 + 32) is the floor top.
+        /// Standing on the floor: the body's bottom (Pos.Y + 32) is the floor top.
         /// </summary>
         Walker Standing(float x = 100f)
         {
-            Walker walker = Place(new Vector2(x, FloorY - 40));
+            Walker walker = Place(new Vector2(x, FloorY - 32));
             Run(3);
             return walker;
         }
@@ -136,7 +137,7 @@ namespace Invasion.Tests
             Run(60);
             Assert.DoesNotContain(State.Fall, walker.StateSet);
             Assert.True(walker.OnGround);
-            Assert.Equal(FloorY - 40, walker.PosY, 1);
+            Assert.Equal(FloorY - 32, walker.PosY, 1);
         }
 
         [Theory]
@@ -151,7 +152,7 @@ namespace Invasion.Tests
                 Run(1);
             }
             Assert.Equal(100 + 20 * step, walker.PosX, 1);
-            Assert.Equal(walker.PosX + 4, walker.BodyMask.Pos.X, 1);
+            Assert.Equal(walker.PosX, walker.BodyMask.Pos.X, 1);
             Assert.True(walker.OnGround);
         }
 
@@ -166,7 +167,7 @@ namespace Invasion.Tests
             }
             Assert.True(walker.Collision.Right);
             Assert.True(walker.MainRect.X2 <= WallX + 0.5f);
-            Assert.Equal(WallX - 20, walker.PosX, 0);
+            Assert.Equal(WallX - 16, walker.PosX, 0);
         }
 
         [Fact]

@@ -398,7 +398,7 @@ namespace Invasion.Tests
 
             Vector2 dir = Vector2.Zero;
             Hero closest = null;
-            float dist = layer.DistFromClosestHero(new Vector2(250, 127), ref dir, ref closest);
+            float dist = layer.DistFromClosestHero(new Vector2(246, 119), ref dir, ref closest);
             Assert.Same(near, closest);
             Assert.Equal(new Vector2(60, 0), dir);
             Assert.Equal(60f, dist, 3);
@@ -406,7 +406,7 @@ namespace Invasion.Tests
 
             // The camera centres on the heroes, kept within the map's bounds.
             UpdateLayer(1);
-            Assert.Equal(new Vector2(610, 120), new Vector2(layer.LayerCamera.PosX, layer.LayerCamera.PosY));
+            Assert.Equal(new Vector2(606, 120), new Vector2(layer.LayerCamera.PosX, layer.LayerCamera.PosY));
             Assert.True(layer.IsOutsideScreen(new RectangleF(1100, 100, 10, 10)));
             Assert.False(layer.IsOutsideScreen(new RectangleF(1000, 100, 10, 10)));
             layer.LayerCamera.LockedControls = false;
@@ -416,8 +416,8 @@ namespace Invasion.Tests
         }
 
         [Theory]
-        [InlineData(true, 162f)]
-        [InlineData(false, 148f)]
+        [InlineData(true, 154f)]
+        [InlineData(false, 140f)]
         public void ANewMaskShapeKeepsTheFeetOnlyWhenAdjusted(bool adjustPos, float top)
         {
             NewLayer();
@@ -426,7 +426,7 @@ namespace Invasion.Tests
             body.Reshape(new RectMaskInfo(new Vector2(4, 8), new Vector2(12, 24)), adjustPos);
 
             Assert.Equal(top, body.BodyMask.Pos.Y);
-            Assert.Equal(body.BodyMask.Pos - new Vector2(4, 8), body.Pos);
+            Assert.Equal(body.BodyMask.Pos, body.Pos);
         }
 
         [Fact]

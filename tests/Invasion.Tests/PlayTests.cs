@@ -1,0 +1,215 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Wimbledon;
+using Xunit;
+
+namespace Invasion.Tests
+{
+    /// <summary>
+    /// The game played as a player would: a real hero on the tutorial room's floor (y 200, the
+    /// camera on 320), against the real enemies and pickups.
+    /// </summary>
+    [Collection("GameConfig")]
+    public class PlayTests
+    {
+        readonly SceneManager scene;
+        readonly ObjectLayer layer;
+
+        public PlayTests()
+        {
+            scene = new SceneManager(TestDevice.Graphics);
+            Camera camera = new Camera(new Vector3(640, 360, 1), new Vector3(640, 360, 0), 1280, 720);
+            layer = new ObjectLayer(scene, Vector3.Zero, camera, 1, "ObjectLayer");
+            layer.EventInterpreter = new ParaEventInterpreter();
+            layer.EventAssembly = typeof(Parasitus).Assembly;
+            scene.AddLayer(layer);
+        }
+
+        #region Harness
+
+        /// <summary>
+        /// The trooper (or ninja) standing on the floor at x.
+        /// </summary>
+        BasicHero Play(bool trooper, float x)
+        {
+            BasicHero hero = trooper ? new InvasionTrooper(layer, 5, PlayerDevice.Device1, false) : new Ninja(layer, 15, PlayerDevice.Device1, false);
+            layer.AddCharacter(hero);
+            layer.SetCurrentMap(new Vector2(x, 200), StringHelper.Home + @"Stages\Tutorial\Tutorial.xml", true);
+            return hero;
+        }
+
+        void Run(int frames, Func<bool> until = null)
+        {
+            for (int i = 0; i < frames && (until == null || !until()); i++)
+                scene.Update(SceneManager.MillisecondsPerFrame);
+        }
+
+        /// <summary>
+        /// An enemy of the named EnemyType at pos, awake, as AddEnemyEvent makes it.
+        /// </summary>
+        BipedalEnemy AddEnemy(string type, Vector2 pos)
+        {
+            Type enemyType = typeof(AddEnemyEvent).Assembly.GetType("Invasion.EnemyType");
+            MethodInfo create = typeof(AddEnemyEvent).GetMethod("CreateEnemy", BindingFlags.NonPublic | BindingFlags.Static);
+            BipedalEnemy enemy = (BipedalEnemy)create.Invoke(null, new object[] { Enum.Parse(enemyType, type), layer, 1 });
+            layer.AddCharacter(enemy);
+            enemy.Pos = pos;
+            return enemy;
+        }
+
+        static void MakeInvulnerable(BasicHero hero)
+        {
+            typeof(BipedalCharacter).GetField("invulnerable", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hero, true);
+            typeof(BipedalCharacter).GetField("invinTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hero, float.MaxValue);
+        }
+
+        class Hitter : IGiver
+        {
+            public RectangleF MainRect { get; set; }
+        }
+
+        #endregion
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AHerosAttackKillsAZombie(bool trooper)
+        {
+            BasicHero hero = Play(trooper, 300);
+            Run(10);
+            BipedalEnemy zombie = AddEnemy("Zombie", new Vector2(hero.FaceRight ? 380 : 180, 100));
+            MakeInvulnerable(hero);
+
+            hero.Controls.Keys("Fire").FeedInput();
+            Run(900, () => zombie.IsDead);
+            Assert.True(zombie.IsDead);
+        }
+
+        [Theory]
+        [InlineData("Barrier")]
+        [InlineData("BulletTime")]
+        [InlineData("ExtraLife")]
+        [InlineData("FlakRifle")]
+        [InlineData("GrenadeRifle")]
+        [InlineData("RocketRifle")]
+        [InlineData("PlasmaRifle")]
+        [InlineData("Jetpack")]
+        [InlineData("MaxCharge")]
+        [InlineData("Turbo")]
+        public void EachPickupDoesWhatItsClassSays(string name)
+        {
+            InvasionTrooper hero = (InvasionTrooper)Play(true, 300);
+            Run(10);
+            if (name == "PlasmaRifle")
+                hero.SetMainWeapon(2);
+            int lives = hero.Lives;
+            layer.PickupLayer.AddPickup(hero.CentrePos, name);
+            Run(2);
+            Assert.Empty(layer.PickupLayer.Pickups);
+
+            switch (name)
+            {
+                case "Barrier":
+                    hero.TakeDamage(new Hitter { MainRect = new RectangleF(0, 0, 1, 1) }, 1, false);
+                    Assert.Equal(hero.MaxHealth, hero.Health);
+                    break;
+                case "BulletTime": Assert.True(layer.BulletTime); break;
+                case "ExtraLife": Assert.Equal(lives + 1, hero.Lives); break;
+                case "FlakRifle": Assert.IsType<FlakRifle>(hero.MainWeapon); break;
+                case "GrenadeRifle": Assert.IsType<GrenadeRifle>(hero.MainWeapon); break;
+                case "RocketRifle": Assert.IsType<RocketRifle>(hero.MainWeapon); break;
+                case "PlasmaRifle": Assert.IsType<PlasmaRifle>(hero.MainWeapon); break;
+                case "Jetpack": Assert.True(hero.JetPackActivated); break;
+                case "MaxCharge": Assert.Equal(BasicHero.ChargeLevelLimit, hero.ChargeLevel); break;
+                case "Turbo":
+                    // Turbo runs half as fast again as the 2 a frame of Variables\Trooper\running.txt.
+                    float x = hero.PosX;
+                    hero.Controls.Keys("Right").FeedInput();
+                    Run(20);
+                    Assert.Equal(60f, hero.PosX - x, 0);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Each enemy AI, against a trooper 94 to the left (the rushing ghoul waits just off the
+        /// screen's right edge), reaches a state in which it attacks.
+        /// </summary>
+        [Theory]
+        [InlineData("Zombie", 360, 100, 1)]
+        [InlineData("Ghoul", 360, 100, 1)]
+        [InlineData("RushingGhoul", 965, 100, 1)]
+        [InlineData("Shepherd", 360, 100, 1)]
+        [InlineData("ShieldKnight", 360, 100, 1)]
+        [InlineData("Sentry", 360, 100, 1)]
+        [InlineData("GrenadeSentry", 360, 100, 1)]
+        [InlineData("MachineGunner", 360, 100, 1)]
+        [InlineData("BazookaSentry", 360, 100, 1)]
+        [InlineData("Runner", 360, 100, 1)]
+        [InlineData("Turret", 360, 100, 2)]
+        [InlineData("Bird", 360, 100, 2)]
+        [InlineData("Cypher", 360, 100, 1)]
+        [InlineData("Rodan", 360, 100, 6)]
+        [InlineData("Frank", 360, 100, 2, 3, 4)]
+        [InlineData("Praxus", 360, 100, 2)]
+        [InlineData("Bateman", 360, -30, 2, 3, 4)]
+        public void EachEnemyAIAttacksAHeroInRange(string type, float x, float y, params int[] attackStates)
+        {
+            BasicHero hero = Play(true, 300);
+            MakeInvulnerable(hero);
+            BipedalEnemy enemy = AddEnemy(type, new Vector2(x, y));
+
+            Run(1800, () => attackStates.Contains(enemy.AI.State));
+            Assert.Contains(enemy.AI.State, attackStates);
+            Assert.InRange(enemy.MainRect.Y2, 0f, 201f);
+        }
+
+        [Fact]
+        public void TheLeviathanIsAStatueUntilHitThenWakesToFight()
+        {
+            BasicHero hero = Play(true, 300);
+            MakeInvulnerable(hero);
+            BipedalEnemy leviathan = AddEnemy("Leviathan", new Vector2(360, 40));
+            Run(100);
+            Assert.Equal(LeviathanAI.LeviathanAIStates.Statue, leviathan.AI.State);
+
+            Assert.False(leviathan.TakeDamage(hero, 1, false));
+            Run(900, () => leviathan.AI.State == LeviathanAI.LeviathanAIStates.PatrolStrike);
+            Assert.Equal(LeviathanAI.LeviathanAIStates.PatrolStrike, leviathan.AI.State);
+        }
+
+        [Fact]
+        public void AnEnemyPropSpawnsItsQuotaOneAtATimeAsleepUntilTheCameraNears()
+        {
+            Play(true, 100);
+            string file = Path.Combine(Path.GetTempPath(), "InvasionQuota" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<Map Name=\"Quota\" MinPoint=\"320,0\" MaxPoint=\"3000,0\">" +
+                "<Terrain Name=\"Floor\" X=\"0\" Y=\"200\" W=\"4000\" H=\"64\" />" +
+                "<Prop Name=\"Pair\" X=\"2400\" Y=\"100\" Type=\"AddEnemy\"><Param>Zombie</Param><Param>1</Param>" +
+                "<Param>2</Param><Param>false</Param><Param></Param></Prop></Map>");
+            layer.SetCurrentMap(new Vector2(100, 200), file, true);
+            Func<Zombie[]> zombies = () => layer.Characters.OfType<Zombie>().Where(z => !z.IsDead).ToArray();
+
+            Run(2);
+            Zombie first = Assert.Single(zombies());
+            Assert.False(first.IsActive);
+            Assert.False(first.Tile.Visible);
+
+            layer.LayerCamera.PosX = 2000;
+            layer.LayerCamera.LockedControls = false;
+            Run(2);
+            Assert.True(first.IsActive);
+            first.Destroy();
+            Run(2);
+            Zombie second = Assert.Single(zombies());
+            Assert.NotSame(first, second);
+            Run(2);
+            second.Destroy();
+            Run(2);
+            Assert.Empty(zombies());
+        }
+    }
+}
