@@ -211,5 +211,22 @@ namespace Invasion.Tests
             Run(2);
             Assert.Empty(zombies());
         }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AKilledHeroFadesOutAndIsRevivedStandingOnTheFloor(bool trooper)
+        {
+            BasicHero hero = Play(trooper, 300);
+            Run(10);
+            Assert.Equal(200f, hero.MainRect.Y2, 0);
+
+            hero.Destroy();
+            Run(600, () => !hero.IsDead);
+            Assert.False(hero.IsDead);
+            Run(10);
+            Assert.True(hero.OnGround);
+            Assert.Equal(200f, hero.MainRect.Y2, 0);
+        }
     }
 }
