@@ -249,15 +249,6 @@ namespace Wimbledon
         #endregion
 
         /// <summary>
-        /// A character outside any layer, for a subclass that is only ever a stand-in.
-        /// </summary>
-        protected BipedalCharacter()
-        {
-            states = new List<int>();
-            jumping = new CounterVariable();
-        }
-
-        /// <summary>
         /// A character on objectLayer, drawn on its tile layer and standing in its terrain. It
         /// starts active; whoever places an enemy asleep says so. The subclass makes the tile and
         /// body mask.

@@ -17,13 +17,6 @@ namespace Wimbledon
         /// </summary>
         protected float timeDelta;
 
-        /// <summary>
-        /// Kept for the game's prop events until they pass their layer and name on.
-        /// </summary>
-        protected Event()
-        {
-        }
-
         public Event(ObjectLayer objectLayer, string eventName)
         {
             owner = objectLayer;

@@ -13,6 +13,9 @@ namespace Wimbledon
     {
         #region Initialization
 
+        /// <summary>
+        /// A tile of no layer: a limb, drawn by its actor.
+        /// </summary>
         protected Tile()
         {
         }

@@ -74,21 +74,14 @@ namespace Invasion
         public virtual bool CanFlinch { get { return true; } }
 
         /// <summary>
-        /// Only for an AI whose enemy is handed over later; it starts with ground ahead.
-        /// </summary>
-        protected EnemyAI()
-        {
-            walkCheckMask = new RectangleF(0, 0, 4, 8);
-            walkCheck = true;
-        }
-
-        /// <summary>
         /// The AI reads its variables file here, so a subclass that reads fields in SetVariables
         /// must not need its own constructor to have run.
         /// </summary>
         public EnemyAI(BipedalEnemy ownerCharacter, string variablePath)
-            : this()
         {
+            // The ledge probe starts with ground ahead.
+            walkCheckMask = new RectangleF(0, 0, 4, 8);
+            walkCheck = true;
             character = ownerCharacter;
             varPath = variablePath;
             name = ownerCharacter.Name;

@@ -44,13 +44,6 @@ namespace Invasion
         private int stepBackAnim;
 
         /// <summary>
-        /// Used by an AI that is handed no enemy.
-        /// </summary>
-        protected PatrolAndAttackAI()
-        {
-        }
-
-        /// <summary>
         /// The fall-down and stand-up animations are listed for completeness: the enemy plays
         /// them itself while its AI is paused.
         /// </summary>
