@@ -18,6 +18,11 @@ namespace Invasion
         /// </summary>
         protected const int defaultHealth = 3;
 
+        /// <summary>
+        /// The score for each enemy killed.
+        /// </summary>
+        protected const int killScore = 100;
+
         private EnemyType type;
         protected Vector2 pos;
         protected int enemyLevel;
@@ -118,6 +123,22 @@ namespace Invasion
             enemy.PickupName = pickupName;
         }
 
+        /// <summary>
+        /// Whatever weapon killed it, the enemy counts for the hero closest to it: one more
+        /// enemy killed, and its score.
+        /// </summary>
+        protected void CreditKill()
+        {
+            Vector2 dir = Vector2.Zero;
+            Hero hero = null;
+            owner.DistFromClosestHero(enemy.CentrePos, ref dir, ref hero);
+            if (hero != null)
+            {
+                ((BasicHero)hero.Character).AddDeadEnemy();
+                ((BasicHero)hero.Character).AddScore(killScore);
+            }
+        }
+
         public override void Update()
         {
             if (enemy == null)
@@ -143,6 +164,7 @@ namespace Invasion
             {
                 return;
             }
+            CreditKill();
 
             if (spawned < quota)
             {

@@ -13,10 +13,6 @@ namespace Invasion
     public abstract class SyncedWeapon : Weapon
     {
         #region Fields
-        /// <summary>
-        /// Score for an enemy killed by this weapon, before the hero's multipliers.
-        /// </summary>
-        protected const int killScore = 100;
 
         protected Tile tile;
         protected int[] attackAnims;
@@ -173,11 +169,6 @@ namespace Invasion
                 return;
             enemy.LaunchBlood(0.25f, pos);
             owner.AddComboCharge(damage);
-            if (enemy.IsDead)
-            {
-                owner.AddDeadEnemy();
-                owner.AddScore(killScore);
-            }
         }
     }
 }

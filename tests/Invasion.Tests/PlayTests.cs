@@ -184,7 +184,7 @@ namespace Invasion.Tests
         [Fact]
         public void AnEnemyPropSpawnsItsQuotaOneAtATimeAsleepUntilTheCameraNears()
         {
-            Play(true, 100);
+            BasicHero hero = Play(true, 100);
             string file = Path.Combine(Path.GetTempPath(), "InvasionQuota" + Guid.NewGuid() + ".xml");
             File.WriteAllText(file, "<Map Name=\"Quota\" MinPoint=\"320,0\" MaxPoint=\"3000,0\">" +
                 "<Terrain Name=\"Floor\" X=\"0\" Y=\"200\" W=\"4000\" H=\"64\" />" +
@@ -210,6 +210,8 @@ namespace Invasion.Tests
             second.Destroy();
             Run(2);
             Assert.Empty(zombies());
+            // Each death counts for the hero, whatever the weapon.
+            Assert.Equal(2, hero.EnemiesKilled);
         }
 
         [Theory]
