@@ -27,6 +27,18 @@ namespace Invasion
         private const string introStage = "CutsceneIntro";
 
         /// <summary>
+        /// The world pixels the game camera sees, stretched over the back buffer (twice over at
+        /// 1280x720).
+        /// </summary>
+        private static readonly Vector2 viewSize = new Vector2(640, 360);
+
+        /// <summary>
+        /// The middle of the title's white tile (384x256 from the world origin), where the camera
+        /// starts; a level's map moves it onto the heroes.
+        /// </summary>
+        private static readonly Vector2 titleCentre = new Vector2(192, 128);
+
+        /// <summary>
         /// ChangeStage is static (events and enemies call it), so it reaches the running screen
         /// through this.
         /// </summary>
@@ -98,9 +110,8 @@ namespace Invasion
             this.game = game;
             current = this;
 
-            Vector2 screen = WimbledonSettings.Display.BackBufferDimensions;
             SceneManger = new SceneManager(game.GraphicsDevice);
-            camera = new Camera(new Vector3(screen / 2, 1), new Vector3(screen / 2, 0), (int)screen.X, (int)screen.Y);
+            camera = new Camera(new Vector3(titleCentre, 1), new Vector3(titleCentre, 0), (int)viewSize.X, (int)viewSize.Y);
             ObjectLayer = new ObjectLayer(SceneManger, Vector3.Zero, camera, 1, "ObjectLayer");
             ObjectLayer.EventInterpreter = new ParaEventInterpreter();
             ObjectLayer.EventAssembly = typeof(Parasitus).Assembly;

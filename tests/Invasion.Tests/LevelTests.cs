@@ -19,6 +19,12 @@ namespace Invasion.Tests
     {
         static readonly object sync = new object();
         static Parasitus game;
+
+        /// <summary>
+        /// Where the middle of the title's white tile (192, 128) is drawn on the back buffer while
+        /// the title shows.
+        /// </summary>
+        static Vector2 titleOnScreen;
         static readonly GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(1000 / 60.0));
 
         static GameScreen Screen
@@ -32,6 +38,7 @@ namespace Invasion.Tests
                         Parasitus.SaveFolder = Path.Combine(Path.GetTempPath(), "InvasionLevelTests" + Guid.NewGuid());
                         game = new Parasitus();
                         game.RunOneFrame();
+                        titleOnScreen = Vector2.Transform(new Vector2(192, 128), game.GameScreen.ObjectLayer.LayerCamera.View);
                     }
                     return game.GameScreen;
                 }
@@ -124,6 +131,16 @@ namespace Invasion.Tests
             Assert.Equal(file.Elements("Event").Count() + file.Elements("Prop").Count(), EventCount(map));
             Assert.True(map.MinPoint.X <= map.MaxPoint.X);
             Assert.Contains(map.LayerList, l => l is TileLayer && ((TileLayer)l).Tiles.Count > 0);
+            // The camera's 640x360 view keeps the floor in its lower half.
+            float floor = (float)file.Elements("Terrain").First(t => (string)t.Attribute("Name") == "Floor").Attribute("Y");
+            Assert.InRange(floor - Layer.LayerCamera.PosY, 60, 170);
+        }
+
+        [Fact]
+        public void TheGameCameraSees640By360WithTheTitleInTheMiddle()
+        {
+            Assert.Equal(new Vector2(640, 360), Screen.ObjectLayer.LayerCamera.Perspective);
+            Assert.Equal(WimbledonSettings.Display.BackBufferDimensions / 2, titleOnScreen);
         }
 
         [Fact]
