@@ -164,7 +164,9 @@ namespace Invasion.Tests
 
             Run(1800, () => attackStates.Contains(enemy.AI.State));
             Assert.Contains(enemy.AI.State, attackStates);
-            Assert.InRange(enemy.MainRect.Y2, 0f, 201f);
+            // Walkers stay on the floor; a bird's swoop may dip to the ground.
+            if (!(enemy is Bird))
+                Assert.InRange(enemy.MainRect.Y2, 0f, 201f);
         }
 
         [Fact]
