@@ -20,12 +20,14 @@ namespace Wimbledon
     ///   &lt;Terrain Name="Floor" X="0" Y="200" W="640" H="40" [Type="NotSolid|Climbable"] [Surface="x,y"]/&gt;
     ///   &lt;Prop Name="Zombies" X="300" Y="160" Type="AddEnemy"&gt;&lt;Param&gt;Zombie&lt;/Param&gt;...&lt;/Prop&gt;
     ///   &lt;Event Class="HangarChaseEvent" Name="Chase" [Tile="TreeTile"]/&gt;
+    ///   &lt;Character Class="BikeBoss" X="-200" Y="112" [Health="90"] [Level="1"]/&gt;
     /// &lt;/Map&gt;
     /// </code>
     /// Layer depths count from the object layer's (negative is behind the characters). MinPoint and
-    /// MaxPoint bound the camera's centre. Props go to the object layer's EventInterpreter and
-    /// events are made by class name from its EventAssembly, both in file order once every layer
-    /// and terrain rectangle is in place. Names the code looks up are matched exactly.
+    /// MaxPoint bound the camera's centre. Props go to the object layer's EventInterpreter; events
+    /// and characters are made by class name from its EventAssembly (a character through its
+    /// (ObjectLayer, health, level) constructor, added to the object layer at X,Y), all in file
+    /// order once every layer and terrain rectangle is in place. Names the code looks up are matched exactly.
     /// </summary>
     public class Map
     {
@@ -147,7 +149,8 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// Hands the props to the interpreter and makes the scripted events, in file order.
+        /// Hands the props to the interpreter and makes the scripted events and characters, in
+        /// file order.
         /// </summary>
         public void StartEvents()
         {
@@ -164,7 +167,23 @@ namespace Wimbledon
                 {
                     AddEvent(CreateEvent(node));
                 }
+                else if (node.Name.LocalName == "Character")
+                {
+                    Character character = (Character)Activator.CreateInstance(FindClass(node),
+                        owner, (int?)node.Attribute("Health") ?? 1, (int?)node.Attribute("Level") ?? 1);
+                    owner.AddCharacter(character);
+                    character.Pos = new Vector2(ReadFloat(node, "X"), ReadFloat(node, "Y"));
+                }
             }
+        }
+
+        /// <summary>
+        /// The class of the event assembly named by the node's Class.
+        /// </summary>
+        Type FindClass(XElement node)
+        {
+            string className = node.Attribute("Class").Value;
+            return Array.Find(owner.EventAssembly.GetTypes(), t => t.Name == className);
         }
 
         /// <summary>
@@ -173,9 +192,7 @@ namespace Wimbledon
         /// </summary>
         protected Event CreateEvent(XElement node)
         {
-            string className = node.Attribute("Class").Value;
-            Type type = Array.Find(owner.EventAssembly.GetTypes(), t => t.Name == className);
-            ConstructorInfo constructor = type.GetConstructors()[0];
+            ConstructorInfo constructor = FindClass(node).GetConstructors()[0];
             object[] args = constructor.GetParameters().Select(p =>
                 p.ParameterType == typeof(Map) ? this :
                 p.ParameterType == typeof(ObjectLayer) ? owner :

@@ -11,9 +11,10 @@ namespace Invasion
     public abstract class EnemyAI
     {
         /// <summary>
-        /// State the bike boss enters once dead, when the hero's bike speeds up to leave.
+        /// State the bike boss enters once dead, when the hero's bike speeds up to leave: its AI
+        /// keeps running to open the doors (BikeBossAI.BikeBossState.OpenDoors).
         /// </summary>
-        public const int bikeBossDeadState_bikeSpeedUp = 1;
+        public const int bikeBossDeadState_bikeSpeedUp = 4;
 
         protected BipedalEnemy character;
         protected string varPath;

@@ -24,7 +24,12 @@ namespace Invasion
         /// first hero for a Ninja); every other stage is played by the InvasionTrooper.
         /// </summary>
         private static readonly string[] ninjaStages = { "Temple", "NinjaWoods" };
-        private const string introStage = "CutsceneIntro";
+        /// <summary>
+        /// Stages the trooper rides on the bike from the start: the intro, until IntroScrollEvent's
+        /// bomb knocks him off, and the ending, until the alien ship falls. Every other stage
+        /// starts on foot.
+        /// </summary>
+        private static readonly string[] bikeStages = { "CutsceneIntro", "CutsceneEnding" };
 
         /// <summary>
         /// The world pixels the game camera sees, stretched over the back buffer (twice over at
@@ -393,10 +398,14 @@ namespace Invasion
                 }
             }
             ObjectLayer.SetHeroAtSpawn();
-            if (stage.Name == introStage && trooper)
+            InvasionTrooper rider = ObjectLayer.Heroes[0].Character as InvasionTrooper;
+            if (rider != null && Array.IndexOf(bikeStages, stage.Name) >= 0)
             {
-                // The intro is ridden on the bike until IntroScrollEvent's bomb knocks the trooper off.
-                ((InvasionTrooper)ObjectLayer.Heroes[0].Character).ActivateBike();
+                rider.ActivateBike();
+            }
+            else if (rider != null && rider.BikeActivated)
+            {
+                rider.DeactivateBike();
             }
         }
 

@@ -41,10 +41,13 @@ namespace Invasion
         }
 
         /// <summary>
-        /// Releases unmanaged and - optionally - managed resources.
+        /// Takes the mask out of the terrain (its ship added it there) and the explosion out of
+        /// the scene.
         /// </summary>
         public void Dispose()
         {
+            ownerCharacter.Terrain.RemoveCollisionObject(rect);
+            explosion.Dispose();
         }
 
         /// <summary>

@@ -313,5 +313,50 @@ namespace Invasion.Tests
             Run(3);
             Assert.IsType<MainMenuScreen>(Screen.Menu);
         }
+
+        [Fact]
+        public void BikeEscape4BringsOnTheBikeBossWhoseFallOpensTheWayToTheSewer()
+        {
+            Play("Factory", "SubterraneanHomesick4");
+            ((InvasionTrooper)Hero).ActivateBike(true);
+            ((InvasionTrooper)Hero).ScrollBike();
+            Load(GameConfig.GetStageByName("Factory"), "BikeEscape4");
+            Map map = Layer.CurrentMap;
+            // BikeBoss is internal to the game.
+            BipedalEnemy boss = Layer.Characters.OfType<BipedalEnemy>().Single(c => c.GetType().Name == "BikeBoss");
+            Run(400, () => Conversation.MessageShown);
+            AssertConversation(26);
+            Assert.True(map.FindLayer("Blockade").PosY <= -64);
+
+            EndConversation();
+            boss.TakeDamage(Hero, 90, false);
+            Run(400, () => Conversation.MessageShown);
+            AssertConversation(28);
+            Assert.False(map.FindObject("Barrier1").IsActive);
+            Assert.False(map.FindObject("Barrier2").IsActive);
+
+            EndConversation();
+            Run(400, () => Screen.Menu is StageClearScreen);
+            Assert.True(map.FindLayer("Blockade").PosY > 0);
+            Assert.IsType<StageClearScreen>(Screen.Menu);
+        }
+
+        [Fact]
+        public void CutsceneEndingIsRiddenAgainstTheAlienShipWhoseFallLeadsToTheSpaceTrip()
+        {
+            Play("CutsceneEnding", "CutsceneEnding");
+            Assert.True(((InvasionTrooper)Hero).BikeActivated);
+            AlienShip ship = Layer.Characters.OfType<AlienShip>().Single();
+            Run(2);
+
+            ship.Destroy();
+            Run(2);
+            AssertConversation(30);
+            EndConversation();
+            Run(3);
+            Assert.Equal("spacetrip", Layer.CurrentMap.Name);
+            Assert.False(((InvasionTrooper)Hero).BikeActivated);
+            Assert.DoesNotContain(ship, Layer.Characters);
+        }
     }
 }
