@@ -24,6 +24,9 @@ namespace Wimbledon
             Rect.IsStatic = false;
             Rect.AttachedToCharacter = true;
             Rect.OwnerCharacter = owner;
+            // An enemy's body is hit by the heroes' shots even when the enemy never sets its
+            // category itself.
+            Rect.CollisionCategory = owner.IsHero ? CollisionCategory.Hero : CollisionCategory.Enemy;
             Update();
             owner.ObjectLayer.Terrain.AddCollisionObject(Rect);
         }

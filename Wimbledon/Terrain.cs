@@ -215,8 +215,9 @@ namespace Wimbledon
         }
 
         /// <summary>
-        /// The enemy masks in the rectangle. Hit-like-enemy rectangles in it are hit (their
-        /// OnHitEvent is raised) but not returned, as they have no character to damage.
+        /// The enemy masks in the rectangle, also those switched off from the terrain (a flying
+        /// enemy's, so it passes through walls). Active hit-like-enemy rectangles in it are hit
+        /// (their OnHitEvent is raised) but not returned, as they have no character to damage.
         /// </summary>
         public virtual List<TerrainObject> IsCollidingWithEnemies(RectangleF rect)
         {
@@ -224,10 +225,13 @@ namespace Wimbledon
             List<RectangleTerrain> hit = new List<RectangleTerrain>();
             foreach (TerrainObject obj in CollisionObjects)
             {
-                if (!obj.IsActive || !RectangleF.IsCollision(rect, obj.MainRect))
+                if (!RectangleF.IsCollision(rect, obj.MainRect))
                     continue;
                 if (IsHitLike(obj))
-                    hit.Add((RectangleTerrain)obj);
+                {
+                    if (obj.IsActive)
+                        hit.Add((RectangleTerrain)obj);
+                }
                 else if (obj.CollisionCategory == CollisionCategory.Enemy && obj.OwnerCharacter != null)
                     enemies.Add(obj);
             }

@@ -3,9 +3,10 @@ using Wimbledon;
 namespace Invasion
 {
     /// <summary>
-    /// The bike boss's arena: the trooper's bike stops scrolling while the far door (Barrier2)
-    /// is shut; once the beaten boss has opened it the bike speeds up to leave, and riding past
-    /// the door ends the Factory stage.
+    /// The bike boss's arena: the trooper gets a bike of his own to steer (the escape's bike is
+    /// ridden locked and scrolling) while the far door (Barrier2) is shut; once the beaten boss
+    /// has opened it the bike speeds up to leave, and riding past the door ends the Factory
+    /// stage.
     /// </summary>
     public class BikeEscape4Event : Event
     {
@@ -16,19 +17,24 @@ namespace Invasion
 
         protected Entity2D door;
 
+        /// <summary>
+        /// The trooper riding the bike into the arena, or null.
+        /// </summary>
+        protected InvasionTrooper trooper;
+        protected bool leaving;
+
         public BikeEscape4Event(Map sourceMap, ObjectLayer objectLayer, string eventName)
             : base(objectLayer, eventName)
         {
             door = sourceMap.FindObject("Barrier2");
-            SetScrollSpeed(0);
-        }
-
-        protected void SetScrollSpeed(float speed)
-        {
-            InvasionTrooper trooper = owner.Heroes[0].Character as InvasionTrooper;
+            trooper = owner.Heroes[0].Character as InvasionTrooper;
             if (trooper != null && trooper.BikeActivated)
             {
-                trooper.SetScrollSpeed(speed);
+                trooper.ActivateBike();
+            }
+            else
+            {
+                trooper = null;
             }
         }
 
@@ -38,7 +44,12 @@ namespace Invasion
             {
                 return;
             }
-            SetScrollSpeed(leavingSpeed);
+            if (trooper != null && !leaving)
+            {
+                leaving = true;
+                trooper.ScrollBike();
+                trooper.SetScrollSpeed(leavingSpeed);
+            }
             if (owner.Heroes[0].Character.PosX > door.PosX)
             {
                 GameScreen.ChangeStage("Sewer");

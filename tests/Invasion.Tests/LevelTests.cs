@@ -319,7 +319,6 @@ namespace Invasion.Tests
         {
             Play("Factory", "SubterraneanHomesick4");
             ((InvasionTrooper)Hero).ActivateBike(true);
-            ((InvasionTrooper)Hero).ScrollBike();
             Load(GameConfig.GetStageByName("Factory"), "BikeEscape4");
             Map map = Layer.CurrentMap;
             // BikeBoss is internal to the game.
@@ -329,6 +328,8 @@ namespace Invasion.Tests
             Assert.True(map.FindLayer("Blockade").PosY <= -64);
 
             EndConversation();
+            // The boss's mask is off the terrain (it flies through the doors) but shots find it.
+            Assert.Contains(boss.BodyMask.TerrainObject, Layer.Terrain.IsCollidingWithEnemies(boss.BodyMask.MainRect));
             boss.TakeDamage(Hero, 90, false);
             Run(400, () => Conversation.MessageShown);
             AssertConversation(28);
