@@ -612,7 +612,7 @@ namespace Invasion
             if(attackState == 2)
             {
                 // The second combo step accepts input only in its last two frames.
-                if((curAttackAnim != attackAnims[1] && press == ButtonPress.None) ||
+                if((curAttackAnim != 1 && press == ButtonPress.None) ||
                     tile.CurrentAnimation.CurFrame < tile.CurrentAnimation.NumFrames - 2)
                 {
                     return false;

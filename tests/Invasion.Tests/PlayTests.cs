@@ -88,6 +88,28 @@ namespace Invasion.Tests
             Assert.True(zombie.IsDead);
         }
 
+        [Fact]
+        public void TheNinjasPlainPressesRunTheSwordComboPastItsSecondStep()
+        {
+            BasicHero ninja = Play(false, 300);
+            MakeInvulnerable(ninja);
+            Run(10);
+            Weapon sword = (Weapon)typeof(BasicHero).GetField("weapon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ninja);
+            InputKey fire = ninja.Controls.Keys("Fire");
+
+            int furthest = 0;
+            for (int i = 0; i < 240 && furthest < 3; i++)
+            {
+                if (i % 6 == 0)
+                    fire.FeedInput();
+                else if (i % 6 == 3)
+                    fire.UnfeedInput();
+                Run(1);
+                furthest = Math.Max(furthest, sword.AttackState);
+            }
+            Assert.Equal(3, furthest);
+        }
+
         [Theory]
         [InlineData("Barrier")]
         [InlineData("BulletTime")]
