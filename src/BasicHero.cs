@@ -1120,6 +1120,7 @@ namespace Invasion
         
         public virtual void CheckWallSlide()
         {
+            CheckWallSlideInput();
         }
 
         protected void CheckWallSlideInput()

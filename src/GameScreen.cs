@@ -21,9 +21,10 @@ namespace Invasion
 
         /// <summary>
         /// Stages played by the Ninja while the trooper is not unlocked (their events take the
-        /// first hero for a Ninja); every other stage is played by the InvasionTrooper.
+        /// first hero for a Ninja, and the tutorial teaches the sword's combos, block and wall
+        /// jump); every other stage is played by the InvasionTrooper.
         /// </summary>
-        private static readonly string[] ninjaStages = { "Temple", "NinjaWoods" };
+        private static readonly string[] ninjaStages = { "Tutorial", "Temple", "NinjaWoods" };
         /// <summary>
         /// Stages the trooper rides on the bike from the start: the intro, until IntroScrollEvent's
         /// bomb knocks him off, and the ending, until the alien ship falls. Every other stage

@@ -89,6 +89,19 @@ namespace Invasion.Tests
         }
 
         [Fact]
+        public void TheNinjaJumpingAtTheRoomsWallSlidesDownIt()
+        {
+            BasicHero hero = Play(false, 60);
+            MakeInvulnerable(hero);
+            Run(10);
+            hero.Controls.Keys("Left").FeedInput();
+            hero.Controls.Keys("Jump").FeedInput();
+            // 5 is the wall-slide state.
+            Run(120, () => hero.States.Contains(5));
+            Assert.Contains(5, hero.States);
+        }
+
+        [Fact]
         public void TheNinjasPlainPressesRunTheSwordComboPastItsSecondStep()
         {
             BasicHero ninja = Play(false, 300);
