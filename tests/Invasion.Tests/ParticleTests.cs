@@ -195,16 +195,11 @@ namespace Invasion.Tests
                 new FireballParticleSystem(null, Vector3.Zero, null, 2, "Fireball_Coat", "firepurple.png").Settings.TextureName);
         }
 
-        static Camera ScreenCamera()
-        {
-            return new Camera(new Vector3(640, 360, 1), new Vector3(640, 360, 0), 1280, 720);
-        }
-
         [Fact]
         public void ParticleGroup_ImportsItsSystemsIntoTheSceneAndDrivesThemTogether()
         {
             SceneManager scene = new SceneManager(TestDevice.Graphics);
-            ObjectLayer objectLayer = new ObjectLayer(scene, Vector3.Zero, ScreenCamera(), 1, "Objects");
+            ObjectLayer objectLayer = new ObjectLayer(scene, Vector3.Zero, TestDevice.ScreenCamera(), 1, "Objects");
             ParticleGroup group = scene.Media.CreateParticleGroupInstance(@"Effects\\FrankBeam.xml", objectLayer);
 
             Assert.Equal(new[] { "Beam", "Sparks" }, group.Particles.Select(p => p.Name));
@@ -239,20 +234,13 @@ namespace Invasion.Tests
         [Fact]
         public void Draw_PaintsEachParticleAtItsPositionThroughTheCamera()
         {
-            GraphicsDevice device = TestDevice.Graphics;
-            SceneManager scene = new SceneManager(device);
-            CustomParticleSystem system = new CustomParticleSystem(scene, Vector3.Zero, ScreenCamera(), 0, "Sparks");
+            SceneManager scene = new SceneManager(TestDevice.Graphics);
+            CustomParticleSystem system = new CustomParticleSystem(scene, Vector3.Zero, TestDevice.ScreenCamera(), 0, "Sparks");
             system.Import(XElement.Parse("<ParticleSystem Texture='whitetexture.png' MinColor='255,0,0' MaxColor='255,0,0' " +
                 "MinStartSize='16' MaxStartSize='16' />"));
             system.AddParticle(new Vector3(100, 100, 0), Vector3.Zero);
 
-            RenderTarget2D target = new RenderTarget2D(device, 1280, 720);
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            system.Draw();
-            device.SetRenderTarget(null);
-            Color[] pixels = new Color[1280 * 720];
-            target.GetData(pixels);
+            Color[] pixels = TestDevice.RenderPixels(() => system.Draw());
 
             Assert.Equal(new Color(255, 0, 0), pixels[100 * 1280 + 100]);
             Assert.Equal(Color.Black, pixels[80 * 1280 + 80]);

@@ -20,14 +20,9 @@ namespace Invasion.Tests
             get { return scene ?? (scene = new SceneManager(TestDevice.Graphics)); }
         }
 
-        static Camera ScreenCamera()
-        {
-            return new Camera(new Vector3(640, 360, 1), new Vector3(640, 360, 0), 1280, 720);
-        }
-
         static TweenActor Heart()
         {
-            TweenActor heart = new TweenActor(Scene, Vector3.Zero, ScreenCamera(), 1, "Heart");
+            TweenActor heart = new TweenActor(Scene, Vector3.Zero, TestDevice.ScreenCamera(), 1, "Heart");
             heart.Import(WimbledonGlobal.GetRootNode(StringHelper.Home + "Characters\\Hero\\heart.xml"));
             return heart;
         }
@@ -41,7 +36,7 @@ namespace Invasion.Tests
             public System.Action OnUpdate;
 
             public RecordingLayer(int depth, string name)
-                : base(Scene, Vector3.Zero, ScreenCamera(), depth, name)
+                : base(Scene, Vector3.Zero, TestDevice.ScreenCamera(), depth, name)
             {
             }
 
@@ -60,7 +55,7 @@ namespace Invasion.Tests
         [Fact]
         public void TileImportReadsAnimationsAndFrames()
         {
-            Tile tile = new Tile(new TileLayer(Scene, Vector3.Zero, ScreenCamera(), 0, "Tiles"));
+            Tile tile = new Tile(new TileLayer(Scene, Vector3.Zero, TestDevice.ScreenCamera(), 0, "Tiles"));
             tile.Import(XElement.Parse(
                 "<Tile Texture='heart.png' Origin='8,4'>" +
                 "<Animation Loop='true'><Frame X='0' Y='0' W='16' H='32' Length='80'/><Frame X='16' Y='0' W='16' H='32' Length='40' DevX='2' DevY='-1' Mirror='true'/></Animation>" +
@@ -275,8 +270,7 @@ namespace Invasion.Tests
         [Fact]
         public void TileLayerDrawsItsTilesThroughTheCamera()
         {
-            GraphicsDevice device = TestDevice.Graphics;
-            TileLayer layer = new TileLayer(Scene, Vector3.Zero, ScreenCamera(), 0, "Tiles");
+            TileLayer layer = new TileLayer(Scene, Vector3.Zero, TestDevice.ScreenCamera(), 0, "Tiles");
             Tile tile = new Tile(layer);
             tile.Texture = MediaManager.WhiteTexture;
             tile.Dimensions = new Vector2(32);
@@ -284,13 +278,7 @@ namespace Invasion.Tests
             tile.SetVertColour(-1, new Color(255, 0, 0));
             layer.AddTile(tile);
 
-            RenderTarget2D target = new RenderTarget2D(device, 1280, 720);
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            layer.Draw();
-            device.SetRenderTarget(null);
-            Color[] pixels = new Color[1280 * 720];
-            target.GetData(pixels);
+            Color[] pixels = TestDevice.RenderPixels(() => layer.Draw());
 
             Assert.Equal(new Color(255, 0, 0), pixels[116 * 1280 + 116]);
             Assert.Equal(Color.Black, pixels[90 * 1280 + 90]);

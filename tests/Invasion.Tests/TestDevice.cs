@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Wimbledon;
 
 namespace Invasion.Tests
 {
@@ -34,6 +36,29 @@ namespace Invasion.Tests
         public static GraphicsDevice Graphics
         {
             get { return Game.GraphicsDevice; }
+        }
+
+        /// <summary>
+        /// A camera whose world pixels are the back buffer's pixels.
+        /// </summary>
+        public static Camera ScreenCamera()
+        {
+            return new Camera(new Vector3(640, 360, 1), new Vector3(640, 360, 0), 1280, 720);
+        }
+
+        /// <summary>
+        /// The 1280x720 picture that draw paints over black.
+        /// </summary>
+        public static Color[] RenderPixels(Action draw)
+        {
+            RenderTarget2D target = new RenderTarget2D(Graphics, 1280, 720);
+            Graphics.SetRenderTarget(target);
+            Graphics.Clear(Color.Black);
+            draw();
+            Graphics.SetRenderTarget(null);
+            Color[] pixels = new Color[1280 * 720];
+            target.GetData(pixels);
+            return pixels;
         }
     }
 }
