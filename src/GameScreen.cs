@@ -466,7 +466,8 @@ namespace Invasion
 
         /// <summary>
         /// One frame: a pending stage change, the menu over the game (which takes the input), the
-        /// title or the game underneath. The scene stands still under the pause menu only.
+        /// title or the game underneath. The scene and its conversation stand still under the pause
+        /// menu only.
         /// </summary>
         public void Update(GameTime gameTime)
         {
@@ -505,8 +506,12 @@ namespace Invasion
             {
                 titleScreen.Update();
             }
+            if (paused)
+            {
+                return;
+            }
             Conversation.Update(timeDelta);
-            if (!paused && !Conversation.PausesGame)
+            if (!Conversation.PausesGame)
             {
                 SceneManger.Update(timeDelta);
                 camera.Update(timeDelta);

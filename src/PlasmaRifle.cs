@@ -55,7 +55,7 @@ namespace Invasion
         {
             // The bullet pool is owned by this weapon and is updated even while not attacking, so
             // bullets already in flight keep moving.
-            bullets = new Bullets(owner, 10, "", 1f, true, 0);
+            bullets = new Bullets(owner, 10, "", 1f, true, 3);
         }
 
         /// <summary>

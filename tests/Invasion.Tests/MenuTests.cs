@@ -151,6 +151,14 @@ namespace Invasion.Tests
             Press(Keys.Escape);
             Assert.Null(Screen.Menu);
             Assert.Equal(GameState.MainGame, Screen.State);
+
+            // A conversation stands still under the pause menu: the Enter that picks Return to
+            // Game moves it on no line.
+            Conversation.StartConversation(0, false);
+            Press(Keys.Escape);
+            Select("Return to Game");
+            Assert.Null(Screen.Menu);
+            Assert.Equal("Conversation 0, line 1.", Conversation.Message);
         }
 
         [Fact]

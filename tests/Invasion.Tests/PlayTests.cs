@@ -60,6 +60,17 @@ namespace Invasion.Tests
             return enemy;
         }
 
+        /// <summary>
+        /// Loads a level with a floor at y 200 and the given props, the hero spawned at x.
+        /// </summary>
+        void PlayLevel(float x, string props)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "InvasionLevel" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<Map Name=\"Play\" MinPoint=\"320,0\" MaxPoint=\"3000,0\">" +
+                "<Terrain Name=\"Floor\" X=\"0\" Y=\"200\" W=\"4000\" H=\"64\" />" + props + "</Map>");
+            layer.SetCurrentMap(new Vector2(x, 200), file, true);
+        }
+
         static void MakeInvulnerable(BasicHero hero)
         {
             typeof(BipedalCharacter).GetField("invulnerable", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hero, true);
@@ -86,6 +97,22 @@ namespace Invasion.Tests
             hero.Controls.Keys("Fire").FeedInput();
             Run(900, () => zombie.IsDead);
             Assert.True(zombie.IsDead);
+        }
+
+        [Fact]
+        public void TheTroopersStartingRifleKillsASentryThatALevelPlaces()
+        {
+            BasicHero hero = Play(true, 300);
+            MakeInvulnerable(hero);
+            Run(10);
+            PlayLevel(300, "<Prop Name=\"Guard\" X=\"" + (hero.FaceRight ? 420 : 180) + "\" Y=\"100\" Type=\"AddEnemy\">" +
+                "<Param>Sentry</Param><Param>1</Param><Param>1</Param><Param>false</Param><Param></Param></Prop>");
+            Run(10);
+            Sentry sentry = layer.Characters.OfType<Sentry>().Single();
+
+            hero.Controls.Keys("Fire").FeedInput();
+            Run(900, () => sentry.IsDead);
+            Assert.True(sentry.IsDead);
         }
 
         [Fact]
@@ -222,12 +249,8 @@ namespace Invasion.Tests
         public void AnEnemyPropSpawnsItsQuotaOneAtATimeAsleepUntilTheCameraNears()
         {
             BasicHero hero = Play(true, 100);
-            string file = Path.Combine(Path.GetTempPath(), "InvasionQuota" + Guid.NewGuid() + ".xml");
-            File.WriteAllText(file, "<Map Name=\"Quota\" MinPoint=\"320,0\" MaxPoint=\"3000,0\">" +
-                "<Terrain Name=\"Floor\" X=\"0\" Y=\"200\" W=\"4000\" H=\"64\" />" +
-                "<Prop Name=\"Pair\" X=\"2400\" Y=\"100\" Type=\"AddEnemy\"><Param>Zombie</Param><Param>1</Param>" +
-                "<Param>2</Param><Param>false</Param><Param></Param></Prop></Map>");
-            layer.SetCurrentMap(new Vector2(100, 200), file, true);
+            PlayLevel(100, "<Prop Name=\"Pair\" X=\"2400\" Y=\"100\" Type=\"AddEnemy\"><Param>Zombie</Param><Param>1</Param>" +
+                "<Param>2</Param><Param>false</Param><Param></Param></Prop>");
             Func<Zombie[]> zombies = () => layer.Characters.OfType<Zombie>().Where(z => !z.IsDead).ToArray();
 
             Run(2);
