@@ -194,6 +194,7 @@ namespace Invasion
                         
                 isActive = false;
 
+                owner.UnlockHeroControls();
                 foreach (Hero hero in owner.Heroes)
                 {
                     hero.Controls.Enable = true;

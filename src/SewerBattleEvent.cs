@@ -92,6 +92,7 @@ namespace Invasion
                 lightSize.SetValue(0.6f);
                 frank = new Frank(owner, 1, 1, true);
                 owner.AddCharacter(frank);
+                owner.UnlockHeroControls();
 
                 SoundEngine.SetBGM("inva_boss");
                 SoundEngine.PlayBGM();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Wimbledon;
 using Xunit;
 
@@ -109,6 +110,18 @@ namespace Invasion.Tests
         static void AssertConversation(int id)
         {
             Assert.Equal("Conversation " + id + ", line 1.", Conversation.Message);
+        }
+
+        /// <summary>
+        /// How far the first hero moves while the player holds the Right key for 30 frames.
+        /// </summary>
+        static float WalkRight()
+        {
+            float x = Hero.PosX;
+            InputHelper.Update(new KeyboardState(Keys.Right));
+            Run(30);
+            InputHelper.Update(new KeyboardState());
+            return Hero.PosX - x;
         }
 
         static int EventCount(Map map)
@@ -218,6 +231,8 @@ namespace Invasion.Tests
             EndConversation();
             Run(2);
             Assert.Contains(Layer.Characters, c => c is Frank);
+            // Frank is fought: the hero has his controls back.
+            Assert.True(WalkRight() > 0);
         }
 
         [Fact]
@@ -265,6 +280,9 @@ namespace Invasion.Tests
             AssertConversation(20);
             Assert.True(map.FindLayer("CrashedCycle").Visible);
             Assert.All(runners, r => Assert.True(r.IsDead));
+            // After the crash the hero walks on.
+            EndConversation();
+            Assert.True(WalkRight() > 0);
         }
 
         [Fact]
