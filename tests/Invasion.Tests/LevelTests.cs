@@ -147,6 +147,15 @@ namespace Invasion.Tests
             // The camera's 640x360 view keeps the floor in its lower half.
             float floor = (float)file.Elements("Terrain").First(t => (string)t.Attribute("Name") == "Floor").Attribute("Y");
             Assert.InRange(floor - Layer.LayerCamera.PosY, 60, 170);
+
+            // Across the stages, every pickup the interpreter lets through and each hazard and
+            // blockade prop is placed.
+            string[] placed = GameConfig.aStages.SelectMany(s => s.MapList)
+                .SelectMany(f => WimbledonGlobal.GetRootNode(f).Elements("Prop"))
+                .Select(p => (string)p.Attribute("Type") == "AddPickup" ? p.Element("Param").Value.ToLowerInvariant() : (string)p.Attribute("Type"))
+                .ToArray();
+            Assert.Subset(new HashSet<string>(placed), new HashSet<string> { "barrier", "extralife", "flakrifle", "grenaderifle",
+                "jetpack", "maxcharge", "plasmarifle", "rocketrifle", "turbo", "AddHazard", "AddActiveHazard", "AddActiveBlockade" });
         }
 
         [Fact]
