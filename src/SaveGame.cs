@@ -88,7 +88,7 @@ namespace Invasion
         {
             try
             {
-                Stream stream = container.OpenFile(sFilename, FileMode.Open);
+                using Stream stream = container.OpenFile(sFilename, FileMode.Open);
                 BinaryReader reader = new BinaryReader(stream);
                 // This is set before validation and cleared again if the id does not match.
                 bSaveExists = true;
@@ -207,7 +207,7 @@ namespace Invasion
             try
             {
                 // FileMode.OpenOrCreate is used with write access only.
-                Stream stream = container.OpenFile(sFilename, FileMode.OpenOrCreate, FileAccess.Write);
+                using Stream stream = container.OpenFile(sFilename, FileMode.OpenOrCreate, FileAccess.Write);
                 BinaryWriter writer = new BinaryWriter(stream);
 
                 writer.Write(SaveGameVersion.INVASION_ID);

@@ -30,10 +30,9 @@ namespace Invasion
             scale.Y = newDims.Y / rawDims.Y;
 
             centreRect = new Vector2();
-            // Centring uses the unscaled texture size, so the image is only centred when the scale
-            // is 1.
-            centreRect.X = game.GraphicsDevice.Viewport.Width / 2 - helpTex.Width / 2;
-            centreRect.Y = game.GraphicsDevice.Viewport.Height / 2 - helpTex.Height / 2;
+            // Centring uses the scaled size, as the image is drawn.
+            centreRect.X = game.GraphicsDevice.Viewport.Width / 2 - newDims.X / 2;
+            centreRect.Y = game.GraphicsDevice.Viewport.Height / 2 - newDims.Y / 2;
 
             // Each unlocked combo shows one more 32-pixel row. With 3 unlocks, the top 96 rows are
             // drawn.
