@@ -626,7 +626,7 @@ namespace Invasion
         {
             CheckOutside();
             // Locked controls are switched off for this update only and switched back on at the
-            // end; the early limbo return skips that step.
+            // end, or before the early limbo return.
             if (ObjectLayer.HeroControlLocked)
             {
                 controls.Enable = false;
@@ -660,7 +660,13 @@ namespace Invasion
             // In limbo, base movement, controls and revive checks are skipped until HandleLimbo
             // finds ground beside the other hero.
             if (inLimbo)
+            {
+                if (ObjectLayer.HeroControlLocked)
+                {
+                    controls.Enable = true;
+                }
                 return;
+            }
             base.Update();
             if (!isDead && !inLimbo)
             {
@@ -1068,7 +1074,7 @@ namespace Invasion
             controls.AddInput("SwitchWeaponsLeft", Keys.Q, GamePadKeys.LeftTrigger);
             controls.AddInput("SwitchWeaponsRight", Keys.W, GamePadKeys.RightTrigger);
             controls.AddInput("LeftShoulder", Keys.LeftShift, GamePadKeys.LeftShoulder);
-            controls.AddInput("RightShoulder", Keys.C, GamePadKeys.RightShoulder);
+            controls.AddInput("RightShoulder", Keys.RightShift, GamePadKeys.RightShoulder);
         }
 
         protected virtual void CheckBlock()

@@ -103,11 +103,9 @@ namespace Invasion
 
         public void Activate(bool isBigExplosion)
         {
-            // isBig is still the value from the previous activation when speeds are computed, so
-            // the first call always uses the small ranges.
+            isBig = isBigExplosion;
             FindLimbSpeeds();
             isActive = true;
-            isBig = isBigExplosion;
             MakeVisible(true);
             MakePos(owner.Pos + new Vector2(0, 4));
         }

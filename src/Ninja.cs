@@ -194,6 +194,7 @@ namespace Invasion
         public void SetFloatHeadFadeout()
         {
             this.headFading = true;
+            this.doneNewConvo = false;
             this.Controls.Enable = true;
             // Fade-out counts down from 255, one per unit of timeDelta.
             this.headConvoCounter = 255f;

@@ -294,6 +294,29 @@ namespace Invasion.Tests
             Assert.True(WalkRight() > 0);
         }
 
+        /// <summary>
+        /// Exposes the pieces' starting speeds.
+        /// </summary>
+        class Pieces : BikeExplosion
+        {
+            public Pieces(Map map) : base(Layer, map, (Tile)map.FindObject("CycleTile")) { }
+            public VectorRect[] Speeds { get { return limbSpeeds; } }
+        }
+
+        [Fact]
+        public void ABikeExplosionThrowsItsPiecesAtTheSizeItIsGiven()
+        {
+            Pieces pieces = new Pieces(Play("ForestCycle", "ForestCycleCrash"));
+            // Big blasts throw at up to 9 sideways and 6 to 10 up, small ones at up to 5 and 4 to 7.
+            for (int i = 0; i < 20; i++)
+            {
+                bool big = i % 2 == 0;
+                pieces.Activate(big);
+                Assert.All(pieces.Speeds, s => Assert.InRange(s.X, big ? -9 : -5, big ? 9 : 5));
+                Assert.All(pieces.Speeds, s => Assert.InRange(s.Y, big ? -10 : -7, big ? -6 : -4));
+            }
+        }
+
         [Fact]
         public void HangarBattleWalksTheHeroInAndShutsTheDoor()
         {

@@ -290,5 +290,46 @@ namespace Invasion.Tests
             Assert.True(hero.OnGround);
             Assert.Equal(200f, hero.MainRect.Y2, 0);
         }
+
+        [Fact]
+        public void AHeroInLimboUnderAControlLockHasItsControlsWhenItReappears()
+        {
+            BasicHero hero = new Ninja(layer, 15, PlayerDevice.Device1, false);
+            BasicHero other = new InvasionTrooper(layer, 5, PlayerDevice.Device2, false);
+            layer.AddCharacter(hero);
+            layer.AddCharacter(other);
+            layer.Is2Player = true;
+            layer.SetCurrentMap(new Vector2(300, 200), StringHelper.Home + @"Stages\Tutorial\Tutorial.xml", true);
+            Run(10);
+
+            // The other hero is in the air, so the hero stays in limbo until it lands.
+            other.PosY -= 100;
+            layer.LockHeroControls();
+            typeof(BasicHero).GetMethod("SetLimbo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hero, null);
+            Run(1);
+            layer.UnlockHeroControls();
+            Run(120, () => hero.Tile.Visible);
+            Assert.True(hero.Tile.Visible);
+            Run(2);
+            Assert.True(hero.Controls.Enable);
+        }
+
+        [Fact]
+        public void TheNinjasPortraitFadesOutOnceAfterTheConversation()
+        {
+            Ninja ninja = (Ninja)Play(false, 300);
+            Run(10);
+            // As the temple's opening does: the portrait fades in, a conversation runs and ends.
+            ninja.InitializeFloatHead(-1);
+            Run(300);
+            Conversation.StartConversation(-1, false);
+            Run(300);
+            Assert.True(ninja.Controls.Enable);
+
+            // A script then takes the controls: the spent portrait leaves them alone.
+            ninja.Controls.Enable = false;
+            Run(300);
+            Assert.False(ninja.Controls.Enable);
+        }
     }
 }
