@@ -337,7 +337,7 @@ namespace Invasion
 		public override void SetVisible(bool isVisible)
 		{
 			blockBar.SetVisible(isVisible);
-			comboBar.SetVisible(isVisible);
+			comboBar.SetVisible(isVisible && !IsTropper);
 
 			livesText.Visible = isVisible;
 			chargeText.Visible = isVisible;

@@ -257,6 +257,7 @@ namespace Invasion
         {
             tile.Visible = false;
             particle.AllAutoAdding = false;
+            cue.Pause();
         }
         public void Resuscitate()
         {
