@@ -64,9 +64,9 @@ namespace Invasion
             //cluster obj begin
             if (grenades[0].IsActive && grenades[0].HasBounced && !bLaunchedCluster)
             {
-                // Loop runs from 1 to iMax - 1, so NextInt's result minus two grenades split off;
-                // the count depends on NextInt's range bounds.
-                int iMax = Gus.NextInt(minGrenades, maxGrenades) - 1;
+                // Loop runs from 1 to iMax - 1, and iMax is 3 to 5, so two to four grenades split
+                // off.
+                int iMax = Gus.NextInt(minGrenades, maxGrenades + 1);
                 for (int i = 1; i < iMax; i++)
                     grenades[i].LaunchCluster(grenades[0]);
 

@@ -234,8 +234,8 @@ namespace Invasion
             }
 
             /// <summary>
-            /// The check stops at the first overlapping object, so one call damages at most one
-            /// character.
+            /// The in-flight check stops at the first overlapping object; the blast damages every
+            /// character it overlaps.
             /// </summary>
             public void CheckBombletCollision(Vector2 explosionRadius, int damage)
             {
@@ -244,7 +244,8 @@ namespace Invasion
                 quad.MapVerts();
                 Rectangle explosionRect = new Rectangle((int)quad.Pos.X, (int)quad.Pos.Y, (int)quad.Dimensions.X, (int)quad.Dimensions.Y);
                 List<Vector2> verts = MathFunctions.VertsFromRect(explosionRect);
-                foreach (TerrainObject obj in this.character.ObjectLayer.Terrain.CollisionObjects)
+                // A copy, as a character killed by the blast leaves the terrain's list.
+                foreach (TerrainObject obj in this.character.ObjectLayer.Terrain.CollisionObjects.ToArray())
                 {
                     if (MathFunctions.IsColliding(verts, obj.Vertices))
                     {
@@ -254,12 +255,12 @@ namespace Invasion
                         }
 
                         // When called from Deactivate, hasExploded is already true, so this does
-                        // not recurse.
+                        // not recurse, and the blast goes on to every other object it overlaps.
                         if (!hasExploded)
                         {
                             Deactivate();
+                            return;
                         }
-                        return;
                     }
                 }
             }

@@ -251,14 +251,14 @@ namespace Invasion
 
                     uint leftCoord = (uint)(tile.Animations[i].Frames[n].TextureCoordinate.X);
                     uint rightCoord = leftCoord + (uint)(tile.Animations[i].Frames[n].Width);
-                    // Both bounds are inclusive, so the scan also reads the row and column just
-                    // past the frame's height and width.
-                    for (uint y = topCoord; y <= bottomCoord; y++)
+                    // Both bounds are exclusive, so the scan stays within the frame's height and
+                    // width.
+                    for (uint y = topCoord; y < bottomCoord; y++)
                     {
                         // The sprite sheet is stored row by row, so a pixel at (x, y) sits at
                         // index y * texture width + x.
                         uint yOffsetTexture = (uint)(y * tile.Texture.Width);
-                        for (uint x = leftCoord; x <= rightCoord; x++)
+                        for (uint x = leftCoord; x < rightCoord; x++)
                         {
                             uint reference = x + yOffsetTexture;
                             // Only grey pixels (red, green and blue equal) with any opacity count
@@ -304,19 +304,18 @@ namespace Invasion
 
                     int leftCoord = (int)(tile.Animations[i].Frames[n].TextureCoordinate.X);
                     int rightCoord = leftCoord + (int)(tile.Animations[i].Frames[n].Width);
-                    // This loop walks upward from the frame's last row down to row 0 of the whole
-                    // texture, not just to the frame's top row.
-                    for (int y = bottomCoord-1; y > -1; y--)
+                    // This loop walks upward from the frame's last row to its top row.
+                    for (int y = bottomCoord-1; y >= topCoord; y--)
                     {
                         int yOffsetTexture = (int)(y * tile.Texture.Width);
-                        for (int x = leftCoord; x <= rightCoord; x++)
+                        for (int x = leftCoord; x < rightCoord; x++)
                         {
                             int reference = x + yOffsetTexture;
                             if (((colors[reference].R == colors[reference].G) &&
                                 (colors[reference].R == colors[reference].B) && (colors[reference].A > 0)))
                             {
                                 // Here x is taken relative to the frame's right edge, so every
-                                // stored x is zero or negative.
+                                // stored x is negative.
                                 data.EdgePoints.Add(new Vector2(x - rightCoord, y - topCoord));
                             }
                         }
