@@ -21,6 +21,11 @@ namespace Wimbledon
             quads.Add(quad);
         }
 
+        public virtual void RemoveObject(Quad quad)
+        {
+            quads.Remove(quad);
+        }
+
         public override void Draw()
         {
             sceneManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, View);

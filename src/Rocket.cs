@@ -300,7 +300,7 @@ namespace Invasion
             foreach (TerrainObject t in character.ObjectLayer.Terrain.CollisionObjects)
             {
                 // Skips hitboxes of the firer, of the tank driver's own tank, of fellow enemies
-                // when fired by an enemy, and of dead or inactive characters.
+                // when fired by an enemy, of dead or inactive characters, and inactive terrain.
                 if (t.AttachedToCharacter)
                 {
                     if (t.OwnerCharacter == character) { continue; }
@@ -315,6 +315,7 @@ namespace Invasion
                         continue;
                     }
                 }
+                else if (!t.IsActive) { continue; }
 
                 if (MathFunctions.IsColliding2(rectPos, t.Vertices))
                 {
@@ -326,8 +327,9 @@ namespace Invasion
                     {
                         continue;
                     }
-                    // Only a character hit explodes the rocket.
-                    if (!hasExploded && t.AttachedToCharacter) { Explode(); }
+                    // A character hit explodes the rocket, and so does terrain struck by a
+                    // non-hero's rocket.
+                    if (!hasExploded) { Explode(); }
                     break;
                 }
             }
@@ -354,6 +356,7 @@ namespace Invasion
             hasExploded = false;
             gasCue.Dispose();
             character.ObjectLayer.TileLayer.RemoveTile(tile);
+            character.ObjectLayer.PrimitiveLayer.RemoveObject(quad);
         }
 
         #endregion Methods

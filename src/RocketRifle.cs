@@ -273,8 +273,8 @@ namespace Invasion
                 rocketVel = new Vector2(0f, -Math.Abs(deviation));
             }
 
-            // FindTargets appends to targetList without clearing it, so entries from earlier
-            // launches can still be handed out by NextTarget.
+            // FindTargets refills targetList, so only characters in range at this launch are
+            // handed out by NextTarget.
             FindTargets();
             int rocketsFired = 0;
             for (int i = 0; i < maxRocketsActive; i++)
@@ -411,6 +411,7 @@ namespace Invasion
 
             Vector2 posVec = Vector2.Zero;
             float distance = 0f;
+            targetList.Clear();
             foreach (BipedalCharacter t in owner.ObjectLayer.Characters)
             {
                 if (!(t is Hero) && t.IsActive)
