@@ -360,7 +360,10 @@ namespace Invasion
             {
                 TerrainObject coll = objectLayer.Terrain.IsCollidingWithRestNoNotSolid(rect);
                 if (coll != null)
+                {
                     Deactivate();
+                    return;
+                }
             }
 
             if (belongsToHero)

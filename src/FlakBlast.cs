@@ -145,7 +145,10 @@ namespace Invasion
                 if (dir.X == 0)
                 {
                     eBlastType = FlakBlastType.Vertical;
-                    this.flakBlastSystem.Settings.Gravity = new Vector3(0, 200, 0);
+                    if (fireDir.Y > 0)
+                        this.flakBlastSystem.Settings.Gravity = new Vector3(0, 200, 0);
+                    else
+                        this.flakBlastSystem.Settings.Gravity = new Vector3(0, -200, 0);
                 }
                 else if (dir.Y == 0)
                 {

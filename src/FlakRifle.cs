@@ -62,6 +62,7 @@ namespace Invasion
 				blast.Dispose();
 				blast = null;
 			}
+			owner.ObjectLayer.AdditiveLayer.RemoveTile(muzzle);
         }
 
         public override bool CanAttack(Wimbledon.ButtonPress press)
