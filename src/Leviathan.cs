@@ -218,9 +218,9 @@ namespace Invasion
             if (hasFaded)
             {
                 tile.SetVertColour(-1, new Color((byte)0, (byte)0, (byte)0, (byte)fDt));
-                // This runs per limb, so CompletelyFaded can be called once for each limb on the
-                // frame alpha reaches zero.
-                if (fDt == (byte)0)
+                // This runs per limb, so only the first limb to reach zero alpha calls
+                // CompletelyFaded.
+                if (fDt == (byte)0 && !completelyFaded)
                     CompletelyFaded();
             }
             else

@@ -95,6 +95,7 @@ namespace Invasion
         {
             base.Dispose();
 
+            character.SceneManager.RemoveAndDisposeLayer(leviathanDust);
             depretifying.Dispose();
             ballSummon.Dispose();
             wingsFlap.Dispose();
@@ -225,11 +226,14 @@ namespace Invasion
             {
                 counter += timeDelta;
                 // There is a 100-unit pause before the first lunge. FindStrikeDirection has
-                // already reset counter to 0.
+                // already reset counter to 0, and it starts again from 0 for the lunge.
                 if (counter < 100)
                     return;
                 else
+                {
                     striking = true;
+                    counter = 0;
+                }
             }
 
             //check all strikes have been done. if so reset
@@ -396,8 +400,9 @@ namespace Invasion
             // A sine of random ticks, times 0.5, gives a shake of up to half a pixel per frame.
             leviathan.PosX += (float)Math.Sin(TimeHelper.GetRandTicks * 0.1F) * 0.5f;
 
-            // Saturation goes up linearly, for example counter 150 gives 0.5. It reaches 1 at 300.
-            float desiredSat = counter / 300;
+            // Saturation goes up linearly, for example counter 150 gives 0.5. It reaches 1 at 300
+            // and holds there.
+            float desiredSat = Math.Min(counter / 300, 1);
 
             leviathan.Actor.Shader.Parameters["saturation"].SetValue(desiredSat);
             leviathan.Wings.Shader.Parameters["saturation"].SetValue(desiredSat);

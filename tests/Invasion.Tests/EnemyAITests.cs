@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Wimbledon;
@@ -10,7 +11,8 @@ namespace Invasion.Tests
 {
     /// <summary>
     /// The enemy AI base and the patrol-and-attack AI (through a bare enemy with blank
-    /// animations), and the level prop events: pickups, hazards and blockades.
+    /// animations), the Leviathan's fight and death, and the level prop events: pickups, hazards
+    /// and blockades.
     /// </summary>
     public class EnemyAITests
     {
@@ -154,6 +156,85 @@ namespace Invasion.Tests
             enemy.AI.ResetAI();
             enemy.Think();
             Assert.Equal(PatrolAndAttackAI.PatrolAndAttackStates.Patrol, enemy.AI.State);
+        }
+
+        #endregion
+
+        #region Leviathan
+
+        /// <summary>
+        /// The Leviathan, counting its final fades.
+        /// </summary>
+        class CountingLeviathan : Leviathan
+        {
+            public int Fades;
+
+            public CountingLeviathan(ObjectLayer layer)
+                : base(layer, 80, 1)
+            {
+            }
+
+            protected override void CompletelyFaded()
+            {
+                Fades++;
+                base.CompletelyFaded();
+            }
+        }
+
+        /// <summary>
+        /// A trooper on the tutorial room's floor at x 300 and the Leviathan's statue at (x, 40).
+        /// </summary>
+        static CountingLeviathan LeviathanRoom(SceneManager scene, float x)
+        {
+            ObjectLayer layer = new ObjectLayer(scene, Vector3.Zero, TestDevice.ScreenCamera(), 1, "ObjectLayer");
+            layer.EventInterpreter = new ParaEventInterpreter();
+            layer.EventAssembly = typeof(Parasitus).Assembly;
+            scene.AddLayer(layer);
+            layer.AddCharacter(new InvasionTrooper(layer, 5, PlayerDevice.Device1, false));
+            layer.SetCurrentMap(new Vector2(300, 200), StringHelper.Home + @"Stages\Tutorial\Tutorial.xml", true);
+            CountingLeviathan leviathan = new CountingLeviathan(layer);
+            layer.AddCharacter(leviathan);
+            leviathan.Pos = new Vector2(x, 40);
+            return leviathan;
+        }
+
+        static void Run(SceneManager scene, int frames, Func<bool> until)
+        {
+            for (int i = 0; i < frames && !until(); i++)
+                scene.Update(SceneManager.MillisecondsPerFrame);
+        }
+
+        [Fact]
+        public void TheWokenLeviathanLungesAtAFarHeroBeforeItsFirstSwing()
+        {
+            SceneManager scene = new SceneManager(TestDevice.Graphics);
+            Leviathan leviathan = LeviathanRoom(scene, 700);
+            leviathan.TakeDamage(leviathan.ClosestHero(), 1, false);
+            Run(scene, 900, () => leviathan.AI.State == LeviathanAI.LeviathanAIStates.PatrolStrike);
+            float x = leviathan.PosX;
+
+            Run(scene, 300, () => leviathan.IsAnim(LeviathanAnimations.Swing));
+            Assert.True(leviathan.IsAnim(LeviathanAnimations.Swing));
+            Assert.True(x - leviathan.PosX > 100, "lunged " + (x - leviathan.PosX));
+        }
+
+        [Fact]
+        public void TheDeadLeviathanFadesOutOnceAndAsksForTheMountainStage()
+        {
+            SceneManager scene = new SceneManager(TestDevice.Graphics);
+            CountingLeviathan leviathan = LeviathanRoom(scene, 600);
+            FieldInfo pendingStage = typeof(GameScreen).GetField("pendingStage", BindingFlags.NonPublic | BindingFlags.Instance);
+            leviathan.Destroy();
+            try
+            {
+                Run(scene, 900, () => leviathan.Fades > 0);
+                Assert.Equal("Mountain", pendingStage.GetValue(TestDevice.Game.GameScreen));
+            }
+            finally
+            {
+                pendingStage.SetValue(TestDevice.Game.GameScreen, null);
+            }
+            Assert.Equal(1, leviathan.Fades);
         }
 
         #endregion
