@@ -285,6 +285,7 @@ namespace Invasion
         {
             SceneManager.RemoveAndDisposeLayer(head);
             SceneManager.RemoveAndDisposeLayer(fire);
+            ai.Dispose();
             base.Dispose();
         }
 
@@ -491,6 +492,13 @@ namespace Invasion
                 heartbeatSoundCounter = 0f;
                 playingSong = false;
                 heartBeated = false;
+            }
+
+            public override void Dispose()
+            {
+                sceneManager.RemoveAndDisposeLayer(beam);
+                sceneManager.RemoveAndDisposeLayer(charge);
+                base.Dispose();
             }
 
             protected Bateman frank

@@ -142,8 +142,8 @@ namespace Invasion
             // the centre of the arena.
             tile.MirrorHorizontal = PosX < 160;
             movingLeft = tile.MirrorHorizontal;
-            state = BikeBossState.Wait;
             ChooseNextAttack();
+            state = BikeBossState.Wait;
         }
         protected void SetCharge()
         {
@@ -259,9 +259,8 @@ namespace Invasion
                     bombPos.X += (FaceRight ? -16.0f : 48.0f);
                     bombs[curBomb].Launch(bombPos);
                     curBomb++;
-                    // Wraps at Length - 1, so only bombs 0 to 2 are ever launched and the fourth
-                    // is never used.
-                    if (curBomb >= bombs.Length - 1)
+                    // Wraps at Length, so the four bombs are launched in turn.
+                    if (curBomb >= bombs.Length)
                         curBomb = 0;
 
                 }

@@ -85,11 +85,11 @@ namespace Invasion
 
         protected void HandlePatrol()
         {
-            // hasSetPos is never set to true here, so origPos follows the current position on
-            // every patrol tick.
+            // origPos is taken on the first patrol tick only, so the hover stays near it.
             if (!hasSetPos)
             {
                 origPos = Pos;
+                hasSetPos = true;
             }
             float mul = timeDelta;
             if (!FaceRight)

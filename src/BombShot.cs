@@ -118,10 +118,10 @@ namespace Invasion
             if (!hasExploded)
             {
                 speed.Y += (0.15f * owner.timeDelta);
-                // Once the fall speed passes 10 it drops back to 1 instead of holding at 10.
+                // The fall speed holds at 10.
                 if (speed.Y > 10)
                 {
-                    speed.Y = 1;
+                    speed.Y = 10;
                 }
 
                 pos += (speed * owner.timeDelta);

@@ -445,7 +445,7 @@ namespace Invasion
                         else
                         {
                             tileAlpha -= timeDelta * 14;
-                            byte alpha = (byte)tileAlpha;
+                            byte alpha = (byte)Math.Max(tileAlpha, 0);
                             tile.SetAlpha(alpha);
                         }
                     }
@@ -545,6 +545,7 @@ namespace Invasion
                 hasJumped = false;
                 tile.Animate = true;
                 tile.SetAnimation(dirFromHero.X > 0 ? 9 : 8);
+                horse.Resume();
             }
 
             public override void Dispose()

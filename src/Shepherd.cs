@@ -234,9 +234,9 @@ namespace Invasion
 
             protected override void HandleAttack()
             {
-                HandleBark();
                 if (barking)
                 {
+                    HandleBark();
                     return;
                 }
                 base.HandleAttack();

@@ -158,8 +158,8 @@ namespace Invasion
         protected void HandleFindTarget()
         {
             float rollDiff = Math.Abs(tile.Roll - targetRoll);
-            // The turn counts as done within 2 degrees. The step is timeDelta per frame, so a turn
-            // speed above 2 would overshoot.
+            // The turn counts as done within 2 degrees. The step is turnSpeed per unit of time, so
+            // a step of 4 or more could overshoot.
             if (rollDiff < 2)
             {
                 movingCue.Stop(AudioStopOptions.Immediate);
@@ -167,7 +167,7 @@ namespace Invasion
             }
             else
             {
-                float rotSpeed = timeDelta;
+                float rotSpeed = timeDelta * turnSpeed;
                 if (tile.Roll < targetRoll)
                 {
                     tile.Roll += rotSpeed;
@@ -190,8 +190,8 @@ namespace Invasion
 
             Vector2 offset = new Vector2(-rectMask.Dimensions.X / 2, 0.0f);
             // This places the muzzle at the barrel's end, which is half the mask width along the
-            // current roll, minus the external offset.
-            offset = MathFunctions.RotateFromOrigin(offset, Vector2.Zero, tile.Roll - exRollDev);
+            // current roll, minus the external offset for an external tile.
+            offset = MathFunctions.RotateFromOrigin(offset, Vector2.Zero, tile.Roll - (turret.IsExternal ? exRollDev : 0));
             // The turret holds fire while it is off screen, but the counter keeps running.
             if (counter > limit && !objectLayer.IsOutsideScreen(rectMask.MainRect))
             {
