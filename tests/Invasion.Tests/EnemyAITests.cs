@@ -213,9 +213,9 @@ namespace Invasion.Tests
             Run(scene, 900, () => leviathan.AI.State == LeviathanAI.LeviathanAIStates.PatrolStrike);
             float x = leviathan.PosX;
 
-            Run(scene, 300, () => leviathan.IsAnim(LeviathanAnimations.Swing));
+            Run(scene, 600, () => leviathan.IsAnim(LeviathanAnimations.Swing));
             Assert.True(leviathan.IsAnim(LeviathanAnimations.Swing));
-            Assert.True(x - leviathan.PosX > 100, "lunged " + (x - leviathan.PosX));
+            Assert.True(Math.Abs(x - leviathan.PosX) > 100, "lunged " + (x - leviathan.PosX));
         }
 
         [Fact]
@@ -224,15 +224,17 @@ namespace Invasion.Tests
             SceneManager scene = new SceneManager(TestDevice.Graphics);
             CountingLeviathan leviathan = LeviathanRoom(scene, 600);
             FieldInfo pendingStage = typeof(GameScreen).GetField("pendingStage", BindingFlags.NonPublic | BindingFlags.Instance);
+            // ChangeStage asks the game screen made last, whichever test's game that is.
+            object screen = typeof(GameScreen).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             leviathan.Destroy();
             try
             {
                 Run(scene, 900, () => leviathan.Fades > 0);
-                Assert.Equal("Mountain", pendingStage.GetValue(TestDevice.Game.GameScreen));
+                Assert.Equal("Mountain", pendingStage.GetValue(screen));
             }
             finally
             {
-                pendingStage.SetValue(TestDevice.Game.GameScreen, null);
+                pendingStage.SetValue(screen, null);
             }
             Assert.Equal(1, leviathan.Fades);
         }

@@ -353,6 +353,20 @@ namespace Invasion.Tests
         }
 
         [Fact]
+        public void HangarRuinsLeviathanWakesToFightWhereItStands()
+        {
+            Play("TownRuins", "HangarRuins");
+            Run(2);
+            Leviathan leviathan = Layer.Characters.OfType<Leviathan>().Single();
+            float standing = leviathan.PosX;
+            Layer.LayerCamera.PosX = standing;
+            Layer.LayerCamera.LockedControls = false;
+            leviathan.TakeDamage(Hero, 1, false);
+            Run(600);
+            Assert.InRange(leviathan.PosX, standing - 320, standing + 320);
+        }
+
+        [Fact]
         public void SpaceTripEndsAtTheMainMenu()
         {
             Play("CutsceneEnding", "spacetrip");
