@@ -47,12 +47,12 @@ namespace Invasion
                 fadeModifiers[i] = 0;
             }
 
-            Rectangle titleage = game.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
             titleMetrics = GameFonts.MenuSpriteFont.MeasureString(Message);
             // The message's top edge sits at the vertical centre of the title-safe area; only the
             // width is used for centring.
-            titlePosition.Y = titleage.Y + titleage.Height / 2;
-            titlePosition.X = titleage.X + titleage.Width / 2 - titleMetrics.X / 2;
+            titlePosition.Y = titleSafeArea.Y + titleSafeArea.Height / 2;
+            titlePosition.X = titleSafeArea.X + titleSafeArea.Width / 2 - titleMetrics.X / 2;
         }
         #endregion
 
@@ -116,11 +116,11 @@ namespace Invasion
         private void RenderMessageText(GameTime gameTime)
         {
             Vector2 zeroVec = Vector2.Zero;
-            Vector2 s1 = Vector2.Zero;
-            Vector2 s2 = Vector2.Zero;
+            Vector2 shadowPos = Vector2.Zero;
+            Vector2 charPos = Vector2.Zero;
 
-            s2.Y = titlePosition.Y;
-            s2.X = titlePosition.X;
+            charPos.Y = titlePosition.Y;
+            charPos.X = titlePosition.X;
 
             float xpos = 0f;
 
@@ -135,16 +135,16 @@ namespace Invasion
                 shadow.A = color.A;
 
                 // Figure out the position for this character
-                s2.X = titlePosition.X + xpos;
+                charPos.X = titlePosition.X + xpos;
                 // The shadow copy sits 2 pixels left and 2 pixels down from the text.
-                s1.X = s2.X - 2;
-                s1.Y = s2.Y + 2;
+                shadowPos.X = charPos.X - 2;
+                shadowPos.Y = charPos.Y + 2;
 
                 // Draw the characters
                 game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, Message[i].ToString(),
-                    s1, shadow, 0f, zeroVec, 1f, SpriteEffects.None, 0f);
+                    shadowPos, shadow, 0f, zeroVec, 1f, SpriteEffects.None, 0f);
                 game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, Message[i].ToString(),
-                    s2, color, 0f, zeroVec, 1f, SpriteEffects.None, 0f);
+                    charPos, color, 0f, zeroVec, 1f, SpriteEffects.None, 0f);
 
                 // Determine the position for the next character based on this characters size.
                 Vector2 dist = GameFonts.MenuSpriteFont.MeasureString(Message.Substring(0, i + 1));
