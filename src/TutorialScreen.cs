@@ -132,19 +132,19 @@ namespace Invasion
             textBuffer.Add("Press   to jump.\nYou can slide down\nwalls by pressing in the\ndirection of the wall.\n\nPress jump to wall\njump up the wall.");
             rectHeightMax = 0;
             int rectWidthMax = 0;
-            Vector2 tempMetrics = Vector2.Zero;
+            Vector2 pageMetrics = Vector2.Zero;
             // The panel is sized to the largest page so it never changes size between pages.
             for (int i = 0; i < textBuffer.Count; i++)
             {
-                tempMetrics = GameFonts.MenuSpriteFont.MeasureString(textBuffer[i]);
-                tempMetrics.X *= GameFonts.MenuFontScaleVec.X;
-                tempMetrics.Y *= GameFonts.MenuFontScaleVec.Y;
-                int tempH = (int)tempMetrics.Y + HudScale.UISafeRegion.Y;
-                int tempW = (int)tempMetrics.X + HudScale.UISafeRegion.X;
-                if (rectHeightMax < tempH)
-                    rectHeightMax = tempH;
-                if (rectWidthMax < tempW)
-                    rectWidthMax = tempW;
+                pageMetrics = GameFonts.MenuSpriteFont.MeasureString(textBuffer[i]);
+                pageMetrics.X *= GameFonts.MenuFontScaleVec.X;
+                pageMetrics.Y *= GameFonts.MenuFontScaleVec.Y;
+                int pageHeight = (int)pageMetrics.Y + HudScale.UISafeRegion.Y;
+                int pageWidth = (int)pageMetrics.X + HudScale.UISafeRegion.X;
+                if (rectHeightMax < pageHeight)
+                    rectHeightMax = pageHeight;
+                if (rectWidthMax < pageWidth)
+                    rectWidthMax = pageWidth;
             }
             rectHeightMax += 10; //extra space in height;
             // Height starts at 1 and DrawOverlay grows it up to rectHeightMax.
@@ -338,7 +338,7 @@ namespace Invasion
 
             // Typing speed: 0.8 characters per unit of TimeDelta.
             counter += objectLayer.TimeDelta * 0.8f;
-            currentChar = (int)(counter);
+            currentChar = (int)counter;
             if (currentChar >= textBuffer[curBuffer].Length)
             {
                 // A page advances only when it is fully typed, its goal is met, and its events
@@ -362,17 +362,17 @@ namespace Invasion
                         SetOnTextFinish();
                     }
                     currentChar = textBuffer[curBuffer].Length;
-                    counter = (float)currentChar;
+                    counter = currentChar;
                     fillCounter += timeDelta;
                 }
             }
             workString = textBuffer[curBuffer].Substring(0, currentChar);
-            Rectangle titleage = game.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
             Vector2 messagePos = Vector2.Zero;
 
             game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, workString, textPos, Color.White, 0, Vector2.Zero, GameFonts.MenuFontScale, SpriteEffects.None, 0.0f);
-            messagePos.X = titleage.Center.X - bottomTextMetrics.X * 0.5f;
-            messagePos.Y = titleage.Bottom - 16 - bottomTextMetrics.Y;
+            messagePos.X = titleSafeArea.Center.X - bottomTextMetrics.X * 0.5f;
+            messagePos.Y = titleSafeArea.Bottom - 16 - bottomTextMetrics.Y;
             game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, bottomQuitMessage, messagePos, Color.White, 0f, Vector2.Zero, GameFonts.MenuFontScale, SpriteEffects.None, 0f);
             DrawButtons();
         }
@@ -380,7 +380,7 @@ namespace Invasion
         {
             base.Update();
         }
-        protected void CharText(string text, float[] val, Vector2 pos)
+        protected void CharText(string text, float[] counts, Vector2 pos)
         {
             // Each hero's line is shifted by i * 384 more than the one before, so offsets add up:
             // 0, 384, 1152 for three heroes.
@@ -388,10 +388,10 @@ namespace Invasion
             {
                 pos.X += i * 384;
                 game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, text, pos, Color.White);
-                Vector2 ammoPos = pos;
-                ammoPos.X += 256;
+                Vector2 countPos = pos;
+                countPos.X += 256;
 
-                game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, " x " + ((int)val[i]), ammoPos, Color.White);
+                game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, " x " + ((int)counts[i]), countPos, Color.White);
             }
         }
         protected void DrawOverlay()
