@@ -84,8 +84,6 @@ namespace Invasion
 
         private void RenderText(GameTime gameTime)
         {
-            Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
-
             DrawStageResults();
             game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, stageClearText,
                 titlePosition, Color.White, 0, Vector2.Zero,
@@ -94,8 +92,6 @@ namespace Invasion
 
         protected void DrawStageResults()
         {
-            Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
-
             //initialise varibles
             bool multiplayer = game.GameScreen.ObjectLayer.Heroes.Count > 1;
             float posX = (HudScale.UIBaseScaleWidth * 0.5f) - 128;
@@ -168,7 +164,7 @@ namespace Invasion
             return base.Update(gameTime);
         }
 
-        protected void CharText(string text, float[] val, Vector2 pos)
+        protected void CharText(string text, float[] counts, Vector2 pos)
         {
             for(int i = 0; i < game.GameScreen.ObjectLayer.Heroes.Count; i++)
             {
@@ -180,7 +176,7 @@ namespace Invasion
                     GameFonts.MenuFontScale, SpriteEffects.None, 0);
                 Vector2 newpos = pos;
                 newpos.X = newpos.X + (256 * GameFonts.MenuFontScale);
-                game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, " x " + (int)val[i],
+                game.SpriteBatch.DrawString(GameFonts.MenuSpriteFont, " x " + (int)counts[i],
                     newpos, Color.White, 0, Vector2.Zero,
                     GameFonts.MenuFontScale, SpriteEffects.None, 0);
             }
