@@ -164,9 +164,9 @@ namespace Invasion
             if (counter < 3000f && satShader != null) {
                 // Saturation goes down in a straight line from the saved value to 0 over 3 s. At
                 // 1500 ms it is half the saved value.
-                float val = 1f - counter / 3000f;
-                float pos = MathHelper.Lerp(0f, satValue, val);
-                game.GameScreen.SceneManger.RenderingChain.Passes[2].Parameters["saturation"].SetValue(pos);
+                float remaining = 1f - counter / 3000f;
+                float saturation = MathHelper.Lerp(0f, satValue, remaining);
+                game.GameScreen.SceneManger.RenderingChain.Passes[2].Parameters["saturation"].SetValue(saturation);
             }
 
             return base.Update(gameTime);
