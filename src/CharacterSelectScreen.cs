@@ -269,7 +269,7 @@ namespace Invasion
         {
             Vector2 origin = Vector2.Zero;
             Vector2 drawPos = Vector2.Zero;
-            Vector2 dim = Vector2.Zero;
+            Vector2 shadowPos = Vector2.Zero;
 
             drawPos.Y = titlePosition.Y;
             drawPos.X = titlePosition.X;
@@ -288,11 +288,11 @@ namespace Invasion
                 drawPos.X = titlePosition.X + offsetX;
 
                 // draw the shadow
-                dim.X = drawPos.X - 2;
+                shadowPos.X = drawPos.X - 2;
                 // The shadow is drawn 2 pixels left and 2 pixels down, before the letter, so the
                 // letter lands on top.
-                dim.Y = drawPos.Y + 2;
-                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), dim, shadowColour, 0,
+                shadowPos.Y = drawPos.Y + 2;
+                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), shadowPos, shadowColour, 0,
                     origin, fontScale, SpriteEffects.None, 0);
 
                 // draw the character

@@ -146,7 +146,7 @@ namespace Invasion
             // Letters are drawn one at a time so each can carry its own alpha. Each x-position
             // comes from measuring the prefix string, which keeps the font's spacing between
             // letters. The shadow is drawn 2 units left and 2 units down.
-            for (int i = 0; i < (gameTitle.Length); i++)
+            for (int i = 0; i < gameTitle.Length; i++)
             {
                 titleColor.A = (byte)charFades[i];
                 shadowColor.A = titleColor.A;

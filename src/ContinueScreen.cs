@@ -122,7 +122,7 @@ namespace Invasion
         }
         private void RenderMainTitleText(GameTime gameTime)
         {
-            Vector2 centreVec = Vector2.Zero;
+            Vector2 origin = Vector2.Zero;
             Vector2 charPos = Vector2.Zero;
             Vector2 shadowPos = Vector2.Zero;
             charPos.Y = titlePosition.Y;
@@ -138,9 +138,9 @@ namespace Invasion
                 charPos.X = titlePosition.X + xPos;
                 shadowPos.X = charPos.X - 2.0f;
                 shadowPos.Y = charPos.Y + 2.0f;
-                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), shadowPos, shadowColour, 0.0f, centreVec,
+                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), shadowPos, shadowColour, 0.0f, origin,
                         fontScale, SpriteEffects.None, 0.0f);
-                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), charPos, fadeColour, 0.0f, centreVec,
+                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), charPos, fadeColour, 0.0f, origin,
                         fontScale, SpriteEffects.None, 0.0f);
                 // Each next letter is placed by measuring the whole prefix, so kerning matches the
                 // full string; the shadow sits 2 left and 2 down.

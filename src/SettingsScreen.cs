@@ -368,9 +368,9 @@ namespace Invasion
                                             SpriteEffects.None,
                                             0.0f);
 
-                Vector2 vRead = GameFonts.TitleSpriteFont.MeasureString(gameTitle.Substring(0, i + 1));
+                Vector2 vSize = GameFonts.TitleSpriteFont.MeasureString(gameTitle.Substring(0, i + 1));
 
-                fSoFar = vRead.X * fScale;
+                fSoFar = vSize.X * fScale;
             }
         }
     }
