@@ -34,7 +34,7 @@ namespace Invasion
             // Create menu entries for the choices in the menu.
             MenuEntries.Add(new MenuEntry("Easy", (int)Difficulty.Easy));
             MenuEntries.Add(new MenuEntry("Normal", (int)Difficulty.Normal));
-            MenuEntries.Add(new MenuEntry("Back", (2)));
+            MenuEntries.Add(new MenuEntry("Back", 2));
 
             // Set the sizing of the menu entries
             LeftBorder = 100;
@@ -114,20 +114,20 @@ namespace Invasion
             {
                 // Otherwise - normal level select screen
 
-                bool save = false;
+                bool hasSave = false;
 
                 // The save checked matches the current player mode, so continue is offered only
                 // for that mode's save.
                 if (game.GameScreen.Is2PlayerGame)
                 {
-                    save = game.GameScreen.SaveGameSystem.HasTwoPlayerSave;
+                    hasSave = game.GameScreen.SaveGameSystem.HasTwoPlayerSave;
                 }
                 else
                 {
-                    save = game.GameScreen.SaveGameSystem.HasOnePlayerSave;
+                    hasSave = game.GameScreen.SaveGameSystem.HasOnePlayerSave;
                 }
 
-                if (save == true)
+                if (hasSave == true)
                 {
                     if (overlay == null)
                     {
@@ -201,7 +201,7 @@ namespace Invasion
         /// </summary>
         private void RenderMainTitleText(GameTime gameTime)
         {
-            Vector2 axis = Vector2.Zero;
+            Vector2 origin = Vector2.Zero;
             Vector2 pos = Vector2.Zero;
             Vector2 shadowPos = Vector2.Zero;
 
@@ -224,10 +224,10 @@ namespace Invasion
                 shadowPos.X = pos.X - 2; shadowPos.Y = pos.Y + 2;
 
                 game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(),
-                    shadowPos, GameTitleShadow, 0, axis, GameTitleScale, SpriteEffects.None, 0);
+                    shadowPos, GameTitleShadow, 0, origin, GameTitleScale, SpriteEffects.None, 0);
 
                 game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(),
-                    pos, GameTitleColor, 0, axis, GameTitleScale, SpriteEffects.None, 0);
+                    pos, GameTitleColor, 0, origin, GameTitleScale, SpriteEffects.None, 0);
 
                 // Measuring the whole prefix rather than one letter keeps the font's spacing
                 // between letters, e.g. the fourth letter starts at the scaled width of the first
