@@ -69,7 +69,6 @@ namespace Invasion
             }
 
             Rectangle titleSafeArea = game.GraphicsDevice.Viewport.TitleSafeArea;
-            Point backBuffer = WimbledonSettings.Display.BackBufferDimensions.ToPoint();
 
             titleMetrics = GameFonts.TitleSpriteFont.MeasureString(gameTitle);
             titleMetrics.X *= GameFonts.TitleFontScaleVec.X;
