@@ -268,7 +268,7 @@ namespace Invasion
                 }
             }
 
-            save.gameDifficulty = (ushort)(int)Parasitus.GameDifficulty;
+            save.gameDifficulty = (int)Parasitus.GameDifficulty;
 
 
             // find out the next stage to unlock
@@ -321,12 +321,12 @@ namespace Invasion
         private int DetermineWeaponType(Weapon weapon)
         {
             if (weapon is PlasmaRifle)
-                return 0;
+                return TrooperWeaponID.PLASMARIFLE;
             if (weapon is RocketRifle)
-                return 1;
+                return TrooperWeaponID.ROCKETRIFLE;
             if (weapon is FlakRifle)
-                return 2;
-            return 3;
+                return TrooperWeaponID.FLAKRIFLE;
+            return TrooperWeaponID.GRENADELAUNCHER;
         }
 
         /// <summary>
