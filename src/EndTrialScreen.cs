@@ -210,15 +210,15 @@ namespace Invasion
             curPos.X = titlePosition.X;
 
             float xAdvance = 0;
-            Color basectColor = UIDefines.MenuTitleColor;
+            Color baseColor = UIDefines.MenuTitleColor;
             Color shadowColor = UIDefines.MenuTitleShadow;
             float scale = GameFonts.TitleFontScale;
 
             int i;
             for (i = 0; i < gameTitle.Length; i++)
             {
-                basectColor.A = (byte)charFades[i];
-                shadowColor.A = basectColor.A;
+                baseColor.A = (byte)charFades[i];
+                shadowColor.A = baseColor.A;
 
                 // Advance is measured over the whole prefix rather than summed per letter, so
                 // kerning between letters is kept.
@@ -229,7 +229,7 @@ namespace Invasion
                 shadowPos.Y = curPos.Y + 2;
 
                 game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), shadowPos, shadowColor, 0, zero, scale, SpriteEffects.None, 0);
-                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), curPos, basectColor, 0, zero, scale, SpriteEffects.None, 0);
+                game.SpriteBatch.DrawString(GameFonts.TitleSpriteFont, gameTitle[i].ToString(), curPos, baseColor, 0, zero, scale, SpriteEffects.None, 0);
 
                 Vector2 currentLength = GameFonts.TitleSpriteFont.MeasureString(gameTitle.Substring(0, i + 1));
                 xAdvance = currentLength.X * scale;
