@@ -257,7 +257,7 @@ namespace Invasion
             {
                 if (hero.Character.IsColliding(MainRect))
                 {
-                    hero.TakeDamage(this, f, true);
+                    hero.TakeDamage(this, contactDamage, true);
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace Invasion
 	/// </summary>
 	public abstract class BipedalEnemy : BipedalCharacter, Enemy
 	{
-		protected float f = 2f;
+		protected float contactDamage = 2f;
 
 		protected EnemyAI ai;
 		protected XElement node;
@@ -315,8 +315,7 @@ namespace Invasion
 
 			// The fade runs at three times fadeSpeed. The AI only starts once the fade passes 255,
 			// which is clamped so the byte cast below cannot wrap.
-			float elapsedFade = fadeSpeed * (timeDelta) * 3;
-			fade += elapsedFade;
+			fade += fadeSpeed * timeDelta * 3;
 
 			if(fade > 255)
 			{
@@ -367,9 +366,9 @@ namespace Invasion
 			{
 				if(h is InvasionTrooper && h.Character.IsColliding(MainRect))
 				{
-					// Touching this enemy hurts only troopers, by the contact damage f (2), not by
+					// Touching this enemy hurts only troopers, by contactDamage (2), not by
 					// collDamage.
-					h.TakeDamage(this, f, true);
+					h.TakeDamage(this, contactDamage, true);
 				}
 			}
 		}
@@ -430,8 +429,7 @@ namespace Invasion
 		{
 			// Unflinching enemies keep thinking while taking damage. All other enemies pause their
 			// AI until they recover.
-			bool b = (!fadingIn && !isFrozen && (!takingDamage || isUnflinching) && (!fallenDown && !standingUp) && !isDead);
-			return b;
+			return (!fadingIn && !isFrozen && (!takingDamage || isUnflinching) && (!fallenDown && !standingUp) && !isDead);
 		}
 
 		protected override void SetTakeDamageAnim()
