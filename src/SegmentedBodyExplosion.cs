@@ -57,10 +57,8 @@ namespace Invasion {
 
         protected void CreateTiles() {
             tiles = new Tile[6];
-            TileLayer charLayer    = ((Character) owner).ObjectLayer.TileLayer;
-            // Casts the owner to FrameCharacter and its tile to TexturedPrimitive, so the owner
-            // must be both for the pieces to borrow its texture.
-            Texture2D charTexture = ((TexturedPrimitive) ((FrameCharacter) owner).Tile).Texture;
+            TileLayer charLayer = owner.ObjectLayer.TileLayer;
+            Texture2D charTexture = owner.Tile.Texture;
 
             // Head.
             Rectangle baseHeadTile = new Rectangle(264, 88, 9, 6);
