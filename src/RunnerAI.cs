@@ -44,7 +44,7 @@ namespace Invasion {
         #region Methods
 
         public RunnerAI(BipedalEnemy owner, bool doKamikaze, bool isGunnerAI) :
-            base(owner, 0, 2, 6, StringHelper.Home + @"Variables\Runner\ShooterAI.txt") {
+            base(owner, Runner.anim_Run, Runner.anim_Shoot, Runner.anim_Wait, StringHelper.Home + @"Variables\Runner\ShooterAI.txt") {
 
             isKamikaze = doKamikaze;
             this.isGunner = isGunnerAI;
@@ -80,7 +80,7 @@ namespace Invasion {
             }
 
             if (isGunner) {
-                bullets = new Bullets((BipedalCharacter) character, 40, 
+                bullets = new Bullets(character, 40, 
                     @"Effects\\enemybulletsmall.xml", 1f, true,
                     2);
             } else {
@@ -160,7 +160,7 @@ namespace Invasion {
             if (objectLayer.CurrentMap != null) {
                 canFaceRight = objectLayer.SpawnPoint.X > PosX;
             }
-            tile.SetAnimation(canFaceRight ? 9 : 8);
+            tile.SetAnimation(canFaceRight ? Runner.anim_Gunner + 1 : Runner.anim_Gunner);
 
             counter = 0f;
             shotsFired = 0;

@@ -74,7 +74,7 @@ namespace Invasion
         {
             // The path uses a verbatim string with doubled backslashes, so the path it holds keeps
             // both backslashes.
-            bullets = new Bullets(character as BipedalCharacter, 6, @"Effects\\enemybulletsmall.xml", 1, false, 2); 
+            bullets = new Bullets(character, 6, @"Effects\\enemybulletsmall.xml", 1, false, 2);
         }
 
         public override void SetVariables()
@@ -144,10 +144,9 @@ namespace Invasion
             tile.SetAnimation(dirFromHero.X > 0 ? runAnim + 1 : runAnim);
             counter = 0;
 
-            int div = walkLimit / 4;
             // The run distance is a random value from a quarter of walkLimit up to walkLimit. For
             // example, a walkLimit of 200 gives 50 to 199.
-            limit = Gus.NextInt(div, walkLimit);
+            limit = Gus.NextInt(walkLimit / 4, walkLimit);
         }
 
         protected void SetRunOut()
