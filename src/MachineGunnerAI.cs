@@ -100,24 +100,22 @@ namespace Invasion
 
 
         /// <summary>
-        /// The walk animation faces the hero, but if already walking (state 0) it keeps the current
-        /// facing.
+        /// The walk animation faces the hero, but if already walking (RunningIn) it turns to the
+        /// other side.
         /// </summary>
         protected override void SetRunIn()
         {
             int anim = (dirFromHero.X > 0) ? runAnim + 1 : runAnim;
-            if (state == 0)
+            if (state == ShooterAIStates.RunningIn)
             {
-                bool mirrorIn = !FaceRight;
-                anim = mirrorIn ? runAnim + 1 : runAnim;
+                anim = !FaceRight ? runAnim + 1 : runAnim;
             }
-            state = 0;
+            state = ShooterAIStates.RunningIn;
             tile.SetAnimation(anim);
             counter = 0;
-            int limitDev = walkLimit / 2;
             // Next walk length is random between walkLimit and 1.5 times walkLimit, e.g. 40 gives
             // 40 to 60.
-            limit = Gus.NextInt(walkLimit, walkLimit + limitDev);
+            limit = Gus.NextInt(walkLimit, walkLimit + walkLimit / 2);
         }
 
         public override void Dispose()

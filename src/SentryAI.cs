@@ -28,7 +28,7 @@ namespace Invasion
             get{return (Sentry)character;}
         }
 
-        public SentryAI(BipedalEnemy owner) : base(owner, 0, 2, Sentry.anim_Wait, StringHelper.Home + @"Variables\Sentry\ShooterAI.txt")
+        public SentryAI(BipedalEnemy owner) : base(owner, Sentry.anim_Walk, Sentry.anim_Shoot, Sentry.anim_Wait, StringHelper.Home + @"Variables\Sentry\ShooterAI.txt")
         {
             ResetAI();
             shootAndLeave = false;
@@ -122,7 +122,7 @@ namespace Invasion
         {
             // After a shooting burst, a hero within 140 pixels makes the sentry back off instead
             // of waiting.
-            if(state == 1 && Math.Abs(dirFromHero.X) < 140)
+            if(state == SentryAIStates.Shooting && Math.Abs(dirFromHero.X) < 140)
             {
                 SetStepBack();
                 return;
@@ -139,7 +139,7 @@ namespace Invasion
                 SetDive();
                 return;
             }
-            state = 1;
+            state = SentryAIStates.Shooting;
             tile.SetAnimation(dirFromHero.X > 1 ? shootAnim + 1 : shootAnim);
             shotsFired = 0;
             counter = 0;
