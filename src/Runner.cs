@@ -69,7 +69,7 @@ namespace Invasion {
                         canFaceRight = owner.SpawnPoint.X > PosX;
                     }
 
-                    tile.SetAnimation(canFaceRight ? 9 : 8);
+                    tile.SetAnimation(canFaceRight ? anim_Gunner + 1 : anim_Gunner);
                     turret.MirrorHorizontal = !canFaceRight;
 
                     // Update turret pos.
@@ -98,7 +98,7 @@ namespace Invasion {
             // Load tile.
             LoadTile();
 
-            this.deathAnim = 6;
+            this.deathAnim = anim_Wait;
             isUnflinching = true;
             // The AI is built with kamikaze off whatever isKamikaze says, so that argument only
             // affects health.
@@ -106,8 +106,8 @@ namespace Invasion {
 
             // Set facing tile.
             ClosestHero();
-            // Animations 6 and 7 are the wait pair; 7 is used when the hero is to the right.
-            tile.SetAnimation(dirFromHero.X > 0f ? 7 : 6);
+            // The wait pair's mirrored animation is used when the hero is to the right.
+            tile.SetAnimation(dirFromHero.X > 0f ? anim_Wait + 1 : anim_Wait);
 
             // Segmented body explosion.
             bodyExplosion = new SegmentedBodyExplosion(this);
@@ -178,13 +178,14 @@ namespace Invasion {
                 baseTile = new Tile(charLayer);
                 baseTile.Import(node);
 
-                // The last frames of animations 3 and 5 both get a length of 220.
-                baseTile.Animations[3].LastFrame.AnimLength =
-                    baseTile.Animations[5].LastFrame.AnimLength = 220;
+                // The last frames of the mirrored shoot and shoot-up animations both get a length
+                // of 220.
+                baseTile.Animations[anim_Shoot + 1].LastFrame.AnimLength =
+                    baseTile.Animations[anim_ShootUp + 1].LastFrame.AnimLength = 220;
 
                 // Speeds things up a little.
-                for (int i = 0; i < baseTile.Animations[1].Frames.Count; i++) {
-                    baseTile.Animations[1].Frames[i].AnimLength = 80;
+                for (int i = 0; i < baseTile.Animations[anim_Run + 1].Frames.Count; i++) {
+                    baseTile.Animations[anim_Run + 1].Frames[i].AnimLength = 80;
                 }
 
                 // Mirror.
@@ -306,9 +307,7 @@ namespace Invasion {
         public override bool TakeDamage(IGiver giver, float damage, bool stun) {
             if (IsRetard) { return false; }
 
-            bool shouldKill = base.TakeDamage(giver, damage, stun);
-
-            return shouldKill;
+            return base.TakeDamage(giver, damage, stun);
         }
 
         #endregion
