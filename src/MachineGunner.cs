@@ -33,7 +33,6 @@ namespace Invasion
         public MachineGunner(ObjectLayer objectLayer, int maximumHealth, int enemyLevel)
             : base(objectLayer, maximumHealth, enemyLevel)
         {
-            level = level;
             isUnflinching = true;
             maxHealth = health = 25f;
             LoadTile();
@@ -101,9 +100,9 @@ namespace Invasion
         {
             if (baseTile == null)
             {
-                string root = StringHelper.Home + "Characters\\\\Enemies\\\\armor.xml";
+                string path = StringHelper.Home + "Characters\\\\Enemies\\\\armor.xml";
 
-                node = WimbledonGlobal.GetRootNode(root);
+                node = WimbledonGlobal.GetRootNode(path);
 
                 baseTile = new Tile(thisCharLayer);
                 baseTile.Import(node);
@@ -178,7 +177,7 @@ namespace Invasion
         {
 
             bool wasDead = isDead;
-            bool truth = base.TakeDamage(giver, damage, stun);
+            bool hit = base.TakeDamage(giver, damage, stun);
             if (!wasDead && isDead)
             {
                 if (giver is BipedalCharacter)
@@ -187,7 +186,7 @@ namespace Invasion
                 }
             }
 
-            return truth;
+            return hit;
         }
 
         /// <summary>
