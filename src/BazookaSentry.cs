@@ -132,8 +132,7 @@ namespace Invasion
         }
         public override bool TakeDamage(IGiver giver, float damage, bool stun)
         {
-            bool result = base.TakeDamage(giver, damage, stun);
-            return result;
+            return base.TakeDamage(giver, damage, stun);
         }
     }
 }

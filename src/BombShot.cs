@@ -133,8 +133,7 @@ namespace Invasion
                 if (c == null)
                 {
                     // When the hero is not hit, any solid terrain also sets the bomb off.
-                    TerrainObject tob = owner.Terrain.IsCollidingWithRestNoNotSolid(mask);
-                    if (tob != null)
+                    if (owner.Terrain.IsCollidingWithRestNoNotSolid(mask) != null)
                     {
                         Explode();
                     }

@@ -97,8 +97,7 @@ namespace Invasion
         protected void SetWait()
         {
             state = GrenadeAIStates.Waiting;
-            int add = FindAddAnim();
-            tile.SetAnimation(Sentry.anim_Wait + add);
+            tile.SetAnimation(Sentry.anim_Wait + FindAddAnim());
             counter = 0;
             // Wait length is chosen between waitLimit and 1.5 times it, for example 100 to 149 for
             // a waitLimit of 100.
@@ -140,8 +139,7 @@ namespace Invasion
                 return;
             state = GrenadeAIStates.ThrowGrenade;
             counter = 0;
-            int add = FindAddAnim();
-            tile.SetAnimation(Sentry.anim_ThrowGrenade + add);
+            tile.SetAnimation(Sentry.anim_ThrowGrenade + FindAddAnim());
             blueFlare.AutoAdding = false;
             playedSound = false;
         }
@@ -165,8 +163,7 @@ namespace Invasion
             }
             if(tile.CurrentAnimation.Finished)
             {
-                Vector2 launchPos = character.CentrePos;
-                grenade.Launch(launchPos, FaceRight);
+                grenade.Launch(character.CentrePos, FaceRight);
                 SetWait();
             }
         }
