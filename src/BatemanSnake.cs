@@ -128,11 +128,10 @@ namespace Invasion
             string fileName = StringHelper.Home + @"Characters\\Enemies\\Batemanhead.xml";
 	        node = WimbledonGlobal.GetRootNode( fileName );
             actor.Import(node);
-            // Anim indices 0 and 2 match neckanim_Scan and neckanim_NeckWhack; Scan must not loop
-            // because HandleWait counts Finished events.
+            // Scan must not loop because HandleWait counts Finished events.
             actor.TimeMultiplier = 2;
-            actor.Anims[0].Loop = false;
-            actor.Anims[2].TimeMultiplier = 1.5f;
+            actor.Anims[neckanim_Scan].Loop = false;
+            actor.Anims[neckanim_NeckWhack].TimeMultiplier = 1.5f;
             actor.FaceLeftDev = new Vector3(128, 0, 0);
             SetFaceRight(true);
             // Terrain collision is switched off and gravity ignored so the head is placed only by
@@ -163,8 +162,8 @@ namespace Invasion
         public override bool TakeDamage(IGiver giver, float damage, bool stun)
         {
             // The head cannot be hurt while playing dead or during the lunge.
-            if (ai.State == (int)BatemanSnakeAI.BatemanSnakeStates.PlayDead || 
-                ai.State == (int)BatemanSnakeAI.BatemanSnakeStates.NeckWhack)
+            if (ai.State == BatemanSnakeAI.BatemanSnakeStates.PlayDead || 
+                ai.State == BatemanSnakeAI.BatemanSnakeStates.NeckWhack)
             {
                 return false;
             }

@@ -162,16 +162,16 @@ namespace Invasion
             projectile.Update();
             switch (state)
             {
-                case (int)BatemanSnakeStates.Wait:
+                case BatemanSnakeStates.Wait:
                     HandleWait();
                     break;
-                case (int)BatemanSnakeStates.NeckWhack:
+                case BatemanSnakeStates.NeckWhack:
                     HandleNeckWhack();
                     break;
-                case (int)BatemanSnakeStates.SpitFire:
+                case BatemanSnakeStates.SpitFire:
                     HandleSpitFire();
                     break;
-                case (int)BatemanSnakeStates.PlayDead:
+                case BatemanSnakeStates.PlayDead:
                     HandlePlayDead();
                     break;
             }
@@ -180,8 +180,8 @@ namespace Invasion
         protected void SetWait()
         {
             iterations = 0;
-            state = (int)BatemanSnakeStates.Wait;
-            character.SetAnimation((int)BatemanSnake.neckanim_Scan);
+            state = BatemanSnakeStates.Wait;
+            character.SetAnimation(BatemanSnake.neckanim_Scan);
         }
 
         public void SetEntry()
@@ -251,8 +251,8 @@ namespace Invasion
         /// </summary>
         protected void SetNeckWhack()
         {
-            state = (int)BatemanSnakeStates.NeckWhack;
-	        character.SetAnimation( (int)BatemanSnake.neckanim_NeckWhack );
+            state = BatemanSnakeStates.NeckWhack;
+	        character.SetAnimation( BatemanSnake.neckanim_NeckWhack );
             lockedOn = false;
             preCoil = false;
             whackRoof = false;
@@ -281,14 +281,14 @@ namespace Invasion
 
         protected void SetSpitFire()
         {
-            state = (int)BatemanSnakeStates.SpitFire;
-            character.SetAnimation((int)BatemanSnake.neckanim_ShootGround);
+            state = BatemanSnakeStates.SpitFire;
+            character.SetAnimation(BatemanSnake.neckanim_ShootGround);
             dropFireLit = false;
         }
 
         public void SetPlayDead()
         {
-            state = (int)BatemanSnakeStates.PlayDead;
+            state = BatemanSnakeStates.PlayDead;
             counter = 0;
         }
 
@@ -449,7 +449,7 @@ namespace Invasion
                 }
                 if (snake.Actor.CurrentAnim.Finished)
                 {
-                    character.SetAnimation(7);
+                    character.SetAnimation(BatemanSnake.neckAnim_PlayDead);
                 }
                 else
                 {
