@@ -212,7 +212,7 @@ namespace Invasion
             }
 
             SetAnimation(anim_Die);
-            head.SetAnimation(2);
+            head.SetAnimation(neckanim_NeckWhack);
             SoundEngine.PauseBGM();
             MaskIgnoreGravity = false;
             states.Clear();
@@ -266,8 +266,7 @@ namespace Invasion
 
             // Fade drops by 1.5 per unit of time and is clamped at zero, so it never goes
             // negative.
-            float cutFade = (1.5f * timeDelta);
-            fade -= cutFade;
+            fade -= 1.5f * timeDelta;
             if (fade < 0f)
                 fade = 0f;
             deathCounter += timeDelta;
@@ -301,7 +300,7 @@ namespace Invasion
             actor = new TweenActor(SceneManager, Vector3.Zero, camera, 1, "Bateman");
             actor.Import(node);
             actor.TimeMultiplier = 2f;
-            actor.Anims[0].Loop = true;
+            actor.Anims[anim_Wait].Loop = true;
             actor.Anims[1].TimeMultiplier = 4f;
             actor.Depth = 1;
             actor.FaceLeftDev = new Vector3(128f, 0, 0);
@@ -312,8 +311,8 @@ namespace Invasion
             node = WimbledonGlobal.GetRootNode(path);
             head.Import(node);
             head.TimeMultiplier = 2f;
-            head.Anims[0].Loop = false;
-            head.Anims[2].TimeMultiplier = 1.5f;
+            head.Anims[neckanim_Scan].Loop = false;
+            head.Anims[neckanim_NeckWhack].TimeMultiplier = 1.5f;
             head.FaceLeftDev = new Vector3(128f, 0, 0);
             head.FaceRight = false;
             heartMask = new RectangleF(0f, 0f, 20f, 20f);
@@ -354,13 +353,10 @@ namespace Invasion
 
         protected override bool EndFall()
         {
-            // The screen shakes only when landing out of state 3 with the jump animation playing.
-            if (states.Contains(3) && actor.CurrentAnimIndex == anim_Jump)
+            // The screen shakes only when landing from an attack with the jump animation playing.
+            if (states.Contains(State.Attack) && actor.CurrentAnimIndex == anim_Jump)
                 ObjectLayer.ShakeScreen(false);
-            bool stop = base.EndFall();
-            if (!stop)
-                return false;
-            return true;
+            return base.EndFall();
         }
 
         protected override void UpdateMaskPos()
@@ -520,7 +516,7 @@ namespace Invasion
                 // Props also start their idle animation at a random time within its length.
                 if (frank.IsProp)
                     frank.actor.CurrentAnim.SetTime(
-                        (float)Gus.NextInt(0, frank.actor.CurrentAnim.FrameList[frank.actor.CurrentAnim.FrameList.Count - 1].FrameTime));
+                        Gus.NextInt(0, frank.actor.CurrentAnim.FrameList[frank.actor.CurrentAnim.FrameList.Count - 1].FrameTime));
             }
 
             public override void SetVariables()
@@ -560,7 +556,7 @@ namespace Invasion
                 // The heartbeat sound waits at least 80 units between plays. Props stay silent.
                 if (heartbeatSoundCounter > 80f)
                 {
-                    float scale = (float)Math.Abs(1f - frank.actor.Limbs[6].Scale.X);
+                    float scale = Math.Abs(1f - frank.actor.Limbs[6].Scale.X);
                     if (scale < 0.1f)
                     {
                         heartbeatSoundCounter = 0f;
@@ -651,7 +647,7 @@ namespace Invasion
                         frank.head.CurrentAnim.Loop = false;
                 }
                 if (frank.head.CurrentAnim.Finished)
-                    frank.Actor.Anims[0].Loop = false;
+                    frank.Actor.Anims[anim_Wait].Loop = false;
                 if (frank.Actor.CurrentAnim.Finished &&
                     frank.head.CurrentAnim.Finished)
                 {
@@ -671,7 +667,7 @@ namespace Invasion
             {
                 state = ChaserStates.Entry;
                 frank.SetAnimation(anim_Wait);
-                frank.head.SetAnimation(2);
+                frank.head.SetAnimation(neckanim_NeckWhack);
                 counter = 0;
                 lockedOn = false;
                 preWalked = false;
@@ -860,7 +856,7 @@ namespace Invasion
                 if (counter >= waitLimit)
                     frank.head.CurrentAnim.Loop = false;
                 if (frank.head.CurrentAnim.Finished)
-                    frank.Actor.Anims[0].Loop = false;
+                    frank.Actor.Anims[anim_Wait].Loop = false;
                 if (frank.Actor.CurrentAnim.Finished &&
                     frank.head.CurrentAnim.Finished)
                 {
@@ -1009,9 +1005,8 @@ namespace Invasion
                 leftFoot.X -= leftFoot.Width / 2f;
                 rightFoot.Pos = frank.actor.Limbs[16].Centre;
                 rightFoot.X -= leftFoot.Width / 2f;
-                bool hero = RectangleF.IsCollision(leftFoot, check) ||
+                return RectangleF.IsCollision(leftFoot, check) ||
                     RectangleF.IsCollision(rightFoot, check);
-                return hero;
             }
 
             protected void Walk(float speed)
