@@ -194,8 +194,7 @@ namespace Invasion
             }
             // fade drops by 3 per time unit and is clamped at 0. DeathFade later resets it to 255
             // once, to run a second pass.
-            float speedLimit = 3f * timeDelta;
-            fade -= speedLimit;
+            fade -= 3f * timeDelta;
             if (fade < 0)
                 fade = 0;
 
@@ -212,7 +211,7 @@ namespace Invasion
         protected override void DeathFade(Tile tile, Vector2 rand)
         {
             // Jitter is computed from rand but is not applied to the tile.
-            Vector2 randIn = new Vector2((int)Gus.NextInt((int)(-rand.X), (int)rand.X), (int)Gus.NextInt((int)(-rand.Y), (int)rand.Y));
+            Vector2 randIn = new Vector2(Gus.NextInt((int)(-rand.X), (int)rand.X), Gus.NextInt((int)(-rand.Y), (int)rand.Y));
             byte colRGB = (byte)fade;
             if (hasFaded)
             {
@@ -273,15 +272,14 @@ namespace Invasion
             actor = new TweenActor(SceneManager, Vector3.Zero, camera, 1, "Frank");
             actor.Import(node);
             
-            // Per-animation multipliers stack on the actor's global multiplier of 3. Index 0 is
-            // wait, which loops at half speed, 1 is walk, 2 is jump and 4 is swipe, matching the
-            // anim_ constants. The boss walks at 0.8 of normal speed.
+            // Per-animation multipliers stack on the actor's global multiplier of 3. Wait loops at
+            // half speed, and the boss walks at 0.8 of normal speed.
             actor.TimeMultiplier = 3f;
-            actor.Anims[0].Loop = true;
-            actor.Anims[0].TimeMultiplier = 0.5f;
-            actor.Anims[1].TimeMultiplier = isBossFrank ? 0.8f : 1f;
-            actor.Anims[4].TimeMultiplier = 0.5f;
-            actor.Anims[2].TimeMultiplier = 0.5f;
+            actor.Anims[anim_Wait].Loop = true;
+            actor.Anims[anim_Wait].TimeMultiplier = 0.5f;
+            actor.Anims[anim_Walk].TimeMultiplier = isBossFrank ? 0.8f : 1f;
+            actor.Anims[anim_Swipe].TimeMultiplier = 0.5f;
+            actor.Anims[anim_Jump].TimeMultiplier = 0.5f;
             actor.FaceLeftDev = new Vector3(32, 0, 0);
             actor.FaceRight = false;
             // The boss uses a narrower, shorter collision box than a regular Frank.
@@ -316,10 +314,7 @@ namespace Invasion
             // Landing from the jump attack shakes the screen. Other landings do not.
             if (states.Contains(State.Attack) && actor.CurrentAnimIndex == anim_Jump)
                 ObjectLayer.ShakeScreen(false);
-            bool flag = base.EndFall();
-            if (!flag)
-                return false;
-            return true;
+            return base.EndFall();
         }
 
         #region Frank AI class
@@ -697,7 +692,7 @@ namespace Invasion
                 // Stops the wait loop so the current cycle finishes and then triggers the next
                 // choice.
                 if (counter >= waitLimit)
-                    frank.Actor.Anims[0].Loop = false;
+                    frank.Actor.Anims[Frank.anim_Wait].Loop = false;
                 if (frank.Actor.CurrentAnim.Finished)
                 {
                     ChooseNextAttack();
@@ -804,7 +799,7 @@ namespace Invasion
             {
                 state = FrankAIStates.Wait;
                 counter = 0;
-                frank.Actor.Anims[0].Loop = true;
+                frank.Actor.Anims[Frank.anim_Wait].Loop = true;
                 character.SetAnimation(Frank.anim_Wait);
                 frank.SetFaceRight(dirFromHero.X > 0);
             }
@@ -816,7 +811,7 @@ namespace Invasion
                 state = FrankAIStates.Move;
                 counter = 0;
                 preWalked = false;
-                frank.Actor.Anims[0].Loop = true;
+                frank.Actor.Anims[Frank.anim_Wait].Loop = true;
                 lastMove = FrankAIStates.Move;
                 frank.SetFaceRight(dirFromHero.X > 0);
                 SoundEngine.PlaySound("CyborgGladiator");
