@@ -57,13 +57,13 @@ namespace Invasion
             protected Cue horse;
 
             /// <summary>
-            /// The ghoul cannot flinch while in base state 1.
+            /// The ghoul cannot flinch while attacking.
             /// </summary>
             public override bool CanFlinch
             {
                 get
                 {
-                    return state != 1;
+                    return state != PatrolAndAttackStates.Attack;
                 }
             }
 
@@ -247,7 +247,7 @@ namespace Invasion
             {
                 diveIterations++;
                 state = GhoulStates.Dive;
-                tile.SetAnimation(dirFromHero.X > 0 ? 9 : 8);
+                tile.SetAnimation(dirFromHero.X > 0 ? Ghoul.anim_Chase + 1 : Ghoul.anim_Chase);
                 tile.CurrentAnimation.Loop = true;
                 hasDived = false;
                 counter = 0;
@@ -544,7 +544,7 @@ namespace Invasion
                 state = RushingStates.RushingIn;
                 hasJumped = false;
                 tile.Animate = true;
-                tile.SetAnimation(dirFromHero.X > 0 ? 9 : 8);
+                tile.SetAnimation(dirFromHero.X > 0 ? Ghoul.anim_Chase + 1 : Ghoul.anim_Chase);
                 horse.Resume();
             }
 
@@ -774,9 +774,8 @@ namespace Invasion
         {
             base.FindTerrainDir();
 
-            int runAcc = 600;
             // A walk frame length of 600 is a pause frame. The ghoul stops moving on it.
-            if (IsAnim(anim_Walk) && tile.CurrentFrame.AnimLength == runAcc)
+            if (IsAnim(anim_Walk) && tile.CurrentFrame.AnimLength == 600)
             {
                 this.leftDir = this.rightDir = Vector2.Zero;
             }
