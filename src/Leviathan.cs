@@ -14,7 +14,7 @@ namespace Invasion
 {
     public class Leviathan : SegmentedEnemy
     {
-        public const float deathCounterLimit = 200.000000f;
+        public const float deathCounterLimit = 200f;
 
         protected float deathCounter;
 
@@ -78,15 +78,15 @@ namespace Invasion
 
             // Health is 80 on Normal, 100 on Hard and 50 on Easy, replacing the maximumHealth
             // passed in.
-            float health_x = 80;
+            float healthToSet = 80;
 
             if (Parasitus.GameDifficulty == Difficulty.Hard)
-                health_x = (80 * 1.25f);
+                healthToSet = (80 * 1.25f);
 
             if (Parasitus.GameDifficulty == Difficulty.Easy)
-                health_x = 50;
+                healthToSet = 50;
 
-            health = maxHealth = health_x;
+            health = maxHealth = healthToSet;
 
             SetVariables();
             IgnoreGravity = true;
@@ -182,9 +182,7 @@ namespace Invasion
 
             // Fade runs in two passes: first tiles darken from white to black, then fade resets to
             // 255 and the black tiles lose alpha until CompletelyFaded.
-            float alpharate = 1.5f * timeDelta;
-
-            fade -= alpharate;
+            fade -= 1.5f * timeDelta;
 
             if (fade < 0f)
                 fade = 0f;
@@ -209,23 +207,23 @@ namespace Invasion
 
         protected override void DeathFade(Tile tile, Vector2 rand)
         {
-            Vector2 randPos = new Vector2((float)Gus.NextInt((int)-rand.X, (int)rand.X), (float)Gus.NextInt((int)-rand.Y, (int)rand.Y));
+            Vector2 randPos = new Vector2(Gus.NextInt((int)-rand.X, (int)rand.X), Gus.NextInt((int)-rand.Y, (int)rand.Y));
 
             // Fade is clamped at zero in Die and reset to 255, so this cast stays within byte
             // range.
-            byte fDt = (byte)fade;
+            byte colRGB = (byte)fade;
 
             if (hasFaded)
             {
-                tile.SetVertColour(-1, new Color((byte)0, (byte)0, (byte)0, (byte)fDt));
+                tile.SetVertColour(-1, new Color((byte)0, (byte)0, (byte)0, colRGB));
                 // This runs per limb, so only the first limb to reach zero alpha calls
                 // CompletelyFaded.
-                if (fDt == (byte)0 && !completelyFaded)
+                if (colRGB == 0 && !completelyFaded)
                     CompletelyFaded();
             }
             else
             {
-                tile.SetVertColour(-1, new Color((byte)fDt, (byte)fDt, (byte)fDt));
+                tile.SetVertColour(-1, new Color(colRGB, colRGB, colRGB));
 
                 // The 2.5 margin switches to the second pass just before the colour reaches zero.
                 if (fade - 2.5f <= 0f)
@@ -308,8 +306,8 @@ namespace Invasion
 
         public override bool TakeDamage(IGiver giver, float damage, bool stun)
         {
-            // In AI state 5 a hit wakes the boss instead of causing damage.
-            if (ai.State == 5)
+            // While the boss is a statue a hit wakes it instead of causing damage.
+            if (ai.State == LeviathanAI.LeviathanAIStates.Statue)
             {
                 ((LeviathanAI)ai).Awake();
                 return false;

@@ -415,7 +415,7 @@ namespace Invasion
 
                 if (leviathan.Wings.CurrentAnim.Finished == true)
                 {
-                    leviathan.Wings.SetAnimation(0);
+                    leviathan.Wings.SetAnimation(Leviathan.anim_Wait);
                     leviathan.Actor.CurrentAnim.Animate = true;
                     leviathanDust.AutoAdding = false;
                     character.SetBossBattleBGM();

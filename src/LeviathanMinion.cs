@@ -128,11 +128,11 @@ namespace Invasion
 
             Hero hero = null;
 
-            int num;
-            num = 64;
+            int spread;
+            spread = 64;
 
             Vector2 dev;
-            dev = new Vector2(Gus.NextInt(-num, num), Gus.NextInt(-num, num));
+            dev = new Vector2(Gus.NextInt(-spread, spread), Gus.NextInt(-spread, spread));
             // Aims at the nearest hero from a point up to 64 units off the real position, so
             // several minions spread out rather than stacking.
             owner.ObjectLayer.DistFromClosestHero(effect.Pos + dev, ref direction, ref hero);
