@@ -179,9 +179,7 @@ namespace Invasion
 
             // Levels 1 and 2 give 3 health and swipe 4. Level 3 gives 20 health and swipe 6. Any
             // other level keeps 3 health and the constructor's swipe 5.
-            int switchInt = (int)level;
-
-            switch (switchInt)
+            switch (level)
             {
                 case 1:
 
@@ -214,9 +212,7 @@ namespace Invasion
 
             textureName = "zombie";
 
-            switchInt = (int)level;
-
-            switch (switchInt)
+            switch (level)
             {
                 case 1:
 
@@ -284,9 +280,7 @@ namespace Invasion
             if (hero == null)
                 return;
 
-            float damage = swipeStrength;
-
-            CheckAttack(hero.BodyMask.TerrainObject, damage);
+            CheckAttack(hero.BodyMask.TerrainObject, swipeStrength);
         }
 
         public override void Dispose()
@@ -346,11 +340,11 @@ namespace Invasion
                 node = WimbledonGlobal.GetRootNode(sNodePath);
 
                 baseTile = new Tile(charLayer);
-                ((Tile)baseTile).Import(node);
+                baseTile.Import(node);
 
                 // Frame 4 of the fall-down animation is held for 750, a long pause before the
                 // zombie gets up.
-                baseTile.Animations[10].Frames[4].AnimLength = 750;
+                baseTile.Animations[anim_FallDown].Frames[4].AnimLength = 750;
 
                 // Pairs even and odd animations as mirror twins. This assumes the XML defines an
                 // even number of animations.
@@ -384,7 +378,7 @@ namespace Invasion
                         FrameAnimation deathAnim = new FrameAnimation(0, false);
                         // The frames are taken from the sheet at x = 384 + 16c and y = 384 + 64d,
                         // for example (400, 448) when c and d are both 1.
-                        deathAnim.AddFrame(new Frame(baseTile.CurrentFrame.Texture, new Vector2(384 + (anim_Corpse * c), 384 + (64 * d)), new Vector2(12, 52), Vector2.Zero, anim_FallDown, mirror, false));
+                        deathAnim.AddFrame(new Frame(baseTile.CurrentFrame.Texture, new Vector2(384 + (16 * c), 384 + (64 * d)), new Vector2(12, 52), Vector2.Zero, 10, mirror, false));
                         deathAnim.AddDeviation(new Vector2(40, 42));
 
                         baseTile.AddAnimation(deathAnim);
