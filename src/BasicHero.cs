@@ -91,7 +91,7 @@ namespace Invasion
         public int ScoreMultiplier { get { return scoreMultiplier; } set { scoreMultiplier = value; } }
         public int WeaponIndex { get { return weapon.GetWeaponIndex; } }
         public bool IsFlipping { get { return states.Contains(flip); } }
-        public bool IsBailing { get { return states.Contains(8); } }
+        public bool IsBailing { get { return states.Contains(Invasion.HeroStates.bail); } }
 
         protected float turboMul
         {
@@ -126,8 +126,7 @@ namespace Invasion
                 // Falls back to 1 when neither running nor leaping, so callers never get zero.
                 if (states.Contains(running))
                 {
-                    float speed = Math.Abs(runningSpeed);
-                    return speed;
+                    return Math.Abs(runningSpeed);
                 }
                 else if (isAirborne && leapSpeed != 0f)
                 {
@@ -145,7 +144,7 @@ namespace Invasion
                 {
                     // JetPackActivated is tested inside the loop, so an empty state list reports
                     // grounded even while a jetpack is active.
-                    if (states[i] == falling || states[i] == 1 || states[i] == wallSlide || JetPackActivated)
+                    if (states[i] == falling || states[i] == State.Jump || states[i] == wallSlide || JetPackActivated)
                         return true;
                 }
                 return false;
@@ -253,8 +252,8 @@ namespace Invasion
                 }
                 else if (exclaCounter < 255)
                 {
-                    byte val = (byte)exclaCounter;
-                    source.SetVertColour(-1, new Color(val, val, val));
+                    byte shade = (byte)exclaCounter;
+                    source.SetVertColour(-1, new Color(shade, shade, shade));
                 }
             }
         }
@@ -590,21 +589,21 @@ namespace Invasion
             }
         }
 
-        public void SetRumble(float val)
+        public void SetRumble(float strength)
         {
             // The rumble setting forces zero but the call still runs, so turning rumble off also
             // stops any vibration in progress.
             if (!WimbledonSettings.Input.Rumble)
             {
-                val = 0;
+                strength = 0;
             }
             if (playerDevice == PlayerDevice.Device1)
             {
-                GamePad.SetVibration(InputHelper.Player1Index, val, val);
+                GamePad.SetVibration(InputHelper.Player1Index, strength, strength);
             }
             if (playerDevice == PlayerDevice.Device2)
             {
-                GamePad.SetVibration(InputHelper.Player2Index, val, val);
+                GamePad.SetVibration(InputHelper.Player2Index, strength, strength);
             }
         }
 
@@ -763,8 +762,7 @@ namespace Invasion
         {
             if (controls["crawl", true])
             {
-                bool canCrawl = CheckCanCrawl();
-                if (canCrawl)
+                if (CheckCanCrawl())
                 {
                     SetCrawl();
                 }
@@ -841,8 +839,7 @@ namespace Invasion
 
         protected virtual bool CheckCanJump()
         {
-            bool can = !(isAirborne || states.Contains(crawl) || IsBlocking || fallenDown || IsAttacking || IsThrownBack || standingUp);
-            return can;
+            return !(isAirborne || states.Contains(crawl) || IsBlocking || fallenDown || IsAttacking || IsThrownBack || standingUp);
         }
 
         protected void CheckJump()
@@ -1035,8 +1032,8 @@ namespace Invasion
             }
             // Even animation indices face left and odd ones face right, matching SetRunAnim's
             // anim++ for rightward runs.
-            int val = tile.CurAnim % 2;
-            return (movingRight && val == 0) || (!movingRight && val == 1);
+            int directionIndex = tile.CurAnim % 2;
+            return (movingRight && directionIndex == 0) || (!movingRight && directionIndex == 1);
         }
 
         protected bool MoonWalkPressed()
@@ -1204,9 +1201,8 @@ namespace Invasion
                 return;
             }
             wallDirt.AutoAdding = true;
-            // State 1 is the jump state, as in HandleJump. It is removed with falling so a wall
-            // slide replaces both.
-            states.Remove(1);
+            // The jump state is removed with falling so a wall slide replaces both.
+            states.Remove(State.Jump);
             states.Remove(falling);
             states.Add(wallSlide);
             tile.SetAnimation(Collision.Right ? wallJumpAnim + 1 : wallJumpAnim);
@@ -1263,8 +1259,7 @@ namespace Invasion
         public virtual void SetBail()
         {
             takingDamage = false;
-            float flipAccel = flipSpeed;
-            leapSpeed = FaceRight ? flipAccel : -flipAccel;
+            leapSpeed = FaceRight ? flipSpeed : -flipSpeed;
             StartJump();
             jumpSpeed = jumping.TargetSpeed * 0.75f;
             tile.SetAnimation(FaceRight ? flipAnim + 1 : flipAnim);
@@ -1460,7 +1455,7 @@ namespace Invasion
 
         protected override void HandleJump()
         {
-            if(!states.Contains(1))
+            if(!states.Contains(State.Jump))
             {
                 return;
             }
@@ -1468,7 +1463,7 @@ namespace Invasion
             // button gives higher jumps.
             if(jumpSpeed < 0 || !controls["Jump", true])
             {
-                states.Remove(1);
+                states.Remove(State.Jump);
                 SetFall();
                 return;
             }
@@ -1476,7 +1471,7 @@ namespace Invasion
             // more.
             if(Collision.Top)
             {
-                states.Remove(1);
+                states.Remove(State.Jump);
                 SetFall();
             }
             jumpSpeed -= jumping.Accel * timeDelta;
