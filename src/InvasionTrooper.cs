@@ -133,16 +133,16 @@ namespace Invasion
         {
             switch (index)
             {
-                case 0:
+                case TrooperWeaponID.PLASMARIFLE:
                     weapon = plasmaRifle;
                     break;
-                case 1:
+                case TrooperWeaponID.ROCKETRIFLE:
                     weapon = rocketRifle;
                     break;
-                case 2:
+                case TrooperWeaponID.FLAKRIFLE:
                     weapon = flakRifle;
                     break;
-                case 3:
+                case TrooperWeaponID.GRENADELAUNCHER:
                     weapon = grenadeRifle;
                     break;
             }
@@ -152,16 +152,16 @@ namespace Invasion
         {
             switch (index)
             {
-                case 0:
+                case TrooperWeaponID.PLASMARIFLE:
                     secondaryWeapon = plasmaRifle;
                     break;
-                case 1:
+                case TrooperWeaponID.ROCKETRIFLE:
                     secondaryWeapon = rocketRifle;
                     break;
-                case 2:
+                case TrooperWeaponID.FLAKRIFLE:
                     secondaryWeapon = flakRifle;
                     break;
-                case 3:
+                case TrooperWeaponID.GRENADELAUNCHER:
                     secondaryWeapon = grenadeRifle;
                     break;
             }
@@ -245,9 +245,8 @@ namespace Invasion
 
         protected override bool CanRun()
         {
-            // State 9 is the slide, so running is blocked while sliding, aiming straight up, or
-            // riding.
-            if (aimStraightUp || states.Contains(9) || JetPackActivated || BikeActivated)
+            // Running is blocked while sliding, aiming straight up, or riding.
+            if (aimStraightUp || states.Contains(InvasionTrooperState.slide) || JetPackActivated || BikeActivated)
                 return false;
 
             return !fallenDown && !thrownBack && !IsTakingDamage && !standingUp;
@@ -279,7 +278,7 @@ namespace Invasion
 
         protected override bool CheckCanCrawl()
         {
-            bool canPerform = !states.Contains(4) &&
+            bool canPerform = !states.Contains(crawl) &&
                               !isAirborne &&
                               !IsDown &&
                               !IsThrownBack &&
@@ -288,7 +287,7 @@ namespace Invasion
 
             // Crawling is also refused during a slide.
             if (canPerform)
-                canPerform = !states.Contains(9);
+                canPerform = !states.Contains(InvasionTrooperState.slide);
 
             return canPerform;
         }
@@ -378,13 +377,13 @@ namespace Invasion
 
             if (!isRight)
             {
-                Pos -= leftDir * (float)crawlSpeed * timeDelta;
+                Pos -= leftDir * crawlSpeed * timeDelta;
                 if (tile.CurAnim != crawlAnim)
                     tile.SetAnimation(crawlAnim);
             }
             else
             {
-                Pos += rightDir * (float)crawlSpeed * timeDelta;
+                Pos += rightDir * crawlSpeed * timeDelta;
                 // Moving right uses the odd (right-facing) crawl clip; it is set only on change so
                 // the clip does not restart every frame.
                 if (tile.CurAnim != (crawlAnim + 1))
@@ -532,7 +531,7 @@ namespace Invasion
         {
             if (states.Count == 0 && !takingDamage && !isDead && !JetPackActivated && !BikeActivated)
             {
-                states.Remove(5);
+                states.Remove(wallSlide);
 
                 // Return to standing unless already standing or aiming up. A shot clip is kept
                 // through its first two frames or while the weapon still fires, and the
@@ -561,7 +560,7 @@ namespace Invasion
 
             // 360 / 12 = 30 degrees per time unit, one full turn every 12 units, with the
             // direction taken from facing.
-            float rollSpd = (float)360 / 12;
+            float rollSpd = 360f / 12;
             rollSpd *= timeDelta;
 
             tile.Roll += FaceRight ? rollSpd : -rollSpd;
@@ -569,8 +568,8 @@ namespace Invasion
 
         protected bool CheckAimStraightUp()
         {
-            // State 4 blocks straight-up aim; the other checks here refuse it in the same state.
-            if (states.Contains(4))
+            // Crawling blocks straight-up aim; the other checks here refuse it in the same state.
+            if (states.Contains(crawl))
                 return false;
 
             // Straight-up aim needs both shoulders and ground contact; the transition clip plays
@@ -607,7 +606,7 @@ namespace Invasion
             }
 
 
-            bool aimCond = IsAnim(anim_Jump) || IsAnim(anim_Fall);
+            bool inAirAnim = IsAnim(anim_Jump) || IsAnim(anim_Fall);
             if (!aimUp && !AimStraightUp)
             {
                 if (AimUpPressed())
@@ -617,12 +616,12 @@ namespace Invasion
                         aimUp = true;
                         SetCorrespondingAnim(anim_RunShootUp);
                     }
-                    else if (IsAnim(anim_Stand) || IsAnim(anim_Shoot) || aimCond)
+                    else if (IsAnim(anim_Stand) || IsAnim(anim_Shoot) || inAirAnim)
                     {
                         aimUp = true;
                         bool check = false;
 
-                        if (!aimCond)
+                        if (!inAirAnim)
                         {
                             check = CheckAimStraightUp();
                             if (!check)
@@ -669,9 +668,8 @@ namespace Invasion
                         AimStraightUp = false;
                 }
 
-                // Aim is dropped once the clip is no longer an aim-up one. 8 is anim_RunShootUp,
-                // the left-facing run clip.
-                if (!IsAnim(8) && !IsAnim(anim_StandShootUp) && !IsAnim(anim_DuckShootUp) &&
+                // Aim is dropped once the clip is no longer an aim-up one.
+                if (!IsAnim(anim_RunShootUp) && !IsAnim(anim_StandShootUp) && !IsAnim(anim_DuckShootUp) &&
                     !IsAnim(anim_ShootStraightUp) && !IsAnim(anim_JumpShootUp))
                     aimUp = false;
             }
@@ -683,7 +681,7 @@ namespace Invasion
             base.StartJump();
 
             // Jumping out of a slide ends it and carries full running speed into the leap.
-            if (states.Contains(9))
+            if (states.Contains(InvasionTrooperState.slide))
             {
                 DeactivateSlide();
                 leapSpeed = FaceRight ? runningSpeed : -runningSpeed;
@@ -702,7 +700,7 @@ namespace Invasion
             // Even ids face left and odd ids face right; ids 4..9 are the three run clip pairs.
             int directionIndex = tile.CurAnim % 2;
             bool sameDirection = (directionIndex == 0 && !runRight) || (directionIndex == 1 && runRight);
-            bool isRunningAnim = tile.CurAnim >= 4 && tile.CurAnim <= 9;
+            bool isRunningAnim = tile.CurAnim >= anim_Run && tile.CurAnim <= anim_RunShootUp + 1;
 
             if (sameDirection && isRunningAnim)
             {
@@ -751,8 +749,8 @@ namespace Invasion
             }
 
             deadTime = TimeHelper.GetTotalTicks;
-            states.Remove(3);
-            states.Remove(1);
+            states.Remove(falling);
+            states.Remove(State.Jump);
             controls.Enable = false;
             MaskIgnoreGravity = false;
         }
@@ -787,8 +785,8 @@ namespace Invasion
 
         public override void CompletelyKill()
         {
-            states.Remove(3);
-            states.Remove(1);
+            states.Remove(falling);
+            states.Remove(State.Jump);
             controls.Enable = false;
             MaskIgnoreGravity = false;
             ObjectLayer.TileLayer.RemoveTile(tile);
@@ -862,16 +860,16 @@ namespace Invasion
             Weapon temp = weapon;
             switch (weaponID)
             {
-                case 0:
+                case TrooperWeaponID.PLASMARIFLE:
                     weapon = plasmaRifle;
                     break;
-                case 2:
+                case TrooperWeaponID.FLAKRIFLE:
                     weapon = flakRifle;
                     break;
-                case 1:
+                case TrooperWeaponID.ROCKETRIFLE:
                     weapon = rocketRifle;
                     break;
-                case 3:
+                case TrooperWeaponID.GRENADELAUNCHER:
                     weapon = grenadeRifle;
                     break;
             }
@@ -886,16 +884,16 @@ namespace Invasion
             Weapon temp = secondaryWeapon;
             switch (weaponID)
             {
-                case 0:
+                case TrooperWeaponID.PLASMARIFLE:
                     secondaryWeapon = plasmaRifle;
                     break;
-                case 2:
+                case TrooperWeaponID.FLAKRIFLE:
                     secondaryWeapon = flakRifle;
                     break;
-                case 1:
+                case TrooperWeaponID.ROCKETRIFLE:
                     secondaryWeapon = rocketRifle;
                     break;
-                case 3:
+                case TrooperWeaponID.GRENADELAUNCHER:
                     secondaryWeapon = grenadeRifle;
                     break;
             }
@@ -920,17 +918,14 @@ namespace Invasion
 
         protected override bool CheckCanJump()
         {
-            // Jumping is refused while airborne, in state 4, blocking, fallen, riding or thrown
-            // back.
-            bool check = isAirborne || states.Contains(4) || IsBlocking || fallenDown || BikeActivated || thrownBack;
-
-            return !check;
+            // Jumping is refused while airborne, crawling, blocking, fallen, riding or thrown back.
+            return !(isAirborne || states.Contains(crawl) || IsBlocking || fallenDown || BikeActivated || thrownBack);
         }
 
         protected override void SetFall()
         {
             // Falling off a ledge mid-slide ends the slide and keeps running speed for the fall.
-            if (states.Contains(9))
+            if (states.Contains(InvasionTrooperState.slide))
             {
                 DeactivateSlide();
                 leapSpeed = FaceRight ? runningSpeed : -runningSpeed;
@@ -941,8 +936,8 @@ namespace Invasion
 
         public override void CheckAttack()
         {
-            // No firing in states 5 or 6, while hurt or riding, or while burned out.
-            if (states.Contains(5) || states.Contains(6) ||
+            // No firing while wall sliding or flipping, while hurt or riding, or while burned out.
+            if (states.Contains(wallSlide) || states.Contains(flip) ||
                 takingDamage || BikeActivated)
                 return;
 
@@ -986,12 +981,12 @@ namespace Invasion
         public void SetSlide()
         {
             // A slide already running is not restarted, so the counter is not reset to 9.
-            if (states.Contains(9))
+            if (states.Contains(InvasionTrooperState.slide))
                 return;
 
             aimUp = false;
             aimStraightUp = false;
-            states.Add(9);
+            states.Add(InvasionTrooperState.slide);
             SetAnimation(anim_Slide);
             // The counter is both the slide speed and its lifetime: 9 / 0.4 = 22.5 time units,
             // with speed falling linearly to 0.
@@ -1011,8 +1006,7 @@ namespace Invasion
             if (!IsAnim(anim_Slide) || tile.CurrentAnimation.CurFrame == 0)
                 return;
 
-            float reductionSpeed = timeDelta * 0.4f;
-            slideCounter -= reductionSpeed;
+            slideCounter -= timeDelta * 0.4f;
 
             if (slideCounter < 0)
             {
@@ -1043,7 +1037,7 @@ namespace Invasion
 
         protected void DeactivateSlide()
         {
-            states.Remove(9);
+            states.Remove(InvasionTrooperState.slide);
             flameSlide.AutoAdding = false;
         }
 
