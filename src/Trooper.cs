@@ -123,9 +123,9 @@ namespace Invasion
             jumping.Inverse = true;
             string dir = StringHelper.Home + "Variables\\Trooper\\";
             jumping.SetVariablesFromFile(dir + "jumping.txt");
-            CounterVariable tempCounter = new CounterVariable();
-            tempCounter.SetVariablesFromFile(dir + "running.txt");
-            runningSpeed = tempCounter.TargetSpeed;
+            CounterVariable running = new CounterVariable();
+            running.SetVariablesFromFile(dir + "running.txt");
+            runningSpeed = running.TargetSpeed;
             base.SetVariables(); 
         }
 
@@ -241,7 +241,7 @@ namespace Invasion
             // Only acts when no other state is active and the hero is neither hurt nor dead.
             if (states.Count == 0 && !takingDamage && !isDead)
             {
-                states.Remove(5);
+                states.Remove(wallSlide);
                 if ((!IsAnim(anim_Stand) && !aimUp) || (IsAnim(anim_StandShootUp) && !aimUp))
                 {
                     if ((!IsAnim(anim_Shoot)) || (IsAnim(anim_Shoot) && !weapon.IsAttacking))
@@ -282,15 +282,15 @@ namespace Invasion
             // animation faces.
             int curAnimMod = tile.CurAnim % 2;
 
-            bool runWrongDir = (curAnimMod == 0 && !runRight) || (curAnimMod == 1 && runRight);
+            bool sameDirection = (curAnimMod == 0 && !runRight) || (curAnimMod == 1 && runRight);
             // Covers run, run-shoot and run-shoot-up in both directions, indices 4 to 9.
-            bool inAirState = tile.CurAnim >= anim_Run && tile.CurAnim <= anim_RunShootUp + 1;
+            bool isRunningAnim = tile.CurAnim >= anim_Run && tile.CurAnim <= anim_RunShootUp + 1;
 
-            // When turning around mid-run, left-facing run and run-shoot-up are kept instead of
+            // When running on in the same direction, run and run-shoot-up are kept instead of
             // being restarted.
-            if (runWrongDir)
+            if (sameDirection)
             {
-                if (inAirState)
+                if (isRunningAnim)
                 {
                     if (IsAnim(anim_RunShootUp) || IsAnim(anim_Run))
                         return;
@@ -311,8 +311,8 @@ namespace Invasion
             tile.Roll = 0.0f;
             this.SetAnimation(anim_Die);
             deadTime = TimeHelper.GetTotalTicks;
-            states.Remove(3);
-            states.Remove(1);
+            states.Remove(falling);
+            states.Remove(State.Jump);
             controls.Enable = false;
             this.MaskIgnoreGravity = false;
         }
@@ -329,8 +329,8 @@ namespace Invasion
         /// </summary>
         public override void CompletelyKill()
         {
-            this.states.Remove(3);
-            this.states.Remove(1);
+            this.states.Remove(falling);
+            this.states.Remove(State.Jump);
             this.controls.Enable = false;
             this.MaskIgnoreGravity = false;
             this.ObjectLayer.TileLayer.RemoveTile(tile);
