@@ -148,8 +148,7 @@ namespace Invasion
             }
             // Fade drops 2.5 per unit of timeDelta and is clamped at zero, so from 255 it reaches
             // zero after about 102 units.
-            float sinSpeed = 2.5f * this.timeDelta;
-            this.fade -= sinSpeed;
+            this.fade -= 2.5f * this.timeDelta;
             if (this.fade < 0)
                 this.fade = 0;
             this.DeathFade(this.tile, rand);
@@ -164,9 +163,9 @@ namespace Invasion
             string path = StringHelper.Home + @"Variables\CoatNinja\";
             this.jumping.SetVariablesFromFile(path + "jumping.txt");
 
-            CounterVariable variable = new CounterVariable();
-            variable.SetVariablesFromFile(path + "running.txt");
-            this.runningSpeed = variable.TargetSpeed;
+            CounterVariable running = new CounterVariable();
+            running.SetVariablesFromFile(path + "running.txt");
+            this.runningSpeed = running.TargetSpeed;
 
             base.SetVariables();
         }
@@ -494,8 +493,7 @@ namespace Invasion
 
         protected override bool EndFall()
         {
-            bool flag = base.EndFall();
-            if (!flag)
+            if (!base.EndFall())
                 return false;
 
             if (this.IsAnim(anim_Flip))
@@ -551,8 +549,7 @@ namespace Invasion
                 return;
             // The counter drops 0.4 per unit of timeDelta, so a slide from 9 lasts about 22.5
             // units and a barge from 7 about 17.5, slowing as the counter falls.
-            float timeMul = this.timeDelta * 0.4f;
-            this.slideCounter -= timeMul;
+            this.slideCounter -= this.timeDelta * 0.4f;
             if (this.slideCounter < 0)
             {
                 this.sword.Finish();
@@ -682,14 +679,14 @@ namespace Invasion
 
             if (this.sword.InFinishingAttack)
             {
-                float num = this.timeDelta;
+                float cappedDelta = this.timeDelta;
                 // Extra gravity during a falling finisher uses a timeDelta capped at 1, so a long
                 // frame cannot launch the hero downward.
-                if (num > 1f)
+                if (cappedDelta > 1f)
                 {
-                    num = 1f;
+                    cappedDelta = 1f;
                 }
-                this.Gravity += this.terrain.Gravity * num;
+                this.Gravity += this.terrain.Gravity * cappedDelta;
             }
 
             if (this.sword.CanFinishAttack)
@@ -746,8 +743,8 @@ namespace Invasion
             if (this.shoryuken && !this.airShoryuken)
                 return false;
 
-            bool flag = base.TakeDamage(giver, damage, stun);
-            if (flag)
+            bool took = base.TakeDamage(giver, damage, stun);
+            if (took)
             {
                 // Only a hit the base actually applied cancels sliding, the shoryuken and any
                 // sword attack.
@@ -758,7 +755,7 @@ namespace Invasion
                     this.sword.Finish();
             }
 
-            return flag;
+            return took;
         }
 
         public override void CompletelyKill()
