@@ -92,9 +92,9 @@ namespace Invasion
 			String variableDir = StringHelper.Home + "Variables\\Trooper\\";
 			jumping.SetVariablesFromFile(variableDir + "jumping.txt");
 
-			CounterVariable CV = new CounterVariable();
-			CV.SetVariablesFromFile(variableDir + "running.txt");
-			runningSpeed = CV.TargetSpeed;
+			CounterVariable running = new CounterVariable();
+			running.SetVariablesFromFile(variableDir + "running.txt");
+			runningSpeed = running.TargetSpeed;
 
 			base.SetVariables();
         }
@@ -249,13 +249,7 @@ namespace Invasion
         {
             if (weapon.IsAttacking || states.Contains(CharacterState.Charging)) return false;
 
-			bool result = base.CheckJumpInput();
-
-			if (result) {
-				result = true;
-			}
-
-			return result;
+			return base.CheckJumpInput();
         }
 
         public void FlameFlip()
@@ -263,8 +257,7 @@ namespace Invasion
             // The animation is picked by facing: the "+ 1" id is used when facing right.
             tile.SetAnimation((FaceRight ? flipAnim + 1 : flipAnim));
 
-            float flip = flipSpeed;
-            leapSpeed = FaceRight ? flip : -flip;
+            leapSpeed = FaceRight ? flipSpeed : -flipSpeed;
             StartJump();
             // Set after StartJump, so the flip rises at half the normal jump speed.
             jumpSpeed = jumping.TargetSpeed * 0.50f;
