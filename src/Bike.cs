@@ -48,7 +48,7 @@ namespace Invasion
         public Bike(BasicHero ownerHero)
         {
             hero = ownerHero;
-            hero.SetAnimation(58);
+            hero.SetAnimation(InvasionTrooper.anim_Bike);
             LockControls = false;
             bikeCue = SoundEngine.GetCue("bikecruising");
             bikeCue.Play();
@@ -257,7 +257,7 @@ namespace Invasion
             bikeCue.Resume();
             // New random speeds are rolled, so the next explosion scatters the pieces differently.
             FindLimbSpeeds();
-            hero.SetAnimation(58);
+            hero.SetAnimation(InvasionTrooper.anim_Bike);
         }
 
         protected void UpdateScroll()

@@ -62,13 +62,13 @@ namespace Invasion
 
         protected void CreateTiles()
         {
-            TileLayer lay = (TileLayer)map.FindLayer("CrashedCycle");
+            TileLayer layer = (TileLayer)map.FindLayer("CrashedCycle");
             // The tiles are shared with the "CrashedCycle" map layer, so changing visibility or
             // position here also changes that layer.
-            tiles = new Tile[lay.Tiles.Count];
-            for (int i = 0; i < lay.Tiles.Count; i++)
+            tiles = new Tile[layer.Tiles.Count];
+            for (int i = 0; i < layer.Tiles.Count; i++)
             {
-                tiles[i] = lay.Tiles[i];
+                tiles[i] = layer.Tiles[i];
             }
 
             MakeVisible(false);
@@ -123,20 +123,20 @@ namespace Invasion
                 if (limbSpeeds[i].Y > 8) limbSpeeds[i].Y = 8;
             }
 
-            float val2 = objectLayer.TimeDelta * 2.6f;
+            float moveScale = objectLayer.TimeDelta * 2.6f;
             
             for (int c = 0; c < tiles.Length; c++)
             {
-                tiles[c].Pos += limbSpeeds[c].Pos * val2;
+                tiles[c].Pos += limbSpeeds[c].Pos * moveScale;
             }
 
             // Spin uses 2.6 x 2.5 = 6.5 x TimeDelta times the horizontal speed, so pieces flying
             // faster sideways also spin faster.
-            val2 *= 2.5f;
+            moveScale *= 2.5f;
 
             for (int c = 0; c < tiles.Length; c++)
             {
-                tiles[c].Roll += limbSpeeds[c].X * val2;
+                tiles[c].Roll += limbSpeeds[c].X * moveScale;
             }
         }
     }

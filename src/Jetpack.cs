@@ -87,7 +87,7 @@ namespace Invasion
         protected void UpdateScroll()
         {
             // Adds a small vertical bob of at most 0.2 units per frame, scaled by timeDelta.
-            hero.PosY += (float)Math.Sin((double)(TimeHelper.GetRandTicks * 0.01f)) * 0.2f * timeDelta;
+            hero.PosY += (float)Math.Sin(TimeHelper.GetRandTicks * 0.01f) * 0.2f * timeDelta;
 
             if (!isCrash)
             {
