@@ -49,7 +49,7 @@ namespace Invasion
 
 			Microsoft.Xna.Framework.Graphics.Texture2D hudTex = owner.ObjectLayer.SceneManager.Media.CreateTexture2DFromFile("hud.png");
 
-			float f = WimbledonSettings.Display.WideScreen ? 0.7f : 0.9f;
+			float livesScale = WimbledonSettings.Display.WideScreen ? 0.7f : 0.9f;
 
 			// Integer division would truncate here if both operands are ints, e.g. 1280 / 1920
 			// gives 0.
@@ -197,7 +197,7 @@ namespace Invasion
 
 			livesText = new AnimatedText(GameFonts.MenuSpriteFont, "", pos);
 
-			livesText.Scale = f;
+			livesText.Scale = livesScale;
 			livesText.BaseScale = GameFonts.MenuFontScale;
 			livesText.BorderColour = Color.Black;
 			livesText.BorderThickness = 2;
@@ -310,7 +310,7 @@ namespace Invasion
 
 			// The bar is 10 units wide at a combo charge of 20. For example, a charge of 10 gives
 			// a width of 5, provided ComboCharge is a float.
-			float width2 = 10 * (ownerHero.ComboCharge / 20);
+			float comboWidth = 10 * (ownerHero.ComboCharge / BasicHero.ComboChargeLimit);
 
 			if(IsTropper)
 			{
@@ -323,7 +323,7 @@ namespace Invasion
 			}
 
 			blockBar.UpdateBar(width);
-			comboBar.UpdateBar(width2);
+			comboBar.UpdateBar(comboWidth);
 
 			livesText.Text = "x " + ownerHero.Lives;
 			chargeText.Text = "LV. " + ownerHero.ChargeLevel;
