@@ -732,7 +732,7 @@ namespace Invasion
         
         protected override void SetMaskCat()
         {
-            bodyMask.TerrainObject.CollisionCategory = 2;
+            bodyMask.TerrainObject.CollisionCategory = CollisionCategory.Hero;
             base.SetMaskCat();
         }
 

@@ -188,7 +188,7 @@ namespace Invasion
 
         public void StopScrollBike() { bike.JetpackScrolling = false; }
 
-        public void SetScrollSpeed(float val) { bike.scrollSpeed = val; }
+        public void SetScrollSpeed(float speed) { bike.scrollSpeed = speed; }
 
         public InvasionTrooper(ObjectLayer objectLayer, int maximumHealth, PlayerDevice playerDevice,
             bool isArtificialIntelligence)
@@ -1031,7 +1031,7 @@ namespace Invasion
             {
                 // Every overlapping enemy takes 5 damage on every update it overlaps, not once per
                 // slide.
-                enemy.OwnerCharacter.TakeDamage(this, 5, false);
+                enemy.OwnerCharacter.TakeDamage(this, slideStrength, false);
             }
         }
 
