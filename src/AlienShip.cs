@@ -65,7 +65,7 @@ namespace Invasion
             fire = new FireParticleSystem(SceneManager, Vector3.Zero, camera, 2, "Train_FlameDeath");
             fire.AutoAdding = false;
             // Halves the configured flame duration so each death explosion burns out sooner.
-            fire.Settings.Duration = new TimeSpan((long)(fire.Settings.Duration.Ticks / 2));
+            fire.Settings.Duration = new TimeSpan(fire.Settings.Duration.Ticks / 2);
 
             SceneManager.AddLayer(fire);
 
@@ -252,8 +252,7 @@ namespace Invasion
 
             // Fades by 0.5 per unit of timeDelta, clamped at 0. For example, a delta of 1 fades
             // from 1 to 0 in two frames.
-            float fadeAmount = 0.5f * timeDelta;
-            this.fade -= fadeAmount;
+            this.fade -= 0.5f * timeDelta;
             if (fade < 0)
                 fade = 0;
 
@@ -287,14 +286,14 @@ namespace Invasion
             engineFlames.Particles[1].PosY += 80;
             engineFlames.Particles[3].PosY += 80;
 
-            Vector2 mask;
+            Vector2 limbPos;
             for (int i = 0; i < 3; i++)
             {
                 // Each mask follows its limb's transformed position every frame, so the limbs must
                 // exist and be Limb instances.
-                mask = ((Limb)rocketMask[i].RelatedTile).TransformedPos;
-                rocketMask[i].Rect.PosX = mask.X;
-                rocketMask[i].Rect.PosY = mask.Y;
+                limbPos = ((Limb)rocketMask[i].RelatedTile).TransformedPos;
+                rocketMask[i].Rect.PosX = limbPos.X;
+                rocketMask[i].Rect.PosY = limbPos.Y;
                 // There are only two engines, so only the first two loop passes place an engine
                 // mask. The third launcher takes no vertical offset.
                 if (i < 2)
@@ -302,16 +301,16 @@ namespace Invasion
                     // Adds +16 to launcher 1 and +8 to launcher 2.
                     rocketMask[i].Rect.PosY += 16 - (i * 8); // yep, every different.
 
-                    mask = ((Limb)engineMask[i].RelatedTile).TransformedPos;
-                    engineMask[i].Rect.PosX = mask.X;
-                    engineMask[i].Rect.PosY = mask.Y;
+                    limbPos = ((Limb)engineMask[i].RelatedTile).TransformedPos;
+                    engineMask[i].Rect.PosX = limbPos.X;
+                    engineMask[i].Rect.PosY = limbPos.Y;
                     engineMask[i].Update(ObjectLayer.TimeDelta);
                 }
                  rocketMask[i].Update(ObjectLayer.TimeDelta);
             }
-            mask = ((Limb)orbMask.RelatedTile).TransformedPos;
-            orbMask.Rect.PosX = mask.X;
-            orbMask.Rect.PosY = mask.Y;
+            limbPos = ((Limb)orbMask.RelatedTile).TransformedPos;
+            orbMask.Rect.PosX = limbPos.X;
+            orbMask.Rect.PosY = limbPos.Y;
             orbMask.Update(ObjectLayer.TimeDelta);
 
             base.Update();

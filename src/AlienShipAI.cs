@@ -29,9 +29,6 @@ namespace Invasion
         // This is a random value for each segment of the attack.
         // When counter reaches the limit, the segment's attack starts.
         protected float limit;
-        /// <summary>
-        /// Not read by the code shown here.
-        /// </summary>
         protected float iterations;
         
         // The initial position is required in the hover movement and
@@ -39,9 +36,6 @@ namespace Invasion
         // also need to know where the code stopped so we can start from
         // there.
         protected Vector2 origPos;
-        /// <summary>
-        /// Not read by the code shown here.
-        /// </summary>
         protected bool hasSetPos;
 
         // These values are flags for each segment of an attack.
@@ -113,9 +107,8 @@ namespace Invasion
             counter = Gus.NextInt(0,40);
             hasSetPos = false;
 
-            // Yields a value between 0.64 and 1.36 in steps of 0.04. It is not read by the code
-            // shown here.
-            hoverSpeed = 1 + (float)Gus.NextInt(-9, 10) * 0.04f;
+            // Yields a value between 0.64 and 1.36 in steps of 0.04.
+            hoverSpeed = 1 + Gus.NextInt(-9, 10) * 0.04f;
 
             rockets = new HomingRocket[3];
             InitParticles();
@@ -312,7 +305,7 @@ namespace Invasion
         protected void HandleHover()
         {
             // A small sine drift that depends on the random tick source.
-            PosY += ((float)Math.Sin((double)(TimeHelper.GetRandTicks * 0.001f)) * 0.01f);
+            PosY += ((float)Math.Sin(TimeHelper.GetRandTicks * 0.001f) * 0.01f);
 
             Vector2 pos = new Vector2(352, 180);
             preBeam.Pos = verBeam.Pos = this.Pos + pos;
@@ -386,7 +379,7 @@ namespace Invasion
 
         protected void FindSweepLimit()
         {
-            limit = (float)Gus.NextInt(500, 1000);
+            limit = Gus.NextInt(500, 1000);
         }
 
         #region Attack Segment Handlers
