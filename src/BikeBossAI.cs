@@ -52,7 +52,7 @@ namespace Invasion
             : base(ownerCharacter, variablePath)
         {
             nextAttack = 2;
-            bullets = new Bullets((BipedalCharacter)character, 12);
+            bullets = new Bullets(character, 12);
             SetEntry();
             motorCue = SoundEngine.GetCue("bikecruising");
             // The motor cue is started and paused at once so HandleEntry can Resume it when the
@@ -246,13 +246,13 @@ namespace Invasion
             counter += timeDelta;
             // Below a third of max health the boss also drops a bomb every 50 time units while
             // patrolling.
-            if (((BipedalCharacter)character).Health < ((BipedalCharacter)character).MaxHealth / 3.0f)
+            if (character.Health < character.MaxHealth / 3.0f)
             {
                 bombCounter += timeDelta;
                 if (bombCounter > 50.0f)
                 {
                     bombCounter = 0.0f;
-                    Vector2 bombPos = ((BipedalCharacter)character).CentrePos;
+                    Vector2 bombPos = character.CentrePos;
                     bombPos.Y += 8.0f;
                     // Bombs drop behind the direction of travel; the offset is uneven because
                     // CentrePos is not the sprite's middle along x.
@@ -413,7 +413,7 @@ namespace Invasion
                     bulletCounter += timeDelta;
                     if (bulletCounter > 10.0f)
                     {
-                        bulletPos = ((BipedalCharacter)character).CentrePos;
+                        bulletPos = character.CentrePos;
                         // Shots start 40 units forward and 16 up from centre and travel straight
                         // along bulletDir at speed 3.
                         bulletPos.X += (FaceRight ? xDev : -xDev);
