@@ -34,7 +34,7 @@ namespace Invasion
         public BirdAI(BipedalEnemy ownerCharacter, string variablePath)
             : base(ownerCharacter, variablePath)
         {
-            state = 0;
+            state = BirdAIStates.Patrol;
             // Random start phases stop birds from retargeting and flapping in unison.
             counter = Gus.NextInt(0, 40);
             hasSetPos = false;
@@ -174,7 +174,7 @@ namespace Invasion
         protected void HandleHover()
         {
             float time = timeDelta * 2;
-            float counter = 1 + (float)Math.Sin(TimeHelper.GetRandTicks * 0.004f) * 0.5f;
+            float flapStrength = 1 + (float)Math.Sin(TimeHelper.GetRandTicks * 0.004f) * 0.5f;
             // Lift fades as the current frame progresses: full at the start of the frame and zero
             // at its end.
             time *= 1 - (tile.CurrentAnimation.AnimCounter / tile.CurrentFrame.AnimLength);
@@ -191,7 +191,7 @@ namespace Invasion
                 // "Down" frame
                 if (!goingDown)
                 {
-                    PosY -= time * counter;
+                    PosY -= time * flapStrength;
                 }
             }
             else
