@@ -119,8 +119,7 @@ namespace Invasion
             // A single explosion; the loop and timeOff * i stagger are there for more entries,
             // where entry i would start 50*i later.
             hexplosions = new Hexplosion[1];
-            float timeOff;
-            timeOff = 50;
+            float timeOff = 50;
             for (int i = 0; i < 1; i++)
             {
                 hexplosions[i] = new Hexplosion(fire, this,
@@ -148,8 +147,7 @@ namespace Invasion
             // the adjusted baseTile.
             if (baseTile == null)
             {
-                string path;
-                path = StringHelper.Home + "Characters" + StringHelper.Backslash +
+                string path = StringHelper.Home + "Characters" + StringHelper.Backslash +
                     "Enemies" + StringHelper.Backslash + "cypher.xml";
                 node = WimbledonGlobal.GetRootNode(path);
 

@@ -57,8 +57,8 @@ namespace Invasion
             : base(ownerCharacter, variablePath)
         {
 
-            // Starts in Swoop (1), not Patrol.
-            state = 1;
+            // Starts in Swoop, not Patrol.
+            state = CypherAIStates.Swoop;
             // Random shot timer start so Cyphers spawned together don't fire together.
             counter = Gus.NextInt(0, 40);
             hasSetPos = false;
@@ -179,8 +179,7 @@ namespace Invasion
                 origPos = Pos;
             }
 
-            float resultDistance;
-            resultDistance = timeDelta;
+            float resultDistance = timeDelta;
 
             if (!FaceRight)
             {
@@ -210,11 +209,10 @@ namespace Invasion
             Vector2 targetPos =
                 ClosestHero().CentrePos;
 
-            int num = 5;
+            int spread = 5;
             float mult = 32;
-            Vector2 deviation;
-            deviation = new Vector2(Gus.NextInt(-num, num + 1),
-                Gus.NextInt(-num, num + 1)) * mult;
+            Vector2 deviation = new Vector2(Gus.NextInt(-spread, spread + 1),
+                Gus.NextInt(-spread, spread + 1)) * mult;
 
             targetPos += deviation;
 
@@ -227,18 +225,16 @@ namespace Invasion
 
         protected void HandleSwoop()
         {
-            float resultDistance;
-            resultDistance = timeDelta * 3;
+            float resultDistance = timeDelta * 3;
 
             checkRect.X = Pos.X - character.BodyMask.Deviation.X;
             checkRect.X -= 2;
             checkRect.Y = Pos.Y;
 
 
-            bool outDist;
             // Off screen means past the right edge, or more than 64 units past the left edge,
             // which allows for the sprite's width.
-            outDist = (PosX > camera.BottomRightPos.X
+            bool outDist = (PosX > camera.BottomRightPos.X
                 || PosX + 64 < camera.TopLeftPos.X);
 
 
@@ -300,7 +296,7 @@ namespace Invasion
             if (counter > 100)
             {
                 Vector2 look =
-                    dirFromHero; ;
+                    dirFromHero;
                 look.Normalize();
 
                 Vector2 offset = new Vector2(resultDistance * direction.X,
@@ -320,7 +316,7 @@ namespace Invasion
 
             TerrainObject collide =
     objectLayer.Terrain.IsCollidingWithHero(
-    (TerrainObject)character.Rect);
+    character.Rect);
             if (collide != null)
             {
                 int Damage = 3;
