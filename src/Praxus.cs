@@ -64,8 +64,8 @@ namespace Invasion
 
         public override bool TakeDamage(IGiver giver, float damage, bool stun)
         {
-            // Immune to damage in AI state 1, and stun from hits is always dropped.
-            if(ai.State == 1)
+            // Immune to damage while switching, and stun from hits is always dropped.
+            if(ai.State == PraxusAI.PraxusStates.Switch)
                 return false;
             return base.TakeDamage(giver, damage, false);
         }

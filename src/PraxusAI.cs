@@ -110,10 +110,10 @@ namespace Invasion
             
             // Rerolls once on a repeat, so the same attack can still come twice in a row (about
             // one time in four), but less often than by pure chance.
-            int tempAttack = nextAttack;
+            int lastAttack = nextAttack;
             // The upper bound is exclusive, so this yields 0 (Lightning) or 1 (Flame).
             nextAttack = Gus.NextInt(0, 2);
-            if(nextAttack == tempAttack)
+            if(nextAttack == lastAttack)
                 nextAttack = Gus.NextInt(0, 2);
             switch(nextAttack)
             {
