@@ -103,8 +103,8 @@ namespace Invasion
 		public override void SetVariables()
 		{
 			jumping.Inverse = true;
-			String str = StringHelper.Home + @"Variables\Rodan\";
-			jumping.SetVariablesFromFile(str + @"jumping.txt");
+			String varFolder = StringHelper.Home + @"Variables\Rodan\";
+			jumping.SetVariablesFromFile(varFolder + @"jumping.txt");
 			base.SetVariables();
 		}
 
