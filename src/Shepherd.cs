@@ -51,9 +51,8 @@ namespace Invasion
             deathAnim = anim_die;
             standUpAnim = anim_getUp;
             fallDownAnim = anim_fallDown;
-            // On Hard the health uses anim_hurt, which is 10; otherwise it is 5. The maximumHealth
-            // passed in is overwritten.
-            health = maxHealth = Parasitus.GameDifficulty == Difficulty.Hard ? anim_hurt : 5;
+            // Health is 10 on Hard, otherwise 5. The maximumHealth passed in is overwritten.
+            health = maxHealth = Parasitus.GameDifficulty == Difficulty.Hard ? 10 : 5;
             ai = new ShepherdAI(this, StringHelper.Home + @"Variables\Shepherd\PatrolAndAttackAI.txt");
             SetVariables();
         }
