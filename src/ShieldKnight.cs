@@ -52,9 +52,9 @@ namespace Invasion
         {
             LoadTile();
             SetDifficultyParams();
-            // Death and hurt both use animation 4 (anim_hurt).
-            deathAnim = 4;
-            takeDamageAnim = 4;
+            // Death and hurt both use anim_hurt.
+            deathAnim = anim_hurt;
+            takeDamageAnim = anim_hurt;
 
             // Hard gives 15 health at any level, otherwise level 2 gives 10 and other levels 6.
             float standardHealth = 6;
@@ -103,12 +103,12 @@ namespace Invasion
                 baseTile = new Tile(charLayer);
                 baseTile.Import(node);
 				//adjust animation lengths
-                baseTile.Animations[2].FrameLengthMultiplier(2f);
+                baseTile.Animations[anim_walk].FrameLengthMultiplier(2f);
                 // The attack runs at 0.75 speed, with frames 0 and 4 held four times longer as
                 // wind-up and recovery.
-                baseTile.Animations[6].FrameLengthMultiplier(0.75f);
-                baseTile.Animations[6].Frames[0].AnimLength *= 4;
-                baseTile.Animations[6].Frames[4].AnimLength *= 4;
+                baseTile.Animations[anim_attack].FrameLengthMultiplier(0.75f);
+                baseTile.Animations[anim_attack].Frames[0].AnimLength *= 4;
+                baseTile.Animations[anim_attack].Frames[4].AnimLength *= 4;
 
                 //Add mirrored animations
                 for (int i = 0; i < baseTile.Animations.Count; i += 2)
@@ -251,7 +251,7 @@ namespace Invasion
 					 {
                         // A blocked hit pushes the knight back from the hero.
                         float moveAmount = timeDelta * 5;
-                        Pos += WalkDir * ((FaceRight ? -moveAmount : moveAmount));
+                        Pos += WalkDir * (FaceRight ? -moveAmount : moveAmount);
 
                         if (Parasitus.GameDifficulty != Difficulty.Hard)
                         if (shieldDamageCounter > 25)
@@ -420,7 +420,7 @@ namespace Invasion
             public override void ResetAI()
             {
                 //If he WAS attacking, set back up
-                if (state == 1)
+                if (state == PatrolAndAttackStates.Attack)
                     SetStepBack();
                 base.ResetAI();
             }
