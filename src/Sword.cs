@@ -63,7 +63,7 @@ namespace Invasion
                     }
                 }
 
-                if (((FrameCharacter)owner).IsAnim(36) && ((FrameCharacter)owner).Tile.CurrentAnimation.Reverse)
+                if (owner.IsAnim(36) && owner.Tile.CurrentAnimation.Reverse)
                 {
                     return false;
                 }
@@ -113,9 +113,9 @@ namespace Invasion
 
         public void LoadSwordTile()
         {
-            tile = new Tile(((Character)owner).ObjectLayer.TileLayer);
+            tile = new Tile(owner.ObjectLayer.TileLayer);
             tile.Animate = false;
-            ((Character)owner).ObjectLayer.TileLayer.AddTile(tile);
+            owner.ObjectLayer.TileLayer.AddTile(tile);
 
             string texName = "coatninjasword.png";
             if(owner.PlayerDevice == PlayerDevice.Gamepad1)
@@ -126,7 +126,7 @@ namespace Invasion
 
             // The sword tile copies the character's animations, so animation and frame indices
             // line up one-to-one with the owner's sprite.
-            tile.CloneInfo(((FrameCharacter)owner).Tile);
+            tile.CloneInfo(owner.Tile);
             foreach (FrameAnimation anim in tile.Animations)
             {
                 foreach (Frame f in anim.Frames)
@@ -169,7 +169,7 @@ namespace Invasion
             ExtractSwordEdgePoints();
 
             string configStr = StringHelper.Home + "Effects\\swordCombo1.xml";
-            fireChargeOne = new CustomParticleSystem(SceneManager, Vector3.Zero, ((Layer)((Character)owner).ObjectLayer).LayerCamera, 2, "Sword_FireCharge");
+            fireChargeOne = new CustomParticleSystem(SceneManager, Vector3.Zero, owner.ObjectLayer.LayerCamera, 2, "Sword_FireCharge");
             {
                 XElement root = WimbledonGlobal.GetRootNode(configStr);
                 fireChargeOne.Import(root);
@@ -183,7 +183,7 @@ namespace Invasion
                 if (owner.PlayerDevice == PlayerDevice.Gamepad1) { fireChargeOne.Settings.TextureName = "firepurple.png"; }
             }
             configStr = StringHelper.Home + "Effects\\swordCombo2.xml";
-            fireChargeTwo = new CustomParticleSystem(SceneManager, Vector3.Zero, ((Layer)((Character)owner).ObjectLayer).LayerCamera, 2, "Sword_FireCharge");
+            fireChargeTwo = new CustomParticleSystem(SceneManager, Vector3.Zero, owner.ObjectLayer.LayerCamera, 2, "Sword_FireCharge");
             {
                 XElement root = WimbledonGlobal.GetRootNode(configStr);
                 fireChargeTwo.Import(root);
@@ -197,7 +197,7 @@ namespace Invasion
             configStr = StringHelper.Home + "Effects\\explosionfire.xml";
             // The explosion system's name includes the owner's name, so each hero's system has its
             // own name. The charge systems all share one fixed name.
-            explosionProj = new CustomParticleSystem(SceneManager, Vector3.Zero, ((Layer)((Character)owner).ObjectLayer).LayerCamera, 1, owner.Name + "sword_explosion");
+            explosionProj = new CustomParticleSystem(SceneManager, Vector3.Zero, owner.ObjectLayer.LayerCamera, 1, owner.Name + "sword_explosion");
             {
                 XElement root = WimbledonGlobal.GetRootNode(configStr);
                 explosionProj.Import(root);
@@ -212,7 +212,7 @@ namespace Invasion
                 if (owner.PlayerDevice == PlayerDevice.Gamepad1) { explosionProj.Settings.TextureName = "firepurple.png"; }
             }
             configStr = StringHelper.Home + "Effects\\swordCombo3shot.xml";
-            fireChargeThreeProj = new CustomParticleSystem(SceneManager, Vector3.Zero, ((Layer)((Character)owner).ObjectLayer).LayerCamera, 2, "Sword_FireCharge");
+            fireChargeThreeProj = new CustomParticleSystem(SceneManager, Vector3.Zero, owner.ObjectLayer.LayerCamera, 2, "Sword_FireCharge");
             {
                 XElement root = WimbledonGlobal.GetRootNode(configStr);
                 fireChargeThreeProj.Import(root);
@@ -300,14 +300,14 @@ namespace Invasion
                     data.EdgePoints = new List<Vector2>();
 
                     int topCoord = (int)(tile.Animations[i].Frames[n].TextureCoordinate.Y);
-                    int bottomCoord = topCoord + (int)(tile.Animations[i].Frames[n].Height);
+                    int bottomCoord = topCoord + tile.Animations[i].Frames[n].Height;
 
                     int leftCoord = (int)(tile.Animations[i].Frames[n].TextureCoordinate.X);
-                    int rightCoord = leftCoord + (int)(tile.Animations[i].Frames[n].Width);
+                    int rightCoord = leftCoord + tile.Animations[i].Frames[n].Width;
                     // This loop walks upward from the frame's last row to its top row.
                     for (int y = bottomCoord-1; y >= topCoord; y--)
                     {
-                        int yOffsetTexture = (int)(y * tile.Texture.Width);
+                        int yOffsetTexture = y * tile.Texture.Width;
                         for (int x = leftCoord; x < rightCoord; x++)
                         {
                             int reference = x + yOffsetTexture;
@@ -339,17 +339,17 @@ namespace Invasion
                 result += 1;
             }
 
-            if (((FrameCharacter)owner).IsAnim(12))
+            if (owner.IsAnim(12))
             {
                 return result + 1;
             }
-            else if (((FrameCharacter)owner).IsAnim(38))
+            else if (owner.IsAnim(38))
             {
                 // In the final frozen combo, damage ignores the base strength and falls as charge
                 // rises. Level 0 gives 40, and level 3 gives 10.
                 return (4 - owner.ChargeLevel) * 10;
             }
-            else if (((FrameCharacter)owner).IsAnim(32))
+            else if (owner.IsAnim(32))
             {
                 return result + 2;
             }
@@ -360,7 +360,7 @@ namespace Invasion
 
             // The slide-state bonus applies only when none of the earlier animation branches has
             // already returned.
-            if (((Ninja)owner).States.Contains(9))
+            if (owner.States.Contains(9))
             {
                 result += 2;
             }
@@ -371,7 +371,7 @@ namespace Invasion
         protected void AddParticlesToSword()
         {
             // No blade fire is drawn during the shoulder barge.
-            if (((FrameCharacter)owner).IsAnim(34)) return;
+            if (owner.IsAnim(34)) return;
             
             int currentAnim = tile.CurAnim;
             int currentFrame = tile.CurrentAnimation.CurFrame;
@@ -392,7 +392,7 @@ namespace Invasion
                 if(index % lol == 0)
                 {
                     float x = point.X;
-                    if(!((Character)owner).FaceRight)
+                    if(!owner.FaceRight)
                     {
                         // The sprite is mirrored inside a 64-pixel-wide frame, so x is reflected
                         // when facing left.
@@ -421,10 +421,10 @@ namespace Invasion
             activeProj = true;
             SetDefaultProjRect();
             fireChargeThreeProj.AutoAdding = true;
-            fireChargeThreeProj.Pos = ((Character)owner).CentrePos;
+            fireChargeThreeProj.Pos = owner.CentrePos;
             // Horizontal gravity is used as the projectile's travel direction, so its sign is
             // forced to match the way the hero faces.
-            fireChargeThreeProj.Settings.Gravity = new Vector3((float)Math.Abs(fireChargeThreeProj.Settings.Gravity.X) * (((Character)owner).FaceRight ? 1 : -1), fireChargeThreeProj.Settings.Gravity.Y, 0);
+            fireChargeThreeProj.Settings.Gravity = new Vector3(Math.Abs(fireChargeThreeProj.Settings.Gravity.X) * (owner.FaceRight ? 1 : -1), fireChargeThreeProj.Settings.Gravity.Y, 0);
             
         }
 
@@ -442,7 +442,7 @@ namespace Invasion
 
         protected override void StartAttack(ButtonPress press)
         {
-            if (((Character)owner).IsDead)
+            if (owner.IsDead)
             {
                 return;
             }
@@ -471,7 +471,7 @@ namespace Invasion
             {
                 if(press == ButtonPress.Alternate)
                 {
-                    if (((FrameCharacter)owner).IsAnim(2))
+                    if (owner.IsAnim(2))
                     {
                         coatOwner.SetShoulderBarge();
                         SetAttack(34);
@@ -489,8 +489,8 @@ namespace Invasion
                             return;
                         }
                         SetAttack(36);
-                        ((FrameCharacter)owner).Tile.CurrentAnimation.Reverse = true;
-                        ((FrameCharacter)owner).Tile.CurrentAnimation.Reset();
+                        owner.Tile.CurrentAnimation.Reverse = true;
+                        owner.Tile.CurrentAnimation.Reset();
                         return;
                     }
                 }
@@ -505,7 +505,7 @@ namespace Invasion
                     {
                         hurtWithCurrentAnim = false;
                     }
-                    ((FrameCharacter)owner).SetAnimation(attackAnims[curAttackAnim]);
+                    owner.SetAnimation(attackAnims[curAttackAnim]);
                     isAttacking = true;
                     lastFrame = 0;
                     SoundEngine.PlaySound("herofinalattack");
@@ -529,7 +529,7 @@ namespace Invasion
                     {
                         hurtWithCurrentAnim = false;
                     }
-                    ((FrameCharacter)owner).SetAnimation(attackAnims[curAttackAnim]);
+                    owner.SetAnimation(attackAnims[curAttackAnim]);
                     isAttacking = true;
                     lastFrame = 0;
                     UpdateTile();
@@ -545,7 +545,7 @@ namespace Invasion
                     {
                         hurtWithCurrentAnim = false;
                     }
-                    ((FrameCharacter)owner).SetAnimation(attackAnims[curAttackAnim]);
+                    owner.SetAnimation(attackAnims[curAttackAnim]);
                     isAttacking = true;
                     lastFrame = 0;
 
@@ -575,8 +575,8 @@ namespace Invasion
                     return;
                 }
                 SetAttack(38);
-                ((Character)owner).ObjectLayer.FreezeEnemy = true;
-                ((FrameCharacter)owner).Tile.CurrentAnimation.Loop = true;
+                owner.ObjectLayer.FreezeEnemy = true;
+                owner.Tile.CurrentAnimation.Loop = true;
                 finalComboCounter = 0;
                 PlaySound();
                 return;
@@ -597,13 +597,13 @@ namespace Invasion
         {
             if (attackState == 0)
             {
-                if (IsAttacking || (press == ButtonPress.Alternate && !((FrameCharacter)owner).IsAnim(2) && !((FrameCharacter)owner).IsAnim(26)))
+                if (IsAttacking || (press == ButtonPress.Alternate && !owner.IsAnim(2) && !owner.IsAnim(26)))
                 {
                     return false;
                 }
             }
 
-            if(((FrameCharacter)owner).IsAnim(34) || ((FrameCharacter)owner).IsAnim(38))
+            if(owner.IsAnim(34) || owner.IsAnim(38))
             {
                 return false;
             }
@@ -620,8 +620,8 @@ namespace Invasion
 
             if(attackState == 3)
             {
-                if ((((Character)owner).isAirborne && press == ButtonPress.None) ||
-                    owner.States.Contains(1) || ((FrameCharacter)owner).IsAnim(32))
+                if ((owner.isAirborne && press == ButtonPress.None) ||
+                    owner.States.Contains(1) || owner.IsAnim(32))
                 {
                     return false;
                 }
@@ -641,7 +641,7 @@ namespace Invasion
 
         public void EnableFlipAttacking()
         {
-            if (((FrameCharacter)owner).IsAnim(12))
+            if (owner.IsAnim(12))
             {
                 isAttacking = true;
             }
@@ -718,7 +718,7 @@ namespace Invasion
                 List<TerrainObject> enemies = Terrain.IsCollidingWithEnemies(projRect);
                 foreach(TerrainObject ter in enemies)
                 {
-                    SetDamage((BipedalCharacter)ter.OwnerCharacter, fireChargeThreeProj.Pos, false);
+                    SetDamage(ter.OwnerCharacter, fireChargeThreeProj.Pos, false);
                 }
 
                 explosionCounter = 0;
@@ -741,7 +741,7 @@ namespace Invasion
                     ShootProjectile();
                 }
 
-                if (((FrameCharacter)owner).IsAnim(38))
+                if (owner.IsAnim(38))
                 {
                     finalComboCounter += timeDelta;
                     int counter = (int)finalComboCounter;
@@ -757,18 +757,18 @@ namespace Invasion
                     // and the combo's damage can land.
                     if (finalComboCounter > 100)
                     {
-                        ((FrameCharacter)owner).Tile.CurrentAnimation.Loop = false;
+                        owner.Tile.CurrentAnimation.Loop = false;
                     }
-                    if (((FrameCharacter)owner).Tile.CurrentAnimation.Finished)
+                    if (owner.Tile.CurrentAnimation.Finished)
                     {
-                        ((Character)owner).ObjectLayer.FreezeEnemy = false;
+                        owner.ObjectLayer.FreezeEnemy = false;
                         foreach (TerrainObject ter in Terrain.CollisionObjects)
                         {
                             if (ter.AttachedToCharacter && ter.OwnerCharacter != null)
                             {
                                 if (!ter.OwnerCharacter.IsHero)
                                 {
-                                    BipedalCharacter enemy = (BipedalCharacter)ter.OwnerCharacter;
+                                    BipedalCharacter enemy = ter.OwnerCharacter;
                                     if (!enemy.IsDead && enemy != null)
                                     {
                                         if (enemy.IsColliding(mask.MainRect))
@@ -787,22 +787,22 @@ namespace Invasion
                     }
                 }
 
-                if (((FrameCharacter)owner).IsAnim(36))
+                if (owner.IsAnim(36))
                 {
-                    if (((FrameCharacter)owner).Tile.CurrentAnimation.Finished)
+                    if (owner.Tile.CurrentAnimation.Finished)
                     {
-                        if (((FrameCharacter)owner).Tile.CurrentAnimation.Reverse)
+                        if (owner.Tile.CurrentAnimation.Reverse)
                         {
-                            ((FrameCharacter)owner).Tile.CurrentAnimation.Reverse = false;
-                            ((FrameCharacter)owner).Tile.CurrentAnimation.Reset();
+                            owner.Tile.CurrentAnimation.Reverse = false;
+                            owner.Tile.CurrentAnimation.Reset();
 
                             // The launch fires only at the end of the reverse pass. Clearing
                             // Reverse makes the forward pass not launch again.
                             owner.Blocking.PushBack(3);
 
-                            Vector3 shellPos = new Vector3(((Character)owner).CentrePos, 0);
+                            Vector3 shellPos = new Vector3(owner.CentrePos, 0);
                             shellPos.Y -= 8;
-                            shell.Launch(shellPos, ((Character)owner).FaceRight);
+                            shell.Launch(shellPos, owner.FaceRight);
                         }
                     }
                 }
@@ -815,9 +815,9 @@ namespace Invasion
 
                 CheckProjectile();
 
-                dev = new Vector2(((Character)owner).FaceRight ? ((Character)owner).Rect.Dimensions.X : 0, 0);
+                dev = new Vector2(owner.FaceRight ? owner.Rect.Dimensions.X : 0, 0);
 
-                bool flip = ((FrameCharacter)owner).IsAnim(12);
+                bool flip = owner.IsAnim(12);
 
                 if (isAttacking || owner.IsBlocking || flip)
                 {
@@ -831,18 +831,18 @@ namespace Invasion
 
                 // The final combo deals its damage only at its end, so regular collision checks
                 // are skipped while it runs.
-                if (!IsAttacking || ((FrameCharacter)owner).IsAnim(38))
+                if (!IsAttacking || owner.IsAnim(38))
                 {
                     return;
                 }
 
-                if (!((FrameCharacter)owner).IsAnim(36) && !((FrameCharacter)owner).IsAnim(34))
+                if (!owner.IsAnim(36) && !owner.IsAnim(34))
                 {
                     // Collision is checked once each time the animation frame changes, and again
                     // on the last frame.
-                    if (((FrameCharacter)owner).Tile.CurrentFrame == ((FrameCharacter)owner).Tile.LastFrame || ((FrameCharacter)owner).Tile.CurrentAnimation.CurFrame != lastFrame)
+                    if (owner.Tile.CurrentFrame == owner.Tile.LastFrame || owner.Tile.CurrentAnimation.CurFrame != lastFrame)
                     {
-                        lastFrame = ((FrameCharacter)owner).Tile.CurrentAnimation.CurFrame;
+                        lastFrame = owner.Tile.CurrentAnimation.CurFrame;
                         CheckCollision();
                     }
                 }
@@ -856,8 +856,8 @@ namespace Invasion
 
         protected void CheckFlip()
         {
-            flipRect.X = ((Character)owner).CentrePos.X - flipRect.Width / 2;
-            flipRect.Y = ((Character)owner).CentrePos.Y - flipRect.Height / 2;
+            flipRect.X = owner.CentrePos.X - flipRect.Width / 2;
+            flipRect.Y = owner.CentrePos.Y - flipRect.Height / 2;
             TerrainObject ter;
             for (int i = Terrain.CollisionObjects.Count - 1; i > -1; i--)
             {
@@ -866,7 +866,7 @@ namespace Invasion
                 {
                     if (!ter.OwnerCharacter.IsHero)
                     {
-                        BipedalCharacter enemy = (BipedalCharacter)ter.OwnerCharacter;
+                        BipedalCharacter enemy = ter.OwnerCharacter;
                         // An enemy that is invulnerable can still be hit once, as long as this
                         // animation has not hit anything yet.
                         if (!enemy.IsDead && (!enemy.Invulnerable || hurtWithCurrentAnim == false))
@@ -892,16 +892,16 @@ namespace Invasion
                 int val = Gus.NextInt(-3, 4);
                 Vector3 vel = new Vector3(MathFunctions.RotateFromOrigin(new Vector2(48, 0), Vector2.Zero, -90 + 5*val), 0);
                 vel *= 8;
-                Vector2 offset = ((Character)owner).CentrePos;
+                Vector2 offset = owner.CentrePos;
                 offset.Y += 22;
-                offset.X += ((Character)owner).FaceRight ? 28 : -28;
+                offset.X += owner.FaceRight ? 28 : -28;
                 offset.X += Gus.NextInt(-2, 3) * 4;
                 explosionProj.AddParticle(new Vector3(offset, 0), vel);
             }
             // The slam box sits just in front of the hero on the side being faced, with its bottom
             // on the hero's feet.
-            slamRect.X = ((Character)owner).FaceRight ? ((Character)owner).Rect.MainRect.X2 : owner.PosX - slamRect.Width;
-            slamRect.Y = ((Character)owner).Rect.MainRect.Y2 - slamRect.Height;
+            slamRect.X = owner.FaceRight ? owner.Rect.MainRect.X2 : owner.PosX - slamRect.Width;
+            slamRect.Y = owner.Rect.MainRect.Y2 - slamRect.Height;
             if (owner.ChargeLevel == 3 && IsAttacking && tile.CurrentAnimation.CurFrame == tile.CurrentAnimation.NumFrames - 3)
             {
                 ShootProjectile();
@@ -911,7 +911,7 @@ namespace Invasion
         protected override void UpdateMask()
         {
             mask.Pos = owner.Pos;
-            if (!((Character)owner).FaceRight)
+            if (!owner.FaceRight)
             {
                 // Facing left, the mask is moved left by its own width so that it covers the front
                 // side.
@@ -925,20 +925,20 @@ namespace Invasion
         {
             // While sliding, damage comes only from a 48 by 24 box around the hero's centre, and
             // the normal sword hit is skipped.
-            if(((Ninja)owner).States.Contains(9))
+            if(owner.States.Contains(9))
             {
                 List<TerrainObject> enemies;
-                slideRect.X = ((Character)owner).CentrePos.X - slideRect.Width / 2;
-                slideRect.Y = ((Character)owner).CentrePos.Y - slideRect.Height / 2;
+                slideRect.X = owner.CentrePos.X - slideRect.Width / 2;
+                slideRect.Y = owner.CentrePos.Y - slideRect.Height / 2;
                 enemies = Terrain.IsCollidingWithEnemies(slideRect);
                 foreach(TerrainObject ter in enemies)
                 {
-                    SetDamage((BipedalCharacter)ter.OwnerCharacter, Vector2.Zero);
+                    SetDamage(ter.OwnerCharacter, Vector2.Zero);
                     hurtWithCurrentAnim = true;
                 }
                 return;
             }
-            if (((FrameCharacter)owner).IsAnim(12) == false)
+            if (owner.IsAnim(12) == false)
             {
                 // The first two frames of a swing do no damage, and neither do the first four
                 // frames of the last attack animation.
