@@ -96,19 +96,19 @@ namespace Invasion
                 int iAnim = -1;
 
                 // Set animation depending on current animation state
-                if (trooper.IsAnim(0)) iAnim = 26;
+                if (trooper.IsAnim(InvasionTrooper.anim_Stand)) iAnim = InvasionTrooper.anim_Shoot;
                 // These checks run in order with no else, so when more than one animation test
                 // matches, the last one wins.
-                if (trooper.IsAnim(4)) iAnim = 6;
-                if (trooper.IsAnim(10)) iAnim = 10;
-                if (trooper.IsAnim(32) && !trooper.AimUp) iAnim = 24;
-                if (trooper.IsAnim(50))
-                    iAnim = 52;
+                if (trooper.IsAnim(InvasionTrooper.anim_Run)) iAnim = InvasionTrooper.anim_RunShoot;
+                if (trooper.IsAnim(InvasionTrooper.anim_Jump)) iAnim = InvasionTrooper.anim_Jump;
+                if (trooper.IsAnim(InvasionTrooper.anim_Crawl) && !trooper.AimUp) iAnim = InvasionTrooper.anim_DuckShoot;
+                if (trooper.IsAnim(InvasionTrooper.anim_ShootUpTrans))
+                    iAnim = InvasionTrooper.anim_ShootStraightUp;
 
 
                 float fRecoil = 2f;
                 Vector2 vBulletOffset = new Vector2(12f, -20f);
-                if (trooper.IsAnim(8))
+                if (trooper.IsAnim(InvasionTrooper.anim_RunShootUp))
                     vBulletOffset.X += 16f;
 
                 // ***Enforce R->L rule***
@@ -140,19 +140,19 @@ namespace Invasion
                 // Reset Anim if they've started shooting when loading their weapon
                 if (owner.JetPackActivated) return;
                 // When the jet pack is active, nothing below runs, so its animation is left alone.
-                if (owner.IsAnim(52) && trooper.AimUp)             // On the way UP
-                    owner.SetAnimation(28);
+                if (owner.IsAnim(InvasionTrooper.anim_ShootStraightUp) && trooper.AimUp)             // On the way UP
+                    owner.SetAnimation(InvasionTrooper.anim_StandShootUp);
 
-                if (trooper.IsAnim(32) ||
-                    trooper.IsAnim(30) && !trooper.AimUp)           // On the way DOWN
-                    owner.SetAnimation(24);
+                if (trooper.IsAnim(InvasionTrooper.anim_Crawl) ||
+                    trooper.IsAnim(InvasionTrooper.anim_DuckShootUp) && !trooper.AimUp)           // On the way DOWN
+                    owner.SetAnimation(InvasionTrooper.anim_DuckShoot);
                 // An empty States list with no straight-up aim falls back to the continuous firing
                 // animation.
                 if( owner.States.Count == 0 &&
-                    !owner.IsAnim(26) &&
+                    !owner.IsAnim(InvasionTrooper.anim_Shoot) &&
                     !trooper.AimStraightUp)
                     // Continuous firing
-                    owner.SetAnimation(26);    
+                    owner.SetAnimation(InvasionTrooper.anim_Shoot);    
             }    
         }
 

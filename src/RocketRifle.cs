@@ -132,8 +132,8 @@ namespace Invasion
 
         public override bool CanAttack(ButtonPress press)
         {
-            // While the owner has state 4, holding Left or Right blocks firing.
-            if (owner.States.Contains(4))
+            // While the owner crouches, holding Left or Right blocks firing.
+            if (owner.States.Contains(CharacterStates.Crouching))
             {
                 if (owner.Controls["Left"] || owner.Controls["Right"])
                 {
@@ -162,29 +162,29 @@ namespace Invasion
             {
                 counter = 0f;
                 int anim = -1;
-                if (tempOwner.IsAnim(0))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_Stand))
                 {
-                    anim = 26;
+                    anim = InvasionTrooper.anim_Shoot;
                 }
-                if (tempOwner.IsAnim(4))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_Run))
                 {
-                    anim = 6;
+                    anim = InvasionTrooper.anim_RunShoot;
                 }
-                if (tempOwner.IsAnim(10))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_Jump))
                 {
-                    anim = 12;
+                    anim = InvasionTrooper.anim_JumpShoot;
                 }
-                if (tempOwner.IsAnim(32) && !tempOwner.AimUp)
+                if (tempOwner.IsAnim(InvasionTrooper.anim_Crawl) && !tempOwner.AimUp)
                 {
-                    anim = 24;
+                    anim = InvasionTrooper.anim_DuckShoot;
                 }
-                if (tempOwner.IsAnim(50))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_ShootUpTrans))
                 {
-                    anim = 52;
+                    anim = InvasionTrooper.anim_ShootStraightUp;
                 }
                 float spawnSideOffset = 2f;
                 Vector2 spawnOffset = new Vector2(12f, -20f);
-                if (tempOwner.IsAnim(8))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_RunShootUp))
                 {
                     spawnOffset.X += 16f;
                 }
@@ -216,17 +216,17 @@ namespace Invasion
             {
                 // Extra presses during an attack only adjust the animation; a new rocket is
                 // launched only when isAttacking is false.
-                if (owner.IsAnim(52) && tempOwner.AimUp)
+                if (owner.IsAnim(InvasionTrooper.anim_ShootStraightUp) && tempOwner.AimUp)
                 {
-                    owner.SetAnimation(28);
+                    owner.SetAnimation(InvasionTrooper.anim_StandShootUp);
                 }
-                if (tempOwner.IsAnim(32) || (tempOwner.IsAnim(30) && !tempOwner.AimUp))
+                if (tempOwner.IsAnim(InvasionTrooper.anim_Crawl) || (tempOwner.IsAnim(InvasionTrooper.anim_DuckShootUp) && !tempOwner.AimUp))
                 {
-                    owner.SetAnimation(24);
+                    owner.SetAnimation(InvasionTrooper.anim_DuckShoot);
                 }
-                if (owner.States.Count == 0 && !owner.IsAnim(26) && !tempOwner.AimStraightUp)
+                if (owner.States.Count == 0 && !owner.IsAnim(InvasionTrooper.anim_Shoot) && !tempOwner.AimStraightUp)
                 {
-                    owner.SetAnimation(26);
+                    owner.SetAnimation(InvasionTrooper.anim_Shoot);
                 }
             }
         }
@@ -242,7 +242,7 @@ namespace Invasion
                 rocketLauncherOffX = 0f;
                 rocketLaunchPos.Y -= 16f;
             }
-            if (tempOwner.States.Contains(4))
+            if (tempOwner.States.Contains(CharacterStates.Crouching))
             {
                 rocketLaunchPos.Y += 8f;
             }
