@@ -63,7 +63,7 @@ namespace Invasion
                     }
                 }
 
-                if (owner.IsAnim(36) && owner.Tile.CurrentAnimation.Reverse)
+                if (owner.IsAnim(Ninja.anim_GrenadeLauncher) && owner.Tile.CurrentAnimation.Reverse)
                 {
                     return false;
                 }
@@ -161,7 +161,7 @@ namespace Invasion
             for (int i = 0; i < 4; i++)
             {
                 // The attack animations are 18, 20, 22 and 24, one for each combo step.
-                attackAnims[i] = 18 + i * 2;
+                attackAnims[i] = Ninja.anim_StrikeOne + i * 2;
             }
 
             // This must run after the texture swap and frame edits above, because it reads each
@@ -339,17 +339,17 @@ namespace Invasion
                 result += 1;
             }
 
-            if (owner.IsAnim(12))
+            if (owner.IsAnim(Ninja.anim_Flip))
             {
                 return result + 1;
             }
-            else if (owner.IsAnim(38))
+            else if (owner.IsAnim(Ninja.anim_FinalCombo))
             {
                 // In the final frozen combo, damage ignores the base strength and falls as charge
                 // rises. Level 0 gives 40, and level 3 gives 10.
                 return (4 - owner.ChargeLevel) * 10;
             }
-            else if (owner.IsAnim(32))
+            else if (owner.IsAnim(Ninja.anim_Shoryuken))
             {
                 return result + 2;
             }
@@ -360,7 +360,7 @@ namespace Invasion
 
             // The slide-state bonus applies only when none of the earlier animation branches has
             // already returned.
-            if (owner.States.Contains(9))
+            if (owner.States.Contains(State.Slide))
             {
                 result += 2;
             }
@@ -371,7 +371,7 @@ namespace Invasion
         protected void AddParticlesToSword()
         {
             // No blade fire is drawn during the shoulder barge.
-            if (owner.IsAnim(34)) return;
+            if (owner.IsAnim(Ninja.anim_ShoulderBarge)) return;
             
             int currentAnim = tile.CurAnim;
             int currentFrame = tile.CurrentAnimation.CurFrame;
@@ -471,10 +471,10 @@ namespace Invasion
             {
                 if(press == ButtonPress.Alternate)
                 {
-                    if (owner.IsAnim(2))
+                    if (owner.IsAnim(Ninja.anim_Run))
                     {
                         coatOwner.SetShoulderBarge();
-                        SetAttack(34);
+                        SetAttack(Ninja.anim_ShoulderBarge);
                     }
                     return;
                 }
@@ -488,7 +488,7 @@ namespace Invasion
                         {
                             return;
                         }
-                        SetAttack(36);
+                        SetAttack(Ninja.anim_GrenadeLauncher);
                         owner.Tile.CurrentAnimation.Reverse = true;
                         owner.Tile.CurrentAnimation.Reset();
                         return;
@@ -574,7 +574,7 @@ namespace Invasion
                 {
                     return;
                 }
-                SetAttack(38);
+                SetAttack(Ninja.anim_FinalCombo);
                 owner.ObjectLayer.FreezeEnemy = true;
                 owner.Tile.CurrentAnimation.Loop = true;
                 finalComboCounter = 0;
@@ -597,13 +597,13 @@ namespace Invasion
         {
             if (attackState == 0)
             {
-                if (IsAttacking || (press == ButtonPress.Alternate && !owner.IsAnim(2) && !owner.IsAnim(26)))
+                if (IsAttacking || (press == ButtonPress.Alternate && !owner.IsAnim(Ninja.anim_Run) && !owner.IsAnim(Ninja.anim_Block)))
                 {
                     return false;
                 }
             }
 
-            if(owner.IsAnim(34) || owner.IsAnim(38))
+            if(owner.IsAnim(Ninja.anim_ShoulderBarge) || owner.IsAnim(Ninja.anim_FinalCombo))
             {
                 return false;
             }
@@ -621,7 +621,7 @@ namespace Invasion
             if(attackState == 3)
             {
                 if ((owner.isAirborne && press == ButtonPress.None) ||
-                    owner.States.Contains(1) || owner.IsAnim(32))
+                    owner.States.Contains(State.Jump) || owner.IsAnim(Ninja.anim_Shoryuken))
                 {
                     return false;
                 }
@@ -641,7 +641,7 @@ namespace Invasion
 
         public void EnableFlipAttacking()
         {
-            if (owner.IsAnim(12))
+            if (owner.IsAnim(Ninja.anim_Flip))
             {
                 isAttacking = true;
             }
@@ -741,7 +741,7 @@ namespace Invasion
                     ShootProjectile();
                 }
 
-                if (owner.IsAnim(38))
+                if (owner.IsAnim(Ninja.anim_FinalCombo))
                 {
                     finalComboCounter += timeDelta;
                     int counter = (int)finalComboCounter;
@@ -787,7 +787,7 @@ namespace Invasion
                     }
                 }
 
-                if (owner.IsAnim(36))
+                if (owner.IsAnim(Ninja.anim_GrenadeLauncher))
                 {
                     if (owner.Tile.CurrentAnimation.Finished)
                     {
@@ -817,7 +817,7 @@ namespace Invasion
 
                 dev = new Vector2(owner.FaceRight ? owner.Rect.Dimensions.X : 0, 0);
 
-                bool flip = owner.IsAnim(12);
+                bool flip = owner.IsAnim(Ninja.anim_Flip);
 
                 if (isAttacking || owner.IsBlocking || flip)
                 {
@@ -831,12 +831,12 @@ namespace Invasion
 
                 // The final combo deals its damage only at its end, so regular collision checks
                 // are skipped while it runs.
-                if (!IsAttacking || owner.IsAnim(38))
+                if (!IsAttacking || owner.IsAnim(Ninja.anim_FinalCombo))
                 {
                     return;
                 }
 
-                if (!owner.IsAnim(36) && !owner.IsAnim(34))
+                if (!owner.IsAnim(Ninja.anim_GrenadeLauncher) && !owner.IsAnim(Ninja.anim_ShoulderBarge))
                 {
                     // Collision is checked once each time the animation frame changes, and again
                     // on the last frame.
@@ -925,7 +925,7 @@ namespace Invasion
         {
             // While sliding, damage comes only from a 48 by 24 box around the hero's centre, and
             // the normal sword hit is skipped.
-            if(owner.States.Contains(9))
+            if(owner.States.Contains(State.Slide))
             {
                 List<TerrainObject> enemies;
                 slideRect.X = owner.CentrePos.X - slideRect.Width / 2;
@@ -938,7 +938,7 @@ namespace Invasion
                 }
                 return;
             }
-            if (owner.IsAnim(12) == false)
+            if (owner.IsAnim(Ninja.anim_Flip) == false)
             {
                 // The first two frames of a swing do no damage, and neither do the first four
                 // frames of the last attack animation.
