@@ -375,7 +375,6 @@ namespace Invasion
             
             int currentAnim = tile.CurAnim;
             int currentFrame = tile.CurrentAnimation.CurFrame;
-            float last = ((Layer)ObjectLayer).TimeDelta;
             // Edge data is looked up by the sword tile's current animation and frame. This depends
             // on the sword and body tiles staying in step.
             Vector2 slope = SwordEdges[currentAnim][currentFrame].EdgeDirection;
@@ -384,12 +383,11 @@ namespace Invasion
 
             int index = 0;
             // Only every 8th edge point emits a particle, which keeps the particle count down.
-            int lol = 1;
-            lol = 8;
+            int spacing = 8;
             foreach (Vector2 point in SwordEdges[currentAnim][currentFrame].EdgePoints)
             {
                 index++;
-                if(index % lol == 0)
+                if(index % spacing == 0)
                 {
                     float x = point.X;
                     if(!owner.FaceRight)
@@ -436,8 +434,7 @@ namespace Invasion
                 return;
             }
 
-            int val = Gus.NextInt(1, 3);
-            SoundEngine.PlaySound("herogrunt" + val);
+            SoundEngine.PlaySound("herogrunt" + Gus.NextInt(1, 3));
         }
 
         protected override void StartAttack(ButtonPress press)
@@ -663,12 +660,12 @@ namespace Invasion
                 if (explosionCounter < 50)
                 {
                     Vector3 v;
-                    int num = 6;
-                    for(int i = 0; i < num; i++)
+                    int bursts = 6;
+                    for(int i = 0; i < bursts; i++)
                     {
                         // 360 / 6 gives six bursts 60 degrees apart, each with a speed of 48 * 4 =
                         // 192.
-                        v = new Vector3(MathFunctions.RotateFromOrigin(new Vector2(48, 0), Vector2.Zero, (360 / num) * i), 0);
+                        v = new Vector3(MathFunctions.RotateFromOrigin(new Vector2(48, 0), Vector2.Zero, (360 / bursts) * i), 0);
                         v *= 4;
                         // The offset of 80 is half the 160 blast size, which puts the burst at the
                         // centre of the blast rectangle.
@@ -681,8 +678,7 @@ namespace Invasion
                 return;
             }
             // The projectile moves sideways by its horizontal gravity scaled by 0.05 each tick.
-            float offerPush = timeDelta * fireChargeThreeProj.Settings.Gravity.X * 0.05f;
-            fireChargeThreeProj.PosX += offerPush;
+            fireChargeThreeProj.PosX += timeDelta * fireChargeThreeProj.Settings.Gravity.X * 0.05f;
             
 
             projRect.X = fireChargeThreeProj.PosX - 2;
@@ -750,8 +746,7 @@ namespace Invasion
                     // row, or be skipped.
                     if (counter % 10 == 0)
                     {
-                        int val = Gus.NextInt(1, 4);
-                        SoundEngine.PlaySound("herogrunt" + val);
+                        SoundEngine.PlaySound("herogrunt" + Gus.NextInt(1, 4));
                     }
                     // After 100 time units the loop is switched off, so the animation can finish
                     // and the combo's damage can land.
@@ -887,10 +882,10 @@ namespace Invasion
 
         protected void CheckSlam()
         {
-            for (int i = 0, num = 2; i < num; i++)
+            for (int i = 0; i < 2; i++)
             {
-                int val = Gus.NextInt(-3, 4);
-                Vector3 vel = new Vector3(MathFunctions.RotateFromOrigin(new Vector2(48, 0), Vector2.Zero, -90 + 5*val), 0);
+                int tilt = Gus.NextInt(-3, 4);
+                Vector3 vel = new Vector3(MathFunctions.RotateFromOrigin(new Vector2(48, 0), Vector2.Zero, -90 + 5*tilt), 0);
                 vel *= 8;
                 Vector2 offset = owner.CentrePos;
                 offset.Y += 22;
