@@ -98,7 +98,6 @@ namespace Invasion
 
 		protected void InitParticles()
 		{
-			BasicHero owner2 = owner as BasicHero;
 			if (flakBlastSystem == null)
 			{
                 string effectsPath = StringHelper.Home + @"Effects\\";

@@ -47,9 +47,9 @@ namespace Invasion
 
             // The muzzle flash is a 46x32 tile on the additive layer and stays hidden until a
             // blast is fired.
-            Texture2D tempT = owner.SceneManager.Media.CreateTexture2DFromFile("muzzleflash.png");
+            Texture2D tex = owner.SceneManager.Media.CreateTexture2DFromFile("muzzleflash.png");
             muzzle = new Tile(owner.ObjectLayer.AdditiveLayer,
-                tempT, new Rectangle(0, 0, 46, 32), Vector2.Zero,
+                tex, new Rectangle(0, 0, 46, 32), Vector2.Zero,
                 new Vector3(0, 18, 0), Vector2.One, Vector3.Zero, false, false);
             owner.ObjectLayer.AdditiveLayer.AddTile(muzzle);
             muzzle.Visible = false;
@@ -79,9 +79,9 @@ namespace Invasion
 
         protected override void StartAttack(Wimbledon.ButtonPress press)
         {
-            // Assumes the owner is an InvasionTrooper; for any other owner type owner2 is null and
+            // Assumes the owner is an InvasionTrooper; for any other owner type trooper is null and
             // this throws.
-            InvasionTrooper owner2 = owner as InvasionTrooper;
+            InvasionTrooper trooper = owner as InvasionTrooper;
 
             if (!isAttacking)
             {
@@ -92,22 +92,22 @@ namespace Invasion
                 // matching test decides the transition. If -1 is left, the current animation is
                 // kept.
                 int nextAnim = -1;
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.Stand))
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.Stand))
                     nextAnim = (int)InvasionTrooper.CharacterAnims.StandToBlastUp;
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.Jump))
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.Jump))
                     nextAnim = (int)InvasionTrooper.CharacterAnims.JumpToStandToBlastUp;
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.JumpPeak))
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.JumpPeak))
                     nextAnim = (int)InvasionTrooper.CharacterAnims.JumpPeakToStandToBlastUp;
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.Run) && !owner2.AimUp)
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.Run) && !trooper.AimUp)
                     nextAnim = (int)InvasionTrooper.CharacterAnims.RunToShootForward;
-				if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.Crouch))
+				if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.Crouch))
                     nextAnim = (int)InvasionTrooper.CharacterAnims.CrouchToShootForward;
 
                 // muzzlePos and msl are computed here but never read in this method.
                 float muzzleX = 2.0f;
 
                 Vector2 muzzlePos = new Vector2(12f, -20f);
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.RunShootForward)) muzzlePos.X += 16f;
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.RunShootForward)) muzzlePos.X += 16f;
                 if (!owner.FaceRight) muzzlePos.X *= -1f;
 
                 Vector3 msl = new Vector3((owner.FaceRight ? muzzleX : -muzzleX), -3f, 0);
@@ -122,7 +122,7 @@ namespace Invasion
 
                 isAttacking = true;
 
-                if (nextAnim != -1) owner2.SetAnimation(nextAnim);
+                if (nextAnim != -1) trooper.SetAnimation(nextAnim);
                 // Fires right away on the first press. Holding the button re-fires from Update
                 // once the previous blast ends.
                 FireBlast();
@@ -131,19 +131,19 @@ namespace Invasion
             {
                 // Fire is already held, so only the pose is adjusted to follow changes in aim
                 // while attacking.
-                if (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.CrouchToShootForward) && owner2.AimUp)
+                if (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.CrouchToShootForward) && trooper.AimUp)
                 {
                     owner.SetAnimation((int)InvasionTrooper.CharacterAnims.BlastUp);
                 }
-                if ((owner2.IsAnim((int)InvasionTrooper.CharacterAnims.Run)
-                    || (owner2.IsAnim((int)InvasionTrooper.CharacterAnims.RunToBlastUp) && !owner2.AimUp)))
+                if ((trooper.IsAnim((int)InvasionTrooper.CharacterAnims.Run)
+                    || (trooper.IsAnim((int)InvasionTrooper.CharacterAnims.RunToBlastUp) && !trooper.AimUp)))
                 {
                     owner.SetAnimation((int)InvasionTrooper.CharacterAnims.RunToShootForward);
                 }
                 // An empty States set means the trooper is standing idle; the blast-up pose is
                 // only restarted if it isn't already playing.
-                if ((owner.States.Count == 0 && !owner2.IsAnim((int)InvasionTrooper.CharacterAnims.StandToBlastUp))
-                    && !owner2.AimStraightUp)
+                if ((owner.States.Count == 0 && !trooper.IsAnim((int)InvasionTrooper.CharacterAnims.StandToBlastUp))
+                    && !trooper.AimStraightUp)
                 {
                     owner.SetAnimation((int)InvasionTrooper.CharacterAnims.StandToBlastUp);
                 }
@@ -162,43 +162,41 @@ namespace Invasion
             if (blast.IsActive)
                 return;
 
-            InvasionTrooper owner2 = owner as InvasionTrooper;
+            InvasionTrooper trooper = owner as InvasionTrooper;
 
-            float ownerFuel = owner2.Fuel;
-
-            InvasionTrooper owner3 = owner as InvasionTrooper;
+            float ownerFuel = trooper.Fuel;
 
             Vector2 bulletPos = owner.CentrePos;
 
             // The shot starts 8 units in front of the centre, centred horizontally when aiming
             // straight up, then is raised 12, or 20 when aiming up.
             float xOffset = 8;
-            if (owner3.AimStraightUp)
+            if (trooper.AimStraightUp)
             {
                 xOffset = 0;
                 bulletPos.Y -= 16;
             }
-            if (owner3.States.Contains((int)Wimbledon.Character.StateEnum.Crouching)) bulletPos.Y += 8;
+            if (trooper.States.Contains((int)Wimbledon.Character.StateEnum.Crouching)) bulletPos.Y += 8;
 
             bulletPos.X += (owner.FaceRight ? xOffset : -xOffset);
             bulletPos.Y -= 12;
-            if (owner3.AimUp) bulletPos.Y -= 8;
+            if (trooper.AimUp) bulletPos.Y -= 8;
 
             float blastSpeedX = 4;
             Vector2 blastSpeed = new Vector2((owner.FaceRight ? blastSpeedX : -blastSpeedX), 0);
 
             // Aiming diagonally halves both components, e.g. facing right gives (2, -2); while
             // jumping, X is first scaled by 1.5, giving (3, -2).
-            if (owner3.AimUp)
+            if (trooper.AimUp)
             {
-                if (owner3.States.Contains((int)Wimbledon.Character.StateEnum.Jumping))
+                if (trooper.States.Contains((int)Wimbledon.Character.StateEnum.Jumping))
                     blastSpeed.X *= 1.5f;
                 // Next split up the vector
                 blastSpeed = new Vector2(blastSpeed.X / 2, -System.Math.Abs(blastSpeedX) / 2);
             }
 
             // Straight up overrides the diagonal case: (0, -4).
-            if (owner3.AimStraightUp)
+            if (trooper.AimStraightUp)
             {
                 blastSpeed = new Vector2(0, -System.Math.Abs(blastSpeedX));
             }
@@ -208,7 +206,7 @@ namespace Invasion
 			// Fuel is reduced without a floor check here; running out is handled through
 			// IsBurnedOut in Update.
 			ownerFuel -= 15f;
-            owner2.Fuel = ownerFuel;
+            trooper.Fuel = ownerFuel;
 
             muzzleCounter = 0f;
             muzzle.Visible = true;

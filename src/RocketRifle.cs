@@ -93,8 +93,6 @@ namespace Invasion
 
         protected void InitParticles()
         {
-            BipedalCharacter tempOwner = owner;
-
             if (fireTrailSystem == null)
             {
                 fireTrailSystem = new FireballParticleSystem(owner.SceneManager, Vector3.Zero, owner.ObjectLayer.LayerCamera, 2,
@@ -156,39 +154,39 @@ namespace Invasion
 
         protected override void StartAttack(ButtonPress press)
         {
-            InvasionTrooper tempOwner = (InvasionTrooper)owner;
+            InvasionTrooper trooper = (InvasionTrooper)owner;
 
             if (!isAttacking)
             {
                 counter = 0f;
                 int anim = -1;
-                if (tempOwner.IsAnim(InvasionTrooper.anim_Stand))
+                if (trooper.IsAnim(InvasionTrooper.anim_Stand))
                 {
                     anim = InvasionTrooper.anim_Shoot;
                 }
-                if (tempOwner.IsAnim(InvasionTrooper.anim_Run))
+                if (trooper.IsAnim(InvasionTrooper.anim_Run))
                 {
                     anim = InvasionTrooper.anim_RunShoot;
                 }
-                if (tempOwner.IsAnim(InvasionTrooper.anim_Jump))
+                if (trooper.IsAnim(InvasionTrooper.anim_Jump))
                 {
                     anim = InvasionTrooper.anim_JumpShoot;
                 }
-                if (tempOwner.IsAnim(InvasionTrooper.anim_Crawl) && !tempOwner.AimUp)
+                if (trooper.IsAnim(InvasionTrooper.anim_Crawl) && !trooper.AimUp)
                 {
                     anim = InvasionTrooper.anim_DuckShoot;
                 }
-                if (tempOwner.IsAnim(InvasionTrooper.anim_ShootUpTrans))
+                if (trooper.IsAnim(InvasionTrooper.anim_ShootUpTrans))
                 {
                     anim = InvasionTrooper.anim_ShootStraightUp;
                 }
                 float spawnSideOffset = 2f;
                 Vector2 spawnOffset = new Vector2(12f, -20f);
-                if (tempOwner.IsAnim(InvasionTrooper.anim_RunShootUp))
+                if (trooper.IsAnim(InvasionTrooper.anim_RunShootUp))
                 {
                     spawnOffset.X += 16f;
                 }
-                if (!tempOwner.FaceRight)
+                if (!trooper.FaceRight)
                 {
                     spawnOffset.X *= -1f;
                 }
@@ -207,7 +205,7 @@ namespace Invasion
                 isAttacking = true;
                 if (anim != -1)
                 {
-                    tempOwner.SetAnimation(anim);
+                    trooper.SetAnimation(anim);
                 }
 
                 LaunchRocket();
@@ -216,15 +214,15 @@ namespace Invasion
             {
                 // Extra presses during an attack only adjust the animation; a new rocket is
                 // launched only when isAttacking is false.
-                if (owner.IsAnim(InvasionTrooper.anim_ShootStraightUp) && tempOwner.AimUp)
+                if (owner.IsAnim(InvasionTrooper.anim_ShootStraightUp) && trooper.AimUp)
                 {
                     owner.SetAnimation(InvasionTrooper.anim_StandShootUp);
                 }
-                if (tempOwner.IsAnim(InvasionTrooper.anim_Crawl) || (tempOwner.IsAnim(InvasionTrooper.anim_DuckShootUp) && !tempOwner.AimUp))
+                if (trooper.IsAnim(InvasionTrooper.anim_Crawl) || (trooper.IsAnim(InvasionTrooper.anim_DuckShootUp) && !trooper.AimUp))
                 {
                     owner.SetAnimation(InvasionTrooper.anim_DuckShoot);
                 }
-                if (owner.States.Count == 0 && !owner.IsAnim(InvasionTrooper.anim_Shoot) && !tempOwner.AimStraightUp)
+                if (owner.States.Count == 0 && !owner.IsAnim(InvasionTrooper.anim_Shoot) && !trooper.AimStraightUp)
                 {
                     owner.SetAnimation(InvasionTrooper.anim_Shoot);
                 }
@@ -233,16 +231,16 @@ namespace Invasion
 
         protected void LaunchRocket()
         {
-            InvasionTrooper tempOwner = (InvasionTrooper)owner;
+            InvasionTrooper trooper = (InvasionTrooper)owner;
             Vector2 rocketLaunchPos = owner.CentrePos;
             float rocketLauncherOffX = 8f;
 
-            if (tempOwner.AimStraightUp)
+            if (trooper.AimStraightUp)
             {
                 rocketLauncherOffX = 0f;
                 rocketLaunchPos.Y -= 16f;
             }
-            if (tempOwner.States.Contains(CharacterStates.Crouching))
+            if (trooper.States.Contains(CharacterStates.Crouching))
             {
                 rocketLaunchPos.Y += 8f;
             }
@@ -250,7 +248,7 @@ namespace Invasion
             rocketLaunchPos.X += owner.FaceRight ? rocketLauncherOffX : -rocketLauncherOffX;
             rocketLaunchPos.Y -= 12f;
             
-            if (tempOwner.AimUp)
+            if (trooper.AimUp)
             {
                 rocketLaunchPos.Y -= 8f;
             }
@@ -259,16 +257,16 @@ namespace Invasion
             // and sets Y to -2, e.g. (4,0) becomes (2,-2), or (3,-2) with state 2. Aiming straight
             // up overrides this with (0,-4).
             Vector2 rocketVel = new Vector2(owner.FaceRight ? deviation : -deviation, 0f);
-            if (tempOwner.AimUp)
+            if (trooper.AimUp)
             {
-                if (tempOwner.States.Contains(2))
+                if (trooper.States.Contains(2))
                 {
                     rocketVel.X = rocketVel.X * 1.5f;
                 }
 
                 rocketVel = new Vector2(rocketVel.X / 2f, -Math.Abs(deviation) / 2f);
             }
-            if (tempOwner.AimStraightUp)
+            if (trooper.AimStraightUp)
             {
                 rocketVel = new Vector2(0f, -Math.Abs(deviation));
             }
@@ -306,10 +304,10 @@ namespace Invasion
                     rockets[i].Launch(rocketPos, newVelV3, target, rocketSpeed);
                     rocketsFired++;
 
-                    float fuel = tempOwner.Fuel;
+                    float fuel = trooper.Fuel;
                     // Each rocket launched costs 15 fuel, so a full burst costs 45.
                     fuel -= 15f;
-                    tempOwner.Fuel = fuel;
+                    trooper.Fuel = fuel;
 					if (fireMode == 0)
 					{
 						break;
@@ -407,7 +405,7 @@ namespace Invasion
         }
         protected void FindTargets()
         {
-            InvasionTrooper tempOwner = (InvasionTrooper)owner;
+            InvasionTrooper trooper = (InvasionTrooper)owner;
 
             Vector2 posVec = Vector2.Zero;
             float distance = 0f;
@@ -426,7 +424,7 @@ namespace Invasion
                         HomingTarget target;
                         target.character = t;
                         target.distance = distance;
-                        if (tempOwner.AimStraightUp)
+                        if (trooper.AimStraightUp)
                         {
                             targetList.Add(target);
                         }
