@@ -22,11 +22,11 @@ namespace Invasion
             // one; otherwise the main weapon is replaced.
             if (trooper.MainWeapon is PlasmaRifle)
             {
-                trooper.SetSecondaryWeapon(2);
+                trooper.SetSecondaryWeapon(TrooperWeaponID.FLAKRIFLE);
                 trooper.SwitchWeapon();
             }
             else
-                trooper.SetMainWeapon(2);
+                trooper.SetMainWeapon(TrooperWeaponID.FLAKRIFLE);
         }
     }
 }

@@ -22,11 +22,11 @@ namespace Invasion
             // one; otherwise the main weapon is replaced.
             if (trooper.MainWeapon is PlasmaRifle)
             {
-                trooper.SetSecondaryWeapon(3);
+                trooper.SetSecondaryWeapon(TrooperWeaponID.GRENADELAUNCHER);
                 trooper.SwitchWeapon();
             }
             else
-                trooper.SetMainWeapon(3);
+                trooper.SetMainWeapon(TrooperWeaponID.GRENADELAUNCHER);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Invasion
             InvasionTrooper trooper = (InvasionTrooper)hero;
             // Picking it up while already holding it does nothing.
             if (!(trooper.MainWeapon is PlasmaRifle))
-                trooper.SetMainWeapon(0);
+                trooper.SetMainWeapon(TrooperWeaponID.PLASMARIFLE);
         }
     }
 }

@@ -22,11 +22,11 @@ namespace Invasion
             // one; otherwise the main weapon is replaced.
             if (trooper.MainWeapon is PlasmaRifle)
             {
-                trooper.SetSecondaryWeapon(1);
+                trooper.SetSecondaryWeapon(TrooperWeaponID.ROCKETRIFLE);
                 trooper.SwitchWeapon();
             }
             else
-                trooper.SetMainWeapon(1);
+                trooper.SetMainWeapon(TrooperWeaponID.ROCKETRIFLE);
         }
     }
 }
