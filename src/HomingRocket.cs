@@ -74,8 +74,7 @@ namespace Invasion
          */
         public virtual Vector2 TargetPosition()
         {
-            bool condition = false;
-            condition = (target != null && !target.IsDead);
+            bool condition = (target != null && !target.IsDead);
             if (condition)
             {
                 // With GiveUpEasy the rocket stops tracking once it has flown over 50 time units.
@@ -108,7 +107,7 @@ namespace Invasion
         {
             if (!hasExploded)
             {
-                beepCounter += (float)character.ObjectLayer.TimeDelta * 12;
+                beepCounter += character.ObjectLayer.TimeDelta * 12;
 
                 // The beep interval shrinks as the fuse runs down, never below 40; beepCounter
                 // grows 12 per time unit, so the closest beeps come about every 3.3 units.
@@ -127,7 +126,7 @@ namespace Invasion
                     beepCounter = 0;
                 }
 
-                explodeCounter += (float)character.ObjectLayer.TimeDelta;
+                explodeCounter += character.ObjectLayer.TimeDelta;
                 if (explodeCounter > explodeLimit)
                 {
                     Explode();
@@ -139,7 +138,7 @@ namespace Invasion
             // degrees 0 to 360.
             if (HomingDelayTimer < HomingActivateDelayTime && HomingActivateDelayTime > 0)
             {
-                pos += dir * missileSpeed * (float)character.ObjectLayer.TimeDelta;
+                pos += dir * missileSpeed * character.ObjectLayer.TimeDelta;
                 double radians = System.Math.Atan2(dir.Y, dir.X);
                 if (radians < 0)
                 {
@@ -147,7 +146,7 @@ namespace Invasion
                 }
                 radians *= 180 / System.Math.PI;
                 tile.Roll = (float)radians;
-                HomingDelayTimer += (float)character.ObjectLayer.TimeDelta;
+                HomingDelayTimer += character.ObjectLayer.TimeDelta;
                 return;
             }
             Vector2 pos2D = Vector2.Zero;
@@ -156,20 +155,19 @@ namespace Invasion
             Vector2 targetPos = TargetPosition();
             Vector2 targetDir = targetPos - pos2D;
             targetDir.Normalize();
-            Vector2 text = Vector2.Zero;
-            text = MathFunctions.RotateFromOrigin(-Vector2.UnitX, Vector2.Zero, tile.Roll);
-            Vector2 textPerp = Vector2.Zero;
-            textPerp.Y = -text.X;
-            textPerp.X = text.Y;
+            Vector2 axis = MathFunctions.RotateFromOrigin(-Vector2.UnitX, Vector2.Zero, tile.Roll);
+            Vector2 axisPerp = Vector2.Zero;
+            axisPerp.Y = -axis.X;
+            axisPerp.X = axis.Y;
             // The sign of the dot with the perpendicular picks the turn direction; the turn rate
             // is fixed, not scaled by the angle.
-            float orientation = Vector2.Dot(targetDir, textPerp);
+            float orientation = Vector2.Dot(targetDir, axisPerp);
             int scale = (orientation == 0) ? 0 : orientation > 0 ? 1 : -1;
-            tile.Roll += TurningSpeed * scale * (float)character.ObjectLayer.TimeDelta;
-            text = MathFunctions.RotateFromOrigin(Vector2.UnitX, Vector2.Zero, tile.Roll);
-            dir.X = text.X;
-            dir.Y = text.Y;
-            pos += dir * missileSpeed * (float)character.ObjectLayer.TimeDelta;
+            tile.Roll += TurningSpeed * scale * character.ObjectLayer.TimeDelta;
+            axis = MathFunctions.RotateFromOrigin(Vector2.UnitX, Vector2.Zero, tile.Roll);
+            dir.X = axis.X;
+            dir.Y = axis.Y;
+            pos += dir * missileSpeed * character.ObjectLayer.TimeDelta;
             pos2D.X = pos.X;
             pos2D.Y = pos.Y;
             tile.Pos = pos2D;

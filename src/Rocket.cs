@@ -221,7 +221,7 @@ namespace Invasion
                 }
                 Counter = 0;
             }
-            Counter += (float)character.ObjectLayer.TimeDelta;
+            Counter += character.ObjectLayer.TimeDelta;
             CheckCollision();        //collision test
         }
 
@@ -242,7 +242,7 @@ namespace Invasion
 
         public virtual void MissileUpdate()
         {
-            pos += dir * missileSpeed * (float)character.ObjectLayer.TimeDelta;
+            pos += dir * missileSpeed * character.ObjectLayer.TimeDelta;
             tile.Pos = new Vector2(Pos.X, Pos.Y);
         }
 
