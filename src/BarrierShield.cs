@@ -103,7 +103,7 @@ namespace Invasion
             counter += objectLayer.TimeDelta * 0.1f;
             // The balls are spread evenly around the hero. With 4 balls they sit a quarter turn
             // apart.
-            float angle = MathHelper.TwoPi / (float)(balls.Count);
+            float angle = MathHelper.TwoPi / balls.Count;
             foreach (Barrierball b in balls)
             {
                 // The index is incremented before use, so spent balls still keep the others'

@@ -193,14 +193,11 @@ namespace Invasion
             List<TerrainObject> enemyDamaged = owner.Terrain.IsCollidingWithEnemies(explosionMask);
             foreach (TerrainObject to in enemyDamaged)
             {
-                // Assumes every enemy terrain object's owner is a BipedalCharacter; any other type
-                // would make this cast throw.
-                BipedalCharacter enemy = (BipedalCharacter)to.OwnerCharacter;
+                BipedalCharacter enemy = to.OwnerCharacter;
                 // Enemies that are already down take no damage.
                 if (!enemy.IsDown)
                 {
-                    float dam = 5;
-                    enemy.ForceTakeDamage(owner, dam, false);                    
+                    enemy.ForceTakeDamage(owner, 5, false);                    
                 }
             }
 

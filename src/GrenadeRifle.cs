@@ -154,18 +154,18 @@ namespace Invasion
                 if (owner.JetPackActivated)
                     return;
 
-                if (((FrameCharacter)owner).IsAnim((int)AnimState.DiagDownShot) && trooper.AimUp)
-                    ((FrameCharacter)owner).SetAnimation((int)AnimState.UpShot);
+                if (owner.IsAnim((int)AnimState.DiagDownShot) && trooper.AimUp)
+                    owner.SetAnimation((int)AnimState.UpShot);
 
                 if (trooper.IsAnim((int)AnimState.CrouchMove) ||
                     trooper.IsAnim((int)AnimState.CrouchProne) &&
                     !trooper.AimUp)
-                    ((FrameCharacter)owner).SetAnimation((int)AnimState.Downshot);
+                    owner.SetAnimation((int)AnimState.Downshot);
 
                 if (owner.States.Count == 0 && 
-                    !((FrameCharacter)owner).IsAnim((int)AnimState.DiagUpShot) &&
+                    !owner.IsAnim((int)AnimState.DiagUpShot) &&
                     !trooper.AimStraightUp)
-                    ((FrameCharacter)owner).SetAnimation((int)AnimState.DiagUpShot);
+                    owner.SetAnimation((int)AnimState.DiagUpShot);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Invasion
         /// </summary>
         public virtual bool CanFinishAttack
         {
-            get { return isAttacking && ((FrameCharacter)owner).Tile.CurrentAnimation.Finished; }
+            get { return isAttacking && owner.Tile.CurrentAnimation.Finished; }
         }
         #endregion
 
@@ -109,7 +109,7 @@ namespace Invasion
         /// </summary>
         public virtual void UpdateTile()
         {
-            Tile body = ((FrameCharacter)owner).Tile;
+            Tile body = owner.Tile;
             tile.CurAnim = body.CurAnim;
             tile.CurrentAnimation.CurFrame = body.CurrentAnimation.CurFrame;
             tile.Pos = body.Pos;
