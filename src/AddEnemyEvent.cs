@@ -37,7 +37,7 @@ namespace Invasion
         /// <summary>
         /// The last parameter names the pickup each enemy drops ("" for none).
         /// </summary>
-        internal AddEnemyEvent(ObjectLayer objectLayer, EnemyType type, Vector2 pos, int enemyLevel, int quota, bool endsLevel, string name, string spawnX)
+        internal AddEnemyEvent(ObjectLayer objectLayer, EnemyType type, Vector2 pos, int enemyLevel, int quota, bool endsLevel, string name, string pickupName)
             : base(objectLayer, name)
         {
             this.type = type;
@@ -45,7 +45,7 @@ namespace Invasion
             this.enemyLevel = enemyLevel;
             this.quota = quota;
             this.endsLevel = endsLevel;
-            pickupName = spawnX;
+            this.pickupName = pickupName;
             AddPickupEvent.UsePickupFactory(objectLayer);
             Spawn();
         }

@@ -21,8 +21,8 @@ namespace Invasion
 
             base.InterpretProp(objectLayer, prop, sourceMap);
 
-            // Parameter order: enemy type, level, quota, ends-level flag, spawn X. A missing index
-            // or an unparsable value throws.
+            // Parameter order: enemy type, level, quota, ends-level flag, pickup name. A missing
+            // index or an unparsable value throws.
             if (prop.EventInfo.EventType == Wimbledon.EventType.AddEnemy)
             {
                 // The enemy type is matched to an EnemyType name case-insensitively, and an
@@ -31,13 +31,13 @@ namespace Invasion
                 int enemyLevel = Convert.ToInt32(prop.EventInfo.Parameters[1].Value);
                 int quota = Convert.ToInt32(prop.EventInfo.Parameters[2].Value);
                 bool endsLevel = Convert.ToBoolean(prop.EventInfo.Parameters[3].Value);
-                string spawnX = prop.EventInfo.Parameters[4].Value;
+                string pickupName = prop.EventInfo.Parameters[4].Value;
 
-                // A spawn X of "BulletTime" is passed on as an empty string.
-                if (spawnX.Equals("BulletTime"))
-                    spawnX = "";
+                // A pickup name of "BulletTime" is passed on as an empty string.
+                if (pickupName.Equals("BulletTime"))
+                    pickupName = "";
 
-                AddEnemyEvent addEvent = new AddEnemyEvent(objectLayer, type, prop.Pos, enemyLevel, quota, endsLevel, prop.Name, spawnX);
+                AddEnemyEvent addEvent = new AddEnemyEvent(objectLayer, type, prop.Pos, enemyLevel, quota, endsLevel, prop.Name, pickupName);
                 sourceMap.AddEvent(addEvent); ;
             }
             if (prop.EventInfo.EventType == EventType.AddPickup)
@@ -57,11 +57,11 @@ namespace Invasion
             {
                 // The first parameter is passed as the blockade's quota argument, the second as
                 // its closed position, the third as its velocity.
-                Vector2 quote = MathFunctions.Vector2FromString(prop.EventInfo.Parameters[0].Value);
+                Vector2 quota = MathFunctions.Vector2FromString(prop.EventInfo.Parameters[0].Value);
                 Vector2 closedPos = MathFunctions.Vector2FromString(prop.EventInfo.Parameters[1].Value);
                 Vector2 vel = MathFunctions.Vector2FromString(prop.EventInfo.Parameters[2].Value);
 
-                BlockadeEvent blockadeEvent = new BlockadeEvent(objectLayer, prop.Pos, vel, quote, closedPos, prop.Name);
+                BlockadeEvent blockadeEvent = new BlockadeEvent(objectLayer, prop.Pos, vel, quota, closedPos, prop.Name);
                 sourceMap.AddEvent(blockadeEvent);
             }
             if (prop.EventInfo.EventType == EventType.NextAreaEvent)
