@@ -17,7 +17,7 @@ namespace Invasion
         /// </summary>
         public static string sStartupLevelFile = "";
         public static string sStartupStage = "";
-        public static Vector2 sStartupSpawn;
+        public static Vector2 vStartupSpawn;
         public static List<GameStage> aStages = null;
         public static string sNewGameStage = "";
 
@@ -128,11 +128,11 @@ namespace Invasion
                 // A missing or empty Spawn attribute falls back to the origin.
                 if (spawnValue == "")
                 {
-                    sStartupSpawn = new Vector2(0, 0);
+                    vStartupSpawn = new Vector2(0, 0);
                 }
                 else
                 {
-                    sStartupSpawn = MathFunctions.Vector2FromString(spawnValue);
+                    vStartupSpawn = MathFunctions.Vector2FromString(spawnValue);
                 }
             }
 

@@ -135,7 +135,7 @@ namespace Invasion
                 StartGame();
                 if (GameConfig.sStartupLevelFile != "")
                 {
-                    LoadStage(stage, StringHelper.Home + "Stages\\" + GameConfig.sStartupLevelFile, GameConfig.sStartupSpawn);
+                    LoadStage(stage, StringHelper.Home + "Stages\\" + GameConfig.sStartupLevelFile, GameConfig.vStartupSpawn);
                 }
                 else
                 {

@@ -74,37 +74,33 @@ namespace Invasion
 
         public void Import(XElement node)
         {
-            XElement Node = node;
-
             // Name, DefaultLevel and CanUnlock are required, so a missing one throws. NextStage
             // and MenuBackgroundLevel are optional.
-            sName = Node.Attribute("Name").Value;
+            sName = node.Attribute("Name").Value;
 
-            XAttribute NextLevel = Node.Attribute("NextStage");
+            XAttribute nextStageAtt = node.Attribute("NextStage");
 
-            if (NextLevel != null)
-                sNextStage = NextLevel.Value;
+            if (nextStageAtt != null)
+                sNextStage = nextStageAtt.Value;
 
-            sDefaultLevel = Node.Attribute("DefaultLevel").Value;
+            sDefaultLevel = node.Attribute("DefaultLevel").Value;
             
-            if(Node.Attribute("MenuBackgroundLevel") != null)
-                sBackgroundLevel = Node.Attribute("MenuBackgroundLevel").Value;
+            if(node.Attribute("MenuBackgroundLevel") != null)
+                sBackgroundLevel = node.Attribute("MenuBackgroundLevel").Value;
             else
                 sBackgroundLevel = "";
 
-            bCanUnlock = bool.Parse(Node.Attribute("CanUnlock").Value);
+            bCanUnlock = bool.Parse(node.Attribute("CanUnlock").Value);
 
             // Descendants finds Level elements at any depth, not only direct children.
-            IEnumerable<XElement> LevelList = Node.Descendants("Level");
+            IEnumerable<XElement> LevelList = node.Descendants("Level");
 
-            foreach (XElement element in LevelList)
+            foreach (XElement level in LevelList)
             {
-                XElement Level = element;
+                string sFile = level.Attribute("File").Value;
+                string sLevelName = level.Attribute("Name").Value;
 
-                string sFile = Level.Attribute("File").Value;
-                string sLevelName = Level.Attribute("Name").Value;
-
-                Vector2 SpawnPos = MathFunctions.Vector2FromString(Level.Attribute("Spawn").Value);
+                Vector2 SpawnPos = MathFunctions.Vector2FromString(level.Attribute("Spawn").Value);
 
                 // Levels with an empty File attribute are skipped. Their Spawn attribute is still
                 // parsed first, so it must be valid.

@@ -64,7 +64,7 @@ namespace Invasion.Tests
             Assert.Equal(WimbledonGlobal.NormalisePath(StringHelper.Home + "Stages/A/one.xml"), WimbledonGlobal.NormalisePath(a.MapList[0]));
             Assert.Equal(new Vector2(10, 20), a.GetLevelSpawn("one"));
             Assert.Equal("A", GameConfig.sStartupStage);
-            Assert.Equal(new Vector2(5, 6), GameConfig.sStartupSpawn);
+            Assert.Equal(new Vector2(5, 6), GameConfig.vStartupSpawn);
             Assert.True(GameConfig.bDisplayDebug && GameConfig.bDisableEnemies && GameConfig.bDisplayFPS);
             Assert.Equal(0.5f, GameConfig.fTimeMultiplier);
             Assert.Null(GameConfig.GetStageByName("Nowhere"));
