@@ -369,7 +369,7 @@ namespace Invasion
                 {
                     // Heroes are pushed forward to the camera's left edge so they cannot drop off
                     // screen behind the chase.
-                    if ((float)hero.Character.PosX < camera.TopLeftPos.X)
+                    if (hero.Character.PosX < camera.TopLeftPos.X)
                     {
                         hero.Character.PosX = camera.TopLeftPos.X;
                     }

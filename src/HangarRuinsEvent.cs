@@ -124,7 +124,7 @@ namespace Invasion
             if (camera.LockedControls)
             {
                 camera.LockedControls = false;
-                ((owner.Heroes[0].Character as FrameCharacter).Tile as Entity2D).Visible = false;
+                owner.Heroes[0].Character.Tile.Visible = false;
                 owner.LayerCamera.RestrictTo1PView = true;
             }
 
@@ -159,8 +159,8 @@ namespace Invasion
             {
                 explosion.Trigger(new Vector3(360, 128, 0));
                 heart.Visible = false;
-                (owner.Heroes[0].Character as FrameCharacter).Tile.Visible = true;               
-                (owner.Heroes[0].Character as Entity2D).Pos = new Vector2(360, 128);
+                owner.Heroes[0].Character.Tile.Visible = true;               
+                owner.Heroes[0].Character.Pos = new Vector2(360, 128);
                 (owner.Heroes[0].Character as InvasionTrooper).SetFlip(false);
                 b.ForceDeath();
             }

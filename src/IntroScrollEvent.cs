@@ -129,7 +129,7 @@ namespace Invasion
                 float dist = Vector2.Distance(bomb.Pos, owner.Heroes[0].Character.CentrePos);
                 if (Math.Abs(dist) < 10f)
                 {
-                    explosion.Trigger(new Vector3(((Character)owner.Heroes[0].Character).CentrePos, 0));
+                    explosion.Trigger(new Vector3(owner.Heroes[0].Character.CentrePos, 0));
 
                     ((InvasionTrooper)owner.Heroes[0]).DeactivateBike();
                     SoundEngine.PlaySound("GrenadeLauncherExplosion");

@@ -56,11 +56,11 @@ namespace Invasion
             for (int i = 0; i < boxLayer.Tiles.Count; i++)
             {
                 // Putting the origin at the centre lets a knocked crate spin around its middle.
-                boxLayer.Tiles[i].Origin = new Vector3((boxLayer.Tiles[i] as TexturedPrimitive).Dimensions / 2f, 0);
+                boxLayer.Tiles[i].Origin = new Vector3(boxLayer.Tiles[i].Dimensions / 2f, 0);
                 tiles.Add(boxLayer.Tiles[i]);
 
-                rect.Add(new RectangleTerrain(1, new Vector2((boxLayer.Tiles[i] as TexturedPrimitive).Width, 
-                    (boxLayer.Tiles[i] as TexturedPrimitive).Height)));
+                rect.Add(new RectangleTerrain(1, new Vector2(boxLayer.Tiles[i].Width, 
+                    boxLayer.Tiles[i].Height)));
                 int ind = rect.Count - 1;
                 rect[ind].Pos = boxLayer.Tiles[i].Pos;
                 rect[ind].AttachTransformable(boxLayer.Tiles[i]);
@@ -77,7 +77,7 @@ namespace Invasion
             {
                 // Each crate gets a launch speed with X in [24, 40) and Y in [-20, -8), so crates
                 // fly rightward and upward.
-                destructableSpeeds[i] = new Vector2((float)Gus.NextInt(24, 40), (float)Gus.NextInt(-20, -8));
+                destructableSpeeds[i] = new Vector2(Gus.NextInt(24, 40), Gus.NextInt(-20, -8));
             }
         }
 
