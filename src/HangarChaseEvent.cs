@@ -24,7 +24,7 @@ namespace Invasion
             Chase,
         }
 
-        private Bateman b;
+        private Bateman bateman;
         private RectangleTerrain endRect;
 
         private ChaseState state;
@@ -86,13 +86,13 @@ namespace Invasion
                 rDev[q] = q * (float)Math.PI / 2 * 142.85713f;
             }
 
-            b = new Bateman(owner, 100, 1);
-            b.Pos = new Vector2(0, 58);
-            b.ResetAI();
-            b.IsActive = false;
-            b.Visible = false;
-            b.IsChaser = true;
-            owner.AddCharacter(b);
+            bateman = new Bateman(owner, 100, 1);
+            bateman.Pos = new Vector2(0, 58);
+            bateman.ResetAI();
+            bateman.IsActive = false;
+            bateman.Visible = false;
+            bateman.IsChaser = true;
+            owner.AddCharacter(bateman);
 
                         
             state = ChaseState.Waiting;
@@ -110,7 +110,7 @@ namespace Invasion
             {
                 soundCounter += timeDelta;
                 // Plays one pulse per 1.2 units of time while visible.
-                if (soundCounter > 1.2f)
+                if (soundCounter > CityEntranceWarEvent.SoundLimit)
                 {
                     SoundEngine.PlaySound("laserpulse");
                     soundCounter = 0;
@@ -269,10 +269,10 @@ namespace Invasion
                 }
                 destructables.Tiles[1].Roll += destructableSpeeds[1].X * 0.5f;
                 
-                if (!b.Visible)
+                if (!bateman.Visible)
                 {
-                    b.Visible = true;
-                    b.IsActive = true;
+                    bateman.Visible = true;
+                    bateman.IsActive = true;
                 }
             }
 
@@ -300,7 +300,7 @@ namespace Invasion
                 // frame only.
                 if (counter == 0)
                 {
-                    b.ReadyToEnter = true;
+                    bateman.ReadyToEnter = true;
                 }
                 counter += timeDelta;
                 // Trial copies leave for the buy screen here instead of playing the chase.
@@ -310,7 +310,7 @@ namespace Invasion
                 }
                 else
                 {
-                    if (b.ReadyToChase)
+                    if (bateman.ReadyToChase)
                     {
                         SetChase();                        
                     }
@@ -333,7 +333,7 @@ namespace Invasion
                 // UpdateObjects.
                 if (destructables.Tiles[q].Roll == 0)
                 {
-                    if ((b.AI as Bateman.BatemanAI).CheckChaseFootCollision(rects[q]))
+                    if ((bateman.AI as Bateman.BatemanAI).CheckChaseFootCollision(rects[q]))
                     {
                         destructables.Tiles[q].Roll = 1;
                         // Only tiles wider than 42 play the hit sound.
@@ -360,7 +360,7 @@ namespace Invasion
                     speed *= 2;
                 }
 
-                if (b.PosX > (camera.PosX - dist))
+                if (bateman.PosX > (camera.PosX - dist))
                 {
                     camera.PosX += speed;
                 }

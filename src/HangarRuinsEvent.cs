@@ -22,7 +22,7 @@ namespace Invasion
             Switch,            
         }
 
-        private Bateman b;
+        private Bateman bateman;
         private RectangleTerrain endRect;
         private Ninja ninja;
 
@@ -49,28 +49,28 @@ namespace Invasion
             ninja.PosY = 170;
             owner.AddCharacter(ninja);
 
-            b = new Bateman(owner, 100, 1);
-            b.Pos = new Vector2(260, 76);
-            b.ResetAI();
+            bateman = new Bateman(owner, 100, 1);
+            bateman.Pos = new Vector2(260, 76);
+            bateman.ResetAI();
 
-            explosion = new Explosion(b);
+            explosion = new Explosion(bateman);
             explosion.AddToScene();
             // Scales the fire's end sizes so this blast is larger than a default explosion.
             explosion.Fire.Settings.MaxEndSize *= 5;
             explosion.Fire.Settings.MinEndSize *= 3;
             
 
-            b.IsActive = true;
-            b.Visible = true;
+            bateman.IsActive = true;
+            bateman.Visible = true;
 
-            b.IsChaser = true;
+            bateman.IsChaser = true;
             // The heart limb's visibility doubles as the "already exploded" flag in HandleReveal.
-            heart = b.Actor.FindLimb("heart");
+            heart = bateman.Actor.FindLimb("heart");
 
             burning = SoundEngine.GetCue("fireloop");
             burning.Play();
 
-            owner.AddCharacter(b);
+            owner.AddCharacter(bateman);
             SetApproach();
 
             endRect = new RectangleTerrain(1, new Vector2(32, 256));
@@ -162,16 +162,16 @@ namespace Invasion
                 owner.Heroes[0].Character.Tile.Visible = true;               
                 owner.Heroes[0].Character.Pos = new Vector2(360, 128);
                 (owner.Heroes[0].Character as InvasionTrooper).SetFlip(false);
-                b.ForceDeath();
+                bateman.ForceDeath();
             }
 
             // Blood keeps spraying from the heart for the 10 units of time after the blast.
             if (!heart.Visible && counter < 50)
             {
-                b.LaunchBlood(4, heart.Centre);
+                bateman.LaunchBlood(4, heart.Centre);
             }
 
-            if (b.IsCompletelyFaded)
+            if (bateman.IsCompletelyFaded)
             {
                 SetSwitch();
             }
