@@ -32,16 +32,16 @@ public class BikeEscapeEvent : Event
             tiles.Add(destructables.Tiles[k]);
             rect.Add(new RectangleTerrain(1, new Vector2(destructables.Tiles[k].Width, destructables.Tiles[k].Height)));
             tiles[k].IsActive = true;
-            int len = rect.Count - 1;
-            rect[len].Pos = destructables.Tiles[k].Pos;
-            rect[len].AttachTransformable(destructables.Tiles[k]);
-            rect[len].IsHitLikeEnemy = true;
-            rect[len].IsActive = true;
+            int ind = rect.Count - 1;
+            rect[ind].Pos = destructables.Tiles[k].Pos;
+            rect[ind].AttachTransformable(destructables.Tiles[k]);
+            rect[ind].IsHitLikeEnemy = true;
+            rect[ind].IsActive = true;
             
-            rect[len].IgnoreGravity = false;
-            rect[len].IsStatic = false;
-            rect[len].OnHitEvent = new HitEvent(ReceiveHit);
-            objectLayer.Terrain.AddCollisionObject(rect[len]);
+            rect[ind].IgnoreGravity = false;
+            rect[ind].IsStatic = false;
+            rect[ind].OnHitEvent = new HitEvent(ReceiveHit);
+            objectLayer.Terrain.AddCollisionObject(rect[ind]);
         }
 
         this.destructableSpeeds = new Vector2[rect.Count];

@@ -51,22 +51,22 @@ namespace Invasion
             HandleSound();
 
             // Both layers move by the same amount so the fire stays lined up with the beam.
-            float pos = timeDelta * 6;
+            float speed = timeDelta * 6;
             if (!movingRight)
             {
-                pos *= -1;
+                speed *= -1;
             }
 
-            p1.PosX += pos;
-            p2.PosX += pos;
+            p1.PosX += speed;
+            p2.PosX += speed;
 
             // The check uses the next step's position, so the beam turns one step early; it moves
             // between -128 and 1124.
-            if (movingRight && p1.PosX + pos > 1124)
+            if (movingRight && p1.PosX + speed > 1124)
             {
                 movingRight = false;
             }
-            if (!movingRight && p1.PosX + pos < -128)
+            if (!movingRight && p1.PosX + speed < -128)
             {
                 movingRight = true;
             }

@@ -146,9 +146,9 @@ namespace Invasion
 
             // Random side-to-side wobble; the attached comet fire rotates with the bike so the two
             // stay aligned.
-            float val = (float)Math.Sin(TimeHelper.GetRandTicks * 0.05f) * 0.5f * timeDelta;
-            cycleTile.Roll += val;
-            particle.Rotation += val;
+            float wobble = (float)Math.Sin(TimeHelper.GetRandTicks * 0.05f) * 0.5f * timeDelta;
+            cycleTile.Roll += wobble;
+            particle.Rotation += wobble;
                     
             // Y 156 is the ground level; on reaching it the bike is swapped for the pieces and the
             // two runners are killed.
@@ -184,13 +184,13 @@ namespace Invasion
                 cycleTile.Visible = false;
                 particle.Visible = false;
 
-                TileLayer playerCycle1 = map.FindLayer("CrashedCycle") as TileLayer; 
-                playerCycle1.Visible = true;
-                CustomParticleSystem playerCycle2 = map.FindLayer("BikeFire") as CustomParticleSystem; 
-                playerCycle2.Visible = true;
+                TileLayer crashedCycle = map.FindLayer("CrashedCycle") as TileLayer; 
+                crashedCycle.Visible = true;
+                CustomParticleSystem sys = map.FindLayer("BikeFire") as CustomParticleSystem; 
+                sys.Visible = true;
                 
-                playerCycle2 = map.FindLayer("BikeSmoke") as CustomParticleSystem; 
-                playerCycle2.Visible = true;
+                sys = map.FindLayer("BikeSmoke") as CustomParticleSystem; 
+                sys.Visible = true;
                         
                 isActive = false;
 

@@ -100,21 +100,21 @@ namespace Invasion
         {
             HandleSound();
 
-            float pos = timeDelta * 6;
+            float speed = timeDelta * 6;
             if (!movingRight)
             {
-                pos *= -1;
+                speed *= -1;
             }
 
-            p1.PosX += pos;
-            p2.PosX += pos;
+            p1.PosX += speed;
+            p2.PosX += speed;
 
-            if (movingRight && p1.PosX + pos > 650)
+            if (movingRight && p1.PosX + speed > 650)
             {
                 movingRight = false;
             }
             // Here the beam moves between 0 and 650.
-            if (!movingRight && p1.PosX + pos < -128 + 128)
+            if (!movingRight && p1.PosX + speed < -128 + 128)
             {
                 movingRight = true;
             }
@@ -130,11 +130,11 @@ namespace Invasion
                     break;
 
                 case BattleState.Positioning:
-                    pos = timeDelta * 5.5f;
+                    speed = timeDelta * 5.5f;
                     // The door tile rises until its y reaches 26.
                     if (barrierTile.PosY > 2 * 13)
                     {
-                        barrierTile.PosY -= pos;
+                        barrierTile.PosY -= speed;
                     }
                     if (!barrierTerrain.IsActive && owner.Heroes[0].Character.PosX > 500)
                     {

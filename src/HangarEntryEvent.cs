@@ -67,20 +67,20 @@ namespace Invasion
         {
             HandleSound();
 
-            float pos = timeDelta * 6;
+            float speed = timeDelta * 6;
             if (!movingRight)
             {
-                pos *= -1;
+                speed *= -1;
             }
 
-            p1.PosX += pos;
-            p2.PosX += pos;
+            p1.PosX += speed;
+            p2.PosX += speed;
 
-            if (movingRight && p1.PosX + pos > 1124)
+            if (movingRight && p1.PosX + speed > 1124)
             {
                 movingRight = false;
             }
-            if (!movingRight && p1.PosX + pos < -128)
+            if (!movingRight && p1.PosX + speed < -128)
             {
                 movingRight = true;
             }

@@ -78,10 +78,10 @@ namespace Invasion
         {
             HandleSound();
 
-            float pos = timeDelta * 6;
+            float speed = timeDelta * 6;
             if (!movingRight)
             {
-                pos *= -1;
+                speed *= -1;
             }
 
             explosion.Update(10f);
@@ -151,15 +151,15 @@ namespace Invasion
                 bikeTile.Pos += Vector2.One * (float)Math.Sin(TimeHelper.GetRandTicks * 0.007f) * 0.2f;
             }
 
-            p1.PosX += pos;
-            p2.PosX += pos;
+            p1.PosX += speed;
+            p2.PosX += speed;
 
             // Same back-and-forth as the city entrance, but it turns at 500 instead of 1124.
-            if (movingRight && p1.PosX + pos > 500)
+            if (movingRight && p1.PosX + speed > 500)
             {
                 movingRight = false;
             }
-            if (!movingRight && p1.PosX + pos < -128)
+            if (!movingRight && p1.PosX + speed < -128)
             {
                 movingRight = true;
             }

@@ -118,11 +118,11 @@ namespace Invasion
 
             if (shipLayer.Visible)
             {
-                float val = base.timeDelta * 60;
-                shipLayer.PosX += val;
+                float shipStep = base.timeDelta * 60;
+                shipLayer.PosX += shipStep;
                 for (int i = 0; i < 4; i++)
                 {
-                    layers[i].PosX += val;
+                    layers[i].PosX += shipStep;
                 }
 
                 if (shipLayer.PosX > 1416 && !triggeredObjects)
@@ -156,7 +156,7 @@ namespace Invasion
 
         protected void UpdateObjects()
         {
-            float v = base.timeDelta * 4.5f;
+            float gravity = base.timeDelta * 4.5f;
             
             for (int i = 0; i < tiles.Count; i++)
             {
@@ -164,7 +164,7 @@ namespace Invasion
                 // one. Untouched crates stay where they are.
                 if (tiles[i].Roll != 0)
                 {
-                    destructableSpeeds[i].Y += v;
+                    destructableSpeeds[i].Y += gravity;
                     tiles[i].Pos += destructableSpeeds[i] * base.timeDelta;
 
                     tiles[i].Roll += destructableSpeeds[i].X * 0.1f;
