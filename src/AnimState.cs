@@ -2,7 +2,7 @@ namespace Invasion
 {
     /// <summary>
     /// Trooper animation ids as the grenade rifle names them; the numbers are the trooper's own
-    /// animation ids (hero.xml), the ones PlasmaRifle tests as plain numbers.
+    /// animation ids (hero.xml).
     /// </summary>
     public enum AnimState
     {
