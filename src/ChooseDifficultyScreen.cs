@@ -29,8 +29,6 @@ namespace Invasion
 
         public ChooseDifficultyScreen(Parasitus game, bool CanCloseMenu, MenuScreen parent) : base(game, parent)
         {
-            b2PModeEnabled = b2PModeEnabled;
-
             // Create menu entries for the choices in the menu.
             MenuEntries.Add(new MenuEntry("Easy", (int)Difficulty.Easy));
             MenuEntries.Add(new MenuEntry("Normal", (int)Difficulty.Normal));

@@ -18,10 +18,6 @@ namespace Invasion
 
         public ChooseHelpScreen(Parasitus game, bool CanCloseMenu, MenuScreen parent) : base(game, parent)
         {
-            // This assigns the field to itself, so b2PModeEnabled always keeps its default value
-            // of false.
-            this.b2PModeEnabled = b2PModeEnabled;
-
             MenuEntries.Add(new MenuEntry("Controls", 0));
             // The Moveset entry only appears once at least one combo is unlocked.
             if (Parasitus.CurrentUnlockedCombo > 0)
