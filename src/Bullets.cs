@@ -362,7 +362,9 @@ namespace Invasion
                 if (coll != null)
                 {
                     Deactivate();
-                    return;
+                    // A rectangle hit like an enemy is no wall: it is hit below, as an enemy is.
+                    if (!(coll is RectangleTerrain && ((RectangleTerrain)coll).IsHitLikeEnemy))
+                        return;
                 }
             }
 

@@ -264,12 +264,11 @@ namespace Invasion.Tests
             AssertConversation(25);
             EndConversation();
 
-            RectangleTerrain tree = Layer.Terrain.CollisionObjects.OfType<RectangleTerrain>().First(o => o.IsHitLikeEnemy);
-            for (int i = 0; i < 5; i++)
-            {
-                tree.OnHitEvent(tree, null);
-            }
-            Run(120, () => ((Tile)map.FindObject("Tree")).Roll >= 90);
+            // The hero takes up his plasma rifle and holds fire at the tree ahead.
+            ((InvasionTrooper)Hero).SwitchPrimaryWeaponTo(TrooperWeaponID.PLASMARIFLE);
+            InputHelper.Update(new KeyboardState(Keys.S));
+            Run(300, () => ((Tile)map.FindObject("Tree")).Roll >= 90);
+            InputHelper.Update(new KeyboardState());
             Assert.Equal(90, ((Tile)map.FindObject("Tree")).Roll);
             Assert.False(Layer.HeroControlLocked);
         }
@@ -412,7 +411,22 @@ namespace Invasion.Tests
             Play("CutsceneEnding", "CutsceneEnding");
             Assert.True(((InvasionTrooper)Hero).BikeActivated);
             AlienShip ship = Layer.Characters.OfType<AlienShip>().Single();
-            Run(2);
+
+            // The ship rises to fight (conversation 4). The player holds fire and steers the bike
+            // to keep its shots (10 above its centre) level with the first launcher.
+            Run(600, () => Conversation.MessageShown);
+            AssertConversation(4);
+            EndConversation();
+            ShipSegmentMask launcher = ship.RocketMask[0];
+            Run(1500, () =>
+            {
+                float aim = Hero.CentrePos.Y - 10 - launcher.Rect.MainRect.Centre.Y;
+                Keys steer = aim > 4 ? Keys.Up : aim < -4 ? Keys.Down : Keys.None;
+                InputHelper.Update(new KeyboardState(Keys.S, steer));
+                return launcher.IsDestroyed;
+            });
+            InputHelper.Update(new KeyboardState());
+            Assert.True(launcher.IsDestroyed);
 
             ship.Destroy();
             Run(2);
